@@ -1,0 +1,10 @@
+namespace BRICKS4EVER.Properties
+{
+    
+    
+    internal sealed class Settings {
+        
+        public Settings() {
+        }
+    }
+}

@@ -1,0 +1,904 @@
+using System;
+using com.RP;
+using com.RP.utility;
+using com.RP.core;
+using com.RP.static_page;
+using javax.microedition.lcdui;
+using javax.microedition.lcdui.game;
+
+// //////////////////////////////////////////////////////////////////////
+//
+// BOXES WITH AUTOMATIC TEXT-WRAPPING
+// //////////////////////////////////////////////////////////////////////
+// FEATURES:
+// - BOX TEXT AUTO-WRAPPING.
+// - BOX TEXT TIMEOUT.
+// //////////////////////////////////////////////////////////////////////
+
+namespace com.RP.gui
+{
+
+
+    //box with decorated dialog
+    public class messagebox
+    {
+        public int boxLeft;
+        public int boxTop;
+        public int boxW;
+        public int boxH;
+        int cW;
+        int cH;
+        String daText;
+        int borderH;
+        int borderV;
+        int numWords;
+        int numLines;
+        int maxlines;
+        int numpages;
+        int curPage;
+        bool hide;
+        public bool in_out;
+        uint outcolor;
+        uint incolor;
+        uint backcolor;
+        uint shadcolor;
+        uint textcolor;
+        uint textshadow;
+        java.util.Stack rows = new java.util.Stack();
+        java.util.Stack words = new java.util.Stack();
+        font boxFont;
+        int arcW, arcH;
+        int style;
+        bool interline;
+        bool scroll;
+        bool shadows;
+        bool boxshadow;
+        bool rounded;
+        bool nopop;
+        int boxshadow_dist;
+        int textshadow_dist;
+        static long startTime;
+        static long timer;
+        static bool buttonmode;
+        static bool maximized;
+        static bool nobox;
+        //graphic extensions
+        static Sprite corniceup, cornicedown;
+        //symbols
+        static Sprite sym;
+        int curDotNum;
+
+        // * box styles * //
+        public static int MB_INTERLINE = (1 << 15);
+        public static int MB_SCROLL = (1 << 14);
+        public static int MB_SHADOWS = (1 << 13);
+        public static int MB_ROUNDED = (1 << 12);
+        public static int MB_BOXSHADOW = (1 << 8);
+        public static int MB_BUTTONMODE = (1 << 9);
+        public static int MB_MAXIMIZED = (1 << 10);
+        public static int MB_NOBOX = (1 << 11);
+        public static int MB_NOPOP = (1 << 4); // no popping up
+
+        public messagebox(String Text, int left, int top, int boxw, int boxh, int borderw, int borderh, javax.microedition.lcdui.font f, int style)//creazione box
+        {
+            // The sprites are static and loaded once, then shared by every box.
+            if (corniceup == null)
+            {
+                corniceup = new Sprite(Image.createImage("box_up"), 16, 21);
+            }
+            if (cornicedown == null)
+            {
+                cornicedown = new Sprite(Image.createImage("box_dwn"), 16, 10);
+            }
+
+            if (sym == null)
+            {
+                sym = new Sprite(Image.createImage("xboxControllerSymbols"), 28, 25);
+            }
+
+            boxshadow_dist = 4;
+            textshadow_dist = 2;
+            // Width is rounded down to a whole number of frame tiles so the top and bottom borders
+            // fit exactly; for example a width of 200 with 16-pixel tiles becomes 12 * 16 = 192.
+            int wm = (boxw / corniceup.getWidth());
+            boxw = wm * corniceup.getWidth();
+            boxFont = f;
+            boxLeft = left;
+            boxTop = top;
+            cW = 0;
+            cH = 0;
+            boxW = boxw;
+            boxH = boxh;
+            daText = Text;
+            borderH = borderw + 3;
+            borderV = borderh + 3;
+            curPage = 0;
+            arcW = 14;
+            arcH = 10;
+            interline = false;
+            scroll = false;
+            shadows = false;
+            boxshadow = false;
+            rounded = false;
+            // These flags are static, so each new box resets them for all instances, and the last
+            // box built decides button mode, maximized and no-box.
+            buttonmode = false;
+            maximized = false;
+            nobox = false;
+            nopop = false;
+            this.style = style;
+            // * check for strange combination * //
+            if ((style & MB_INTERLINE) > 0)
+            {
+                interline = true;
+            }
+            if ((style & MB_SCROLL) > 0)
+            {
+                scroll = true;
+            }
+            if ((style & MB_SHADOWS) > 0)
+            {
+                shadows = true;
+            }
+            if ((style & MB_ROUNDED) > 0)
+            {
+                rounded = true;
+            }
+            if ((style & MB_BOXSHADOW) > 0)
+            {
+                boxshadow = true;
+            }
+            if ((style & MB_BUTTONMODE) > 0)
+            {
+                buttonmode = true;
+            }
+            if ((style & MB_MAXIMIZED) > 0)
+            {
+                maximized = true;
+            }
+            if ((style & MB_NOBOX) > 0)
+            {
+                nobox = true;
+            }
+            if ((style & MB_NOPOP) > 0)
+            {
+                nopop = true;
+            }
+
+            // corniceup is always loaded above, so the box shadow is always switched off here,
+            // whatever the style says.
+            if (corniceup != null)
+            {
+                boxshadow = false;
+            }
+
+            // * if maximized flag is setted * //
+            if (maximized)
+            {
+                cW = boxW;
+                cH = boxH;
+            }
+
+            //compose the message (box wrapping)
+            maxlines = (boxH - borderV * 2) / boxFont.getHeight() - 1;
+            // A zero is raised to one because the page maths below divides by maxlines.
+            if (maxlines == 0)
+            {
+                maxlines++;
+            }
+
+            rows.setSize(0);
+            compose(Text);
+
+            if (!scroll)
+            {
+                // This is a ceiling division. For example, 11 lines at 5 per page give 2 pages
+                // plus 1 for the remainder, so 3.
+                numpages = numLines / maxlines;
+
+                if (numLines % maxlines > 0)
+                {
+                    numpages++;
+                }
+            }
+            else
+            {
+                // In scroll mode a page is a starting row, so 11 lines with 5 visible give (11 +
+                // 1) - 5 = 7 positions. Text that fits still counts as one page.
+                numpages = (numLines + 1) - maxlines;
+
+                if (numpages <= 0)
+                {
+                    numpages = 1;
+                }
+            }
+
+            textcolor = 0xffffffff;
+            textshadow = 0x888888aa;
+
+
+            shadcolor = 0xbb444444;//ombra
+            backcolor = 0xaa8800ff;//sfondo
+            incolor = 0xbb00bbff;//bordo
+            outcolor = 0x00000000;//bordo 2
+
+            in_out = true;
+            hide = false;
+            // The timer is static, so a new box cancels any timeout running on another box.
+            timer = 0;
+            startTime = 0;
+        }
+
+        public bool getStatus()
+        {
+            return in_out;
+        }
+        public void nextPage()
+        {
+            curPage++;
+
+            if (curPage >= numpages)
+            {
+                curPage = numpages - 1;
+
+                if (buttonmode)
+                {
+                    Close();
+                }
+            }
+        }
+        public void prevPage()
+        {
+            curPage--;
+
+            if (curPage <= 0)
+            {
+                curPage = 0;
+            }
+
+        }
+        public void setVisibility(bool hide)
+        {
+            // True reopens the box. hide is cleared so paint draws again, and the pop-in animation
+            // restarts from the current size.
+            in_out = hide;
+
+            if (in_out)
+            {
+                this.hide = false;
+            }
+        }
+
+        /* ------------------------------------------
+Removes the '#' line breaks from a string and,
+unless keepcodes is set, the '^' formatting codes.
+------------------------------------------ */
+
+        private String clearstring(String s, bool keepcodes)
+        {
+            // A '^' code is three characters (the caret, a code letter and one more), except the
+            // centring code "^:", which is two. Both are skipped together when codes are removed.
+            // '#' is always dropped.
+            String sP = "";
+
+            for (int i = 0; i < s.Length; i++)
+            {
+                if ((s.ToCharArray()[i] == '^') && keepcodes == false)
+                {
+                    // The next character is read without a bounds check, so a '^' must never end
+                    // the string.
+                    if (s.ToCharArray()[i + 1] == ':')
+                    {
+                        i++;
+                    }
+                    else
+                    {
+                        i = i + 2;
+                    }
+                }
+                else
+                {
+                    if (s.ToCharArray()[i] != '#')
+                    {
+                        sP += s.ToCharArray()[i];
+                    }
+                }
+            }
+
+            return sP;
+        }
+
+
+        /* ------------------------------------------
+Splits a word that is too wide for the box
+into the word list, starting at index.
+------------------------------------------ */
+
+        private void trimTosize(String t, int index)
+        {
+            int index2 = 0;
+            int st2;
+            String tmp = "";
+
+            st2 = index;
+
+            for (int i = 0; i < t.Length; i++)
+            {
+                if (t.ToCharArray()[i] != '^')
+                {
+                    index2 += boxFont.charWidth(t.ToCharArray()[i]);
+                    tmp += t.ToCharArray()[i];
+                }
+                else
+                {
+
+                    // A code is copied up to its ':' without adding to the width, so a '^' in a
+                    // word needs a ':' after it.
+                    while (t.ToCharArray()[i] != ':')
+                    {
+                        tmp += t.ToCharArray()[i];
+
+                        i++;
+                    }
+                }
+
+                // A chunk is cut once it reaches the inner width less room for three dots. The
+                // first chunk replaces the word at index and later chunks are inserted after it.
+                if (index2 >= (boxW - borderH * 2 - boxFont.charWidth('.') * 3))
+                {
+
+
+                    if (index == st2)
+                    {
+                        words.setElementAt(tmp, st2);
+                    }
+                    else
+                    {
+                        words.insertElementAt(tmp, st2);
+                    }
+
+                    st2++;
+                }
+            }
+        }
+
+        private void compose(String Text)
+        {
+            words.setSize(0);
+
+            int index = 0;
+            int index2 = 0;
+            while (index != -1)
+            {
+                try
+                {
+                    // Each piece keeps its trailing space, so spaces carry into the rows that
+                    // paint later reads.
+                    index = Text.IndexOf(" ", index2);
+                }
+                catch (Exception e1)
+                {
+                    index = -1;
+                }
+
+                String toAdd;
+
+                if (index != -1)
+                {
+                    toAdd = Text.Substring(index2, index - index2 + 1);
+                }
+                else
+                {
+                    toAdd = Text.Substring(index2);
+                }
+
+
+                int index3 = 0;
+                int index4 = 0;
+                while (index3 != -1)
+                {
+                    try
+                    {
+                        // Pieces are split again after each '#', with the '#' kept at the end so
+                        // the layout loop below can force a line break after it.
+                        index3 = toAdd.IndexOf("#", index4);
+                    }
+                    catch (Exception e1)
+                    {
+                        index3 = -1;
+                    }
+
+
+                    if (index3 != -1)
+                    {
+                        words.addElement(toAdd.Substring(index4, index3 - index4 + 1));
+                    }
+                    else
+                    {
+                        words.addElement(toAdd.Substring(index4));
+                    }
+
+                    index4 = index3 + 1;
+                }
+
+                index2 = index + 1;
+            }
+
+            // numWords counts pieces, so a word holding a '#' counts more than once.
+            numWords = words.size();
+
+            String line = "";
+            String line2 = "";
+
+            // Wrapping is measured on line2, which has the codes stripped. line keeps the codes
+            // for paint to read.
+            int fullLine = boxW - borderH * 2;
+
+            for (int i = 0; i < words.size(); i++)
+            {
+                String word = (String)words.elementAt(i);
+                String cleanword = clearstring(word, true);
+                String cleanword2 = clearstring(word, false);
+
+                // The line is flushed before a word that would reach the inner width, so an
+                // overlong word still starts its own row.
+                if ((boxFont.stringWidth(line2)) + (boxFont.stringWidth(cleanword2)) >= fullLine)
+                {
+                    rows.addElement(line);
+
+                    // With interline, an empty row follows each text row. These rows count in
+                    // numLines and use up page lines.
+                    if (interline)
+                    {
+                        rows.addElement("");
+                    }
+
+                    line = "";
+                    line2 = "";
+                }
+
+
+                line += cleanword;
+                line2 += cleanword2;
+
+                if (word.IndexOf("#", 0) != -1)
+                {
+                    rows.addElement(line);
+
+                    if (interline)
+                    {
+                        rows.addElement("");
+                    }
+
+                    line = "";
+                    line2 = "";
+                }
+            }
+
+            // An empty final line is not added, so text ending in '#' gets no blank row.
+            if (line.Length > 0)
+            {
+                rows.addElement(line);
+            }
+
+            numLines = rows.size();
+        }
+
+        public void setBoxColors(int outer, int inner, int background, int shadow, int texcolor, int texshadow)
+        {
+            // The ints are reinterpreted as ARGB bit patterns, so values like 0xff000000 keep
+            // their alpha.
+            shadcolor = (uint)shadow;
+            backcolor = (uint)background;
+            incolor = (uint)inner;
+            outcolor = (uint)outer;
+            textcolor = (uint)texcolor;
+            textshadow = (uint)texshadow;
+        }
+
+        public void setTimeout(int seconds)
+        {
+            // A timeout of zero or less means none, because handleTimer ignores a timer that is
+            // not above zero.
+            timer = seconds * 1000;
+            startTime = java.lang.system.currentTimeMillis();
+        }
+
+        private void handleTimer()
+        {
+            if (timer <= 0)
+            {
+                return;
+            }
+
+            if (java.lang.system.currentTimeMillis() - startTime >= timer)
+            {
+                timer = 0;
+                Close();
+            }
+        }
+        //paint method
+        //note for boxW, boxH: use odd numbers
+        public bool paint(Graphics g)
+        {
+            int c1, c3;
+
+            if (hide)
+            {
+                return true;
+            }
+            handleTimer();
+
+            if (!nobox)
+            {
+                // With nopop, the box is drawn at full size at once.
+                if (nopop)
+                {
+                    cW = boxW;
+                    cH = boxH;
+                }
+                if (boxshadow)
+                {
+                    g.setColor(shadcolor);
+                    if (rounded)
+                    {
+                        g.fillRoundRect(boxLeft + boxshadow_dist, boxTop + boxshadow_dist, cW, cH, arcW, arcH);
+                    }
+                    else
+                    {
+                        g.fillRect(boxLeft + boxshadow_dist, boxTop + boxshadow_dist, cW, cH);
+                    }
+                }
+                g.setColor(backcolor);
+
+                if (rounded)
+                {
+                    g.fillRoundRect(boxLeft, boxTop, cW, cH, arcW, arcH);
+                }
+                else
+                {
+                    g.fillRect(boxLeft, boxTop, cW, cH);
+                }
+
+                g.setColor(outcolor);
+                if (rounded)
+                {
+                    g.drawRoundRect(boxLeft, boxTop, cW, cH, arcW, arcH);
+                }
+                else
+                {
+                    g.drawRect(boxLeft, boxTop, cW, cH);
+                }
+
+                g.setColor(incolor);
+                if (rounded)
+                {
+                    g.drawRoundRect(boxLeft + 1, boxTop + 1, cW - 2, cH - 2, arcW, arcH);
+                }
+                else
+                {
+                    g.drawRect(boxLeft + 1, boxTop + 1, cW - 2, cH - 2);
+                }
+
+                // * CORNICI * //
+
+                c1 = cW / corniceup.getWidth() - 2;
+
+                if (corniceup != null)
+                {
+                    // * upper * //
+                    corniceup.setPosition(boxLeft, boxTop - corniceup.getHeight() + 1);
+                    corniceup.setFrame(0);
+                    corniceup.paint(g);
+
+                    for (int j = 0; j < c1; j++)
+                    {
+                        corniceup.setPosition(boxLeft + (j + 1) * corniceup.getWidth(), boxTop - corniceup.getHeight() + 1);
+                        corniceup.setFrame(1);
+                        corniceup.paint(g);
+                    }
+
+                    corniceup.setPosition(boxLeft + (c1 + 1) * corniceup.getWidth(), boxTop - corniceup.getHeight() + 1);
+                    corniceup.setFrame(2);
+                    corniceup.paint(g);
+                }
+
+                if (cornicedown != null)
+                {
+                    // * lower * //
+                    cornicedown.setPosition(boxLeft, boxTop + cH - 1);
+                    cornicedown.setFrame(0);
+                    cornicedown.paint(g);
+
+                    for (c3 = 0; c3 < c1; c3++)
+                    {
+                        // The bottom tiles are spaced by the top sprite's width, so both strips
+                        // must share the same tile width.
+                        cornicedown.setPosition(boxLeft + (c3 + 1) * corniceup.getWidth(), boxTop + cH - 1);
+                        cornicedown.setFrame(1);
+                        cornicedown.paint(g);
+                    }
+
+                    cornicedown.setPosition(boxLeft + (c1 + 1) * corniceup.getWidth(), boxTop + cH - 1);
+                    cornicedown.setFrame(2);
+                    cornicedown.paint(g);
+                }
+
+                // * show effect * //
+                if (!nopop)
+                {
+                    // Each frame the box opens by half of the remaining gap, for example 0, 96,
+                    // 144, 168 for a width of 192. Within 4 pixels of full size it snaps to full
+                    // size. No text is drawn until then.
+                    if ((in_out == true) && (boxW - 4 > cW && boxH - 4 > cH))
+                    {
+                        cW += (boxW - cW) / 2;
+                        cH += (boxH - cH) / 2;
+                        return false;
+                    }
+                    else if ((in_out == true) && (cW != boxW && cH != boxH))
+                    {
+                        cW = boxW;
+                        cH = boxH;
+                        return false;
+                    }
+                    else if (in_out == false && cW > 8 && cH > 8)
+                    {
+                        // Closing halves the size each frame, and at 8 pixels or less the box is
+                        // hidden and paint returns true.
+                        cW -= cW / 2;
+                        cH -= cH / 2;
+                        return false;
+                    }
+                    else if (in_out == false)
+                    {
+                        hide = true;
+                        return true;
+                    }
+                }
+            }
+
+
+            // * write texts * //
+
+            int daLines = numLines;
+
+            if (daLines > maxlines)
+            {
+                daLines = maxlines;
+            }
+
+            int lineHeight = boxFont.getHeight();
+
+            int curpageIncrement = 0;
+
+            if (!scroll)
+            {
+                // Paged mode jumps a whole page of rows, while scroll mode moves one row per page.
+                curpageIncrement = curPage * maxlines;
+            }
+            else
+            {
+                curpageIncrement = curPage;
+            }
+
+            int c4 = rows.size();
+
+            int curwidth = 0;
+
+            for (int b = 0; b < daLines; b++)
+            {
+                if (curpageIncrement + b >= c4)
+                {
+                    break;
+                }
+
+
+                int centerthis = 0;
+                String write = (String)rows.elementAt(curpageIncrement + b);
+                uint format = textcolor;
+
+                int write_symb = -1;
+
+                curwidth = 0;
+
+
+
+
+                for (int ki = write.Length, i = 0; i < ki; i++)
+                {
+                    char c7 = write.ToCharArray()[i];
+
+                    // A trailing space, or a comma just before the last character, ends drawing of
+                    // the row.
+                    if (((i == ki - 1) && c7 == ' ') || ((i == ki - 2) && c7 == ','))
+                    {
+                        break;
+                    }
+                    if (c7 == ' ')
+                    {
+                        // A space resets the colour, so a colour code applies to one word only.
+                        format = textcolor;
+                        continue;
+                    }
+                    else if (c7 == '^')
+                    {
+                        c7 = write.ToCharArray()[i + 1];
+
+                        switch (c7)
+                        {
+                            case 'a':
+                                format = 0xffd07700;
+                                break;
+                            case 'b':
+                                format = 0xff008888;
+                                break;
+                            case 'c':
+                                format = 0xff008800;
+                                break;
+                            //symbols
+                            case '0':
+                                write_symb = 0;
+                                break;
+                            case '1':
+                                write_symb = 1;
+                                break;
+                            case '2':
+                                write_symb = 2;
+                                break;
+                            case '3':
+                                write_symb = 3;
+                                break;
+                            case ':':
+                                String tmpstr = clearstring(write, false);
+                                // The offset centres the row's code-free width inside the box. i
+                                // is stepped back because "^:" is one character shorter than the
+                                // other codes.
+                                centerthis = ((boxW - boxFont.stringWidth(tmpstr)) >> 1) - (int) borderH;
+                                i--;
+                                break;
+                        }
+                        // The code is skipped together with the loop's own increment.
+                        i = i + 2;
+                        continue;
+                    }
+
+
+
+
+
+                    g.setColor(format);
+
+                    // A symbol code replaces the next visible character with the icon, so the text
+                    // needs a placeholder character after the code.
+                    if (write_symb > -1)
+                    {
+                        sym.setFrame(write_symb);
+
+
+
+                        sym.setPosition(boxLeft + borderH + curwidth + centerthis, boxTop + borderV + lineHeight * b);
+                        sym.paint(g);
+
+                        curwidth += sym.getWidth();
+
+                        write_symb = -1;
+                    }
+                    else
+                    {
+                        boxFont.drawstring(g, "" + c7, boxLeft + borderH + curwidth + centerthis, boxTop + borderV + lineHeight * b);
+                        curwidth += boxFont.charWidth(c7);
+                    }
+
+                }
+            }
+            //draw in the page
+            if (numpages > 1)
+            {
+                if (!buttonmode)
+                {
+                    g.setColor(0x000000);
+                    g.fillRect(boxLeft + boxW - borderH * 2, boxTop + borderV, borderH * 2, boxH - borderV * 2);
+
+                    // The scroll thumb height is the inner height split by the page count. For
+                    // example, 78 / 3 = 26 pixels per page.
+                    c4 = (boxH - borderV * 2) / numpages;
+
+                    g.setColor(0xff00ff);
+                    g.fillRect(boxLeft + boxW - borderH * 2 + 1, boxTop + borderV + curPage * c4 + 1, borderH * 2 - 2, c4);
+                }
+                else
+                {
+                    //show dots when text for next page is still available
+
+
+                    if ((curpageIncrement + daLines) < numLines)
+                    {
+                        // Dots are drawn after the end of the last row drawn, since curwidth still
+                        // holds that row's width.
+                        int spacer = boxFont.charWidth('.');
+
+                        for (int col1 = 0; col1 < curDotNum; col1++)
+                        {
+                            g.setColor(0xffffffff);
+                            // col1 / 4 puts up to four dots in a row, one more every four frames,
+                            // so they appear to grow.
+                            boxFont.drawstring(g, ".", boxLeft + borderH + curwidth + col1 / 4 * spacer, boxTop + borderV + lineHeight * (daLines - 1));
+                        }
+                    }
+
+                }
+
+
+            }
+
+            // The button icon shows on frames 8 to 12 of a 13-frame cycle, which makes it blink.
+            if (curDotNum >= 8)
+            {
+                sym.setFrame(1);
+                sym.setPosition(boxLeft + boxW / 2 - borderH - sym.getWidth() / 2, boxTop + boxH - borderH - boxFont.getHeight());
+                sym.paint(g);
+            }
+
+            curDotNum++;
+
+            if (curDotNum > 12)
+            {
+                curDotNum = 0;
+            }
+
+
+            return false;
+
+        }
+
+        public void userinput(int kB)
+        {
+            // Input is ignored while a timeout runs, so timed boxes close only by themselves.
+            if (timer > 0)
+            {
+                return;
+            }
+
+            if ((kB == GameCanvas.FIRE))
+            {
+                // FIRE on the last page closes the box. Otherwise it turns the page.
+                if (curPage >= numpages - 1)
+                {
+                    Close();
+                }
+                else
+                {
+                    nextPage();
+                }
+                // The key buffer is cleared so the same press is not handled again on the next
+                // frame.
+                BRICKS4EVER.gamecanvas.resetKeybuff();
+            }
+            else if (kB == GameCanvas.UP)
+            {
+                prevPage();
+                BRICKS4EVER.gamecanvas.resetKeybuff();
+            }
+            else if (kB == GameCanvas.DOWN)
+            {
+                nextPage();
+                BRICKS4EVER.gamecanvas.resetKeybuff();
+            }
+            else if (kB == GameCanvas.KEY_B)
+            {
+                BRICKS4EVER.gamecanvas.resetKeybuff();
+                Close();
+            }
+
+
+
+
+        }
+
+        public void Close()
+        {
+            in_out = false;
+        }
+    }
+}

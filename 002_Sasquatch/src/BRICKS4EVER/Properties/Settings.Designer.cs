@@ -1,0 +1,6 @@
+namespace BRICKS4EVER.Properties {
+    
+    
+    internal sealed class Settings {
+    }
+}
