@@ -10,14 +10,11 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using com.RP.custom.lcdui.game;
 using Microsoft.Xna.Framework.GamerServices;
 using Sasquatch.fx;
 using Sasquatch.helpers;
 using System.Collections.Generic;
 using com.RP.custom.media;
-using com.RP.superbrothers;
-using com.RP.entities;
 
 namespace BRICKS4EVER
 {

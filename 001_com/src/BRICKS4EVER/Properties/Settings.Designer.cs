@@ -2,7 +2,7 @@ namespace BRICKS4EVER.Properties
 {
     
     
-    internal sealed class Settings {
+    internal sealed partial class Settings {
         
         public Settings() {
         }

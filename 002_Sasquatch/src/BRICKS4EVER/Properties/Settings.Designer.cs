@@ -1,6 +1,6 @@
 namespace BRICKS4EVER.Properties {
     
     
-    internal sealed class Settings {
+    internal sealed partial class Settings {
     }
 }

@@ -2,7 +2,6 @@ using System;
 
 using javax.microedition.lcdui;
 using javax.microedition.lcdui.game;
-using javax.microedition.lcdui.image;
 
 using Microsoft.Xna.Framework.Graphics;
 

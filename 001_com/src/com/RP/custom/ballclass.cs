@@ -6,7 +6,6 @@ using Sasquatch.fx;
 using Sasquatch.helpers;
 using java.util;
 using com.RP.tools;
-using com.RP.entities;
 
 namespace com.RP.custom
 {

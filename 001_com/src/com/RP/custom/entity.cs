@@ -5,8 +5,6 @@ using javax.microedition.lcdui;
 using com.RP.tools;
 using BRICKS4EVER;
 using com.RP.custom.media;
-using com.RP.superbrothers;
-using com.RP.entities;
 
 
 

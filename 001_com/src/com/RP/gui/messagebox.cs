@@ -1,8 +1,5 @@
 using System;
 using com.RP;
-using com.RP.utility;
-using com.RP.core;
-using com.RP.static_page;
 using javax.microedition.lcdui;
 using javax.microedition.lcdui.game;
 

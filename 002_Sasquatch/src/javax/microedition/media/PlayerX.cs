@@ -12,7 +12,7 @@ namespace javax.microedition.media
     /// Static sound helper built on an XACT sound bank. setPlayer must be called before any other
     /// static member is used.
     /// </summary>
-    public class PlayerX
+    public class PlayerX : Player
     {
         /** This constant signifies the closed state. */
         public const int CLOSED = -1;

@@ -575,7 +575,7 @@ namespace javax.microedition.lcdui.game
 		protected FileStream getResourceAsStream(string filename)
 		{
 			// The path is relative to the title's install folder, under Content.
-			var path = Path.Combine (StorageContainer.TitleLocation, "Content\\" + filename);	
+			var path = Path.Combine (StorageContainer.TitleLocation, "Content", filename);	
 			return File.Open(path, FileMode.Open, FileAccess.Read);
 
 		}
