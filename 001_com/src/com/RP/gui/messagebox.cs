@@ -716,6 +716,7 @@ into the word list, starting at index.
                     {
                         // A space resets the colour, so a colour code applies to one word only.
                         format = textcolor;
+                        curwidth += boxFont.charWidth(c7);
                         continue;
                     }
                     else if (c7 == '^')
