@@ -168,6 +168,15 @@ namespace Tests
             Press(Buttons.A);
         }
 
+        /// <summary>
+        /// Fast Play from the main menu: Classic from level 1.
+        /// </summary>
+        public void FastPlay()
+        {
+            ToMenu();
+            Choose("Fast Play");
+        }
+
         public void Dispose()
         {
             Game.Dispose();

@@ -1,10 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using Microsoft.Xna.Framework;
+using javax.microedition.lcdui;
 using javax.microedition.lcdui.game;
 using Sasquatch.helpers;
 using Sasquatch.helpers.input;
+using com.RP.custom;
 using com.RP.gui;
 using com.RP.custom.media;
+using Utils = com.RP.tools.Utils;
 
 namespace BRICKS4EVER
 {
@@ -43,6 +48,22 @@ namespace BRICKS4EVER
         public int[][] STmodepoints = new int[7][];
         public SaveGameStorage storage;
 
+        /// <summary>
+        /// The table: a grid of 64x32 bricks, the pads below it.
+        /// </summary>
+        const int CELLW = 64;
+        const int CELLH = 32;
+        const int TABLEX = 128;
+        const int TABLEY = 80;
+        const int PADY = 650;
+        const int PADSPEED = 12;
+        const int LIVES = 3;
+        /// <summary>
+        /// The ball's speed in pixels a move (it moves twice a frame).
+        /// </summary>
+        const float BALLSPEED = 5f;
+        const string LEVELS = "levels.dat";
+
         mainmenu menu;
         bool playing;
         bool paused;
@@ -51,6 +72,21 @@ namespace BRICKS4EVER
         /// The progress as it was last loaded or saved.
         /// </summary>
         string saved;
+
+        internal XTiledLayer bricks;
+        internal LayerManager lm;
+        internal List<Pad> pads = new List<Pad>();
+        internal List<ballclass> balls = new List<ballclass>();
+        /// <summary>
+        /// Where each glued ball sits on its pad, from the pad's left edge.
+        /// </summary>
+        Dictionary<ballclass, float> glueAt = new Dictionary<ballclass, float>();
+        internal int lives;
+        /// <summary>
+        /// The text that a finished game shows for endFrames frames before the menu returns.
+        /// </summary>
+        internal string ending;
+        int endFrames;
 
         public gamecanvas(Game game)
             : base(game)
@@ -77,7 +113,10 @@ namespace BRICKS4EVER
             Visible = buy == null || !buy.Enabled;
             if (!Visible)
                 return;
-            menu.paint(g, getWidth(), getHeight());
+            if (playing)
+                paintGame();
+            else
+                menu.paint(g, getWidth(), getHeight());
             base.Update(time);
             // Music that is switched on again plays the theme of the screen.
             if (gamesounds.MUSICSTATE && !music)
@@ -86,10 +125,21 @@ namespace BRICKS4EVER
             saveProgress();
         }
 
-        protected override void keyPressed(int keyCode)
+        /// <summary>
+        /// Each new press of player i: the game takes it while it runs, the menus otherwise.
+        /// </summary>
+        protected override void keyPressed(int i, int keyCode)
         {
-            base.keyPressed(keyCode);
-            menu.userinput(keyCode, getGameAction(keyCode));
+            base.keyPressed(i, keyCode);
+            if (playing && !paused)
+            {
+                if (keyCode == KEY_B)
+                    pause(true);
+                else if (keyCode == FIRE && i < pads.Count)
+                    launch(pads[i]);
+            }
+            else
+                menu.userinput(keyCode, getGameAction(keyCode));
         }
 
         /// <summary>
@@ -181,8 +231,19 @@ namespace BRICKS4EVER
         {
             GameMode = mode;
             thelevel = lev + 1;
+            lives = LIVES;
+            ending = null;
+            ballclass.resetPoints();
+            if (pads.Count == 0)
+            {
+                ballclass.setImages(Image.createImage("ball"), Image.createImage("powerball"), Image.createImage("fireball"),
+                    Image.createImage("explosion"), Image.createImage("explode"), Image.createImage("sparks"));
+                pads.Add(newPad(0));
+            }
+            startLevel();
             playing = true;
             paused = false;
+            gs.playTheme(2);
         }
 
         public void exitGame()
@@ -190,6 +251,238 @@ namespace BRICKS4EVER
             playing = false;
             paused = false;
             menu.restart("", "");
+        }
+
+        Pad newPad(int player)
+        {
+            Image[] looks = padLooks(1);
+            Pad pad = new Pad(looks, new int[] { 1, 1, 1, 1, 1, 1, 1, 1, 1 }, Pad.NORMAL);
+            if (player > 0)
+                pad.addPad2Resources(padLooks(player + 1));
+            pad.setPlayer(player);
+            pad.setPosition(TABLEX + (CELLW * 16 - pad.getWidth()) / 2, PADY);
+            return pad;
+        }
+
+        /// <summary>
+        /// A player's pad images by Pad type: normal, large, small, then the fire and glue looks
+        /// of each size.
+        /// </summary>
+        static Image[] padLooks(int player)
+        {
+            Image normal = Image.createImage("pad" + player);
+            Image large = Image.createImage("pad" + player + "_large");
+            Image small = Image.createImage("pad" + player + "_small");
+            return new Image[] { normal, large, small, normal, large, small, normal, large, small };
+        }
+
+        /// <summary>
+        /// Reads the level thelevel from the level file: its bricks ("B") and hidden bonuses ("E").
+        /// </summary>
+        void startLevel()
+        {
+            byte[,] cells;
+            using (FileStream f = getResourceAsStream(LEVELS))
+                cells = Utils.getTileMap(f, "L" + thelevel, 0);
+            using (FileStream f = getResourceAsStream(LEVELS))
+                entityMap = Utils.getTileMap(f, "L" + thelevel, 2);
+            bricks = new XTiledLayer(cells.GetLength(0), cells.GetLength(1), Image.createImage("bricks"), CELLW, CELLH);
+            for (int c = 0; c < bricks.getColumns(); c++)
+                for (int r = 0; r < bricks.getRows(); r++)
+                    bricks.setCell(c, r, cells[c, r]);
+            bricks.setPosition(TABLEX, TABLEY);
+            // No wall below: a ball that falls past the pads is lost.
+            Utils.setArea(TABLEX, TABLEY, TABLEX + bricks.getWidth(), 10000);
+            lm = new LayerManager();
+            lm.setViewWindow(0, 0, getWidth(), getHeight());
+            lm.append(bricks);
+            foreach (Pad pad in pads)
+                lm.append(pad);
+            ballclass.resetExplosion();
+            serve();
+        }
+
+        /// <summary>
+        /// A new life: the pads lose their bonuses and each gets a ball resting on it.
+        /// </summary>
+        void serve()
+        {
+            foreach (ballclass b in balls)
+                lm.remove(b);
+            balls.Clear();
+            glueAt.Clear();
+            foreach (Pad pad in pads)
+            {
+                pad.isLARGE = pad.isSMALL = pad.isGLUE = pad.isFiring = false;
+                pad.setType(Pad.NORMAL);
+                ballclass b = new ballclass(ballclass.STANDARD, 1, 1);
+                b.setLayers(bricks);
+                b.setSounds(gs);
+                b.setModifier(s => Utils.EntityPhisycs((ballclass)s));
+                b.setActive(true);
+                b.setXspeed(BALLSPEED * 0.6f);
+                b.setYspeed(-BALLSPEED * 0.8f);
+                glue(b, pad, (pad.getWidth() - b.getWidth()) / 2);
+                balls.Add(b);
+                lm.append(b);
+            }
+        }
+
+        void glue(ballclass b, Pad pad, float at)
+        {
+            b.glued = true;
+            b.isGluedTo = pads.IndexOf(pad);
+            glueAt[b] = at;
+        }
+
+        /// <summary>
+        /// A on a pad sends off the balls that rest on it.
+        /// </summary>
+        void launch(Pad pad)
+        {
+            foreach (ballclass b in balls)
+                if (b.glued && b.isGluedTo == pads.IndexOf(pad))
+                    b.glued = false;
+        }
+
+        /// <summary>
+        /// One frame of play: the pads follow their sticks and d-pads, the balls move, bounce off
+        /// the pads and fall, and the level ends when no breakable brick is left.
+        /// </summary>
+        void play()
+        {
+            for (int i = 0; i < pads.Count; i++)
+            {
+                InputStatus input = Players.P[i].inputStatus;
+                float dx = input.P1_LSTICK.X * PADSPEED;
+                if (input.gamepad != null && input.gamepad.State.DPad.Left == Microsoft.Xna.Framework.Input.ButtonState.Pressed)
+                    dx = -PADSPEED;
+                if (input.gamepad != null && input.gamepad.State.DPad.Right == Microsoft.Xna.Framework.Input.ButtonState.Pressed)
+                    dx = PADSPEED;
+                float x = Math.Clamp(pads[i].getX() + dx, TABLEX, TABLEX + bricks.getWidth() - pads[i].getWidth());
+                pads[i].setPosition(x, PADY);
+            }
+            foreach (ballclass b in balls.ToArray())
+            {
+                if (b.glued)
+                {
+                    Pad pad = pads[b.isGluedTo];
+                    // Painting moves the ball by its speed, which brings it to its place.
+                    b.setPosition(pad.getX() + glueAt[b] - b.getXspeed(), pad.getY() - b.getHeight() - b.getYspeed());
+                }
+                b.update((int)bricks.getX(), (int)bricks.getY());
+                foreach (Pad pad in pads)
+                    bounce(b, pad);
+                if (b.getY() > getHeight())
+                {
+                    balls.Remove(b);
+                    lm.remove(b);
+                    gs.playSoundFX(6);
+                }
+            }
+            if (balls.Count == 0)
+            {
+                lives--;
+                if (lives == 0)
+                    endGame("GAME OVER");
+                else
+                    serve();
+            }
+            else if (bricksLeft() == 0)
+                levelCleared();
+        }
+
+        /// <summary>
+        /// A falling ball that meets a pad goes back up, more to the side the farther from the
+        /// pad's middle it hits.
+        /// </summary>
+        void bounce(ballclass b, Pad pad)
+        {
+            if (b.glued || b.getYspeed() <= 0 || !b.getBaseRectangle().Intersects(pad.getBaseRectangle())
+                || b.getY() + b.getHeight() > pad.getY() + pad.getHeight())
+                return;
+            float half = pad.getWidth() / 2f;
+            float offset = Math.Clamp((b.getX() + b.getWidth() / 2f - pad.getX() - half) / half, -1, 1);
+            float xspeed = BALLSPEED * 0.8f * offset;
+            b.setXspeed(xspeed);
+            b.setYspeed(-(float)Math.Sqrt(BALLSPEED * BALLSPEED - xspeed * xspeed));
+            b.setPosition(b.getX(), pad.getY() - b.getHeight());
+            b.lastPad = pads.IndexOf(pad);
+            pad.bounces++;
+            gs.playSoundFX(2);
+        }
+
+        internal int bricksLeft()
+        {
+            int left = 0;
+            for (int c = 0; c < bricks.getColumns(); c++)
+                for (int r = 0; r < bricks.getRows(); r++)
+                    if (Utils.tiles[bricks.getCell(c, r)] != Utils.NULL && Utils.tiles[bricks.getCell(c, r)] != Utils.UNBRICKABLE)
+                        left++;
+            return left;
+        }
+
+        void levelCleared()
+        {
+            if (thelevel % 5 == 0)
+            {
+                keepRecord();
+                STunlocked[GameMode] = Math.Max(STunlocked[GameMode], Math.Min(thelevel / 5, 9));
+            }
+            if (thelevel == 50)
+            {
+                gs.playTheme(3);
+                endGame("YOU WIN");
+                return;
+            }
+            thelevel++;
+            startLevel();
+        }
+
+        /// <summary>
+        /// The stage's record keeps the best score.
+        /// </summary>
+        void keepRecord()
+        {
+            int stage = (thelevel - 1) / 5;
+            if (ballclass.getPoints() > STAGERECORD[GameMode][stage])
+            {
+                STAGERECORD[GameMode][stage] = ballclass.getPoints();
+                gs.playSoundFX(12);
+            }
+        }
+
+        void endGame(string text)
+        {
+            keepRecord();
+            ending = text;
+            endFrames = 180;
+        }
+
+        void paintGame()
+        {
+            if (paused)
+            {
+                menu.paint(g, getWidth(), getHeight());
+                return;
+            }
+            if (ending == null)
+            {
+                play();
+                lm.paint(g, 0, 0);
+            }
+            else if (--endFrames == 0)
+            {
+                exitGame();
+                return;
+            }
+            g.setColor(uint.MaxValue);
+            font hud = font.getFont("nsfont");
+            hud.drawstring(g, "SCORE " + ballclass.getPoints(), TABLEX, 30);
+            hud.drawstring(g, "LIVES " + lives, 580, 30);
+            hud.drawstring(g, "STAGE " + ((thelevel - 1) / 5 + 1) + " - LEVEL " + thelevel, 900, 30);
+            if (ending != null)
+                font.getFont("f_menu").drawstring(g, ending, (getWidth() - font.getFont("f_menu").stringWidth(ending)) / 2, getHeight() / 2);
         }
     }
 }
