@@ -13,26 +13,6 @@ namespace Tests
     [Collection("game")]
     public class GameTests
     {
-        static int Played(string cue)
-        {
-            return SoundBank.AllCues.Count(c => c.Name == cue);
-        }
-
-        /// <summary>
-        /// Empties the table but for the bricks given as (column, row, cell) and one far brick that
-        /// keeps the level going.
-        /// </summary>
-        static void Table(Session s, params int[] cells)
-        {
-            XTiledLayer bricks = s.Canvas.bricks;
-            for (int c = 0; c < bricks.getColumns(); c++)
-                for (int r = 0; r < bricks.getRows(); r++)
-                    bricks.setCell(c, r, 0);
-            bricks.setCell(15, 0, 51);
-            for (int i = 0; i < cells.Length; i += 3)
-                bricks.setCell(cells[i], cells[i + 1], cells[i + 2]);
-        }
-
         /// <summary>
         /// Sends the ball straight up from below the cell and runs until it comes back down.
         /// </summary>
@@ -95,7 +75,7 @@ namespace Tests
             using (Session s = new Session())
             {
                 s.FastPlay();
-                Table(s);
+                s.Table();
                 ballclass b = s.Canvas.balls[0];
                 Pad pad = s.Canvas.pads[0];
                 s.Frames(30);
@@ -116,13 +96,13 @@ namespace Tests
                 Assert.True(b.getYspeed() > 0);
 
                 // The pad's right end sends it up and to the right.
-                int bounces = Played("pad rebounce");
+                int bounces = Session.Played("pad rebounce");
                 b.setPosition(pad.getX() + pad.getWidth() - 10, pad.getY() - 20);
                 b.setXspeed(0);
                 b.setYspeed(5);
                 s.Frames(3);
                 Assert.True(b.getYspeed() < 0 && b.getXspeed() > 2);
-                Assert.Equal(bounces + 1, Played("pad rebounce"));
+                Assert.Equal(bounces + 1, Session.Played("pad rebounce"));
             }
         }
 
@@ -132,7 +112,7 @@ namespace Tests
             using (Session s = new Session())
             {
                 s.FastPlay();
-                Table(s, 2, 5, 51, 5, 5, 1, 8, 5, 20, 11, 5, 61, 5, 8, 63, 6, 8, 63, 7, 7, 51, 9, 9, 51);
+                s.Table(2, 5, 51, 5, 5, 1, 8, 5, 20, 11, 5, 61, 5, 8, 63, 6, 8, 63, 7, 7, 51, 9, 9, 51);
                 XTiledLayer bricks = s.Canvas.bricks;
 
                 HitFromBelow(s, 2, 5);
@@ -150,17 +130,17 @@ namespace Tests
                     Assert.Equal(cell, bricks.getCell(8, 5));
                 }
 
-                int metal = Played("metalrebounce");
+                int metal = Session.Played("metalrebounce");
                 HitFromBelow(s, 11, 5);
                 Assert.Equal(61, bricks.getCell(11, 5));
-                Assert.True(Played("metalrebounce") > metal);
+                Assert.True(Session.Played("metalrebounce") > metal);
 
                 // The explosive clears 3x3 and sets off its neighbour, which clears its own 3x3.
                 HitFromBelow(s, 5, 8);
                 foreach (int c in new[] { 4, 5, 6, 7 })
                     Assert.Equal(0, bricks.getCell(c, 7));
                 Assert.Equal(51, bricks.getCell(9, 9));
-                Assert.True(Played("whoosh") >= 2);
+                Assert.True(Session.Played("whoosh") >= 2);
             }
         }
 
@@ -171,7 +151,7 @@ namespace Tests
             {
                 s.FastPlay();
                 Assert.True(s.Shows("SCORE 0 LIVES 3 STAGE 1 - LEVEL 1"));
-                int lost = Played("ball lost");
+                int lost = Session.Played("ball lost");
                 for (int life = 2; life >= 0; life--)
                 {
                     ballclass b = s.Canvas.balls[0];
@@ -187,7 +167,7 @@ namespace Tests
                         s.Canvas.balls[0].setPoints(700 * life);
                     }
                 }
-                Assert.Equal(lost + 3, Played("ball lost"));
+                Assert.Equal(lost + 3, Session.Played("ball lost"));
                 Assert.True(s.Shows("GAME OVER"));
                 Assert.Equal(700, s.Canvas.STAGERECORD[0][0]);
                 s.Frames(200);
@@ -203,7 +183,7 @@ namespace Tests
             {
                 s.FastPlay();
                 Assert.True(SoundBank.AllCues.Last(c => c.Name == "game1").IsPlaying);
-                Table(s, 3, 5, 51);
+                s.Table(3, 5, 51);
                 s.Canvas.bricks.setCell(15, 0, 0);
                 HitFromBelow(s, 3, 5);
                 s.Frames(1);
@@ -214,19 +194,19 @@ namespace Tests
                 s.Canvas.startNewGame(0, 4, false);
                 ballclass.resetPoints();
                 s.Canvas.balls[0].setPoints(900);
-                Table(s);
+                s.Table();
                 s.Canvas.bricks.setCell(15, 0, 0);
-                int records = Played("recordbroken");
+                int records = Session.Played("recordbroken");
                 s.Frames(2);
                 Assert.True(s.Shows("STAGE 2 - LEVEL 6"));
                 Assert.Equal(900, s.Canvas.STAGERECORD[0][0]);
                 Assert.Equal(1, s.Canvas.STunlocked[0]);
-                Assert.Equal(records + 1, Played("recordbroken"));
+                Assert.Equal(records + 1, Session.Played("recordbroken"));
                 string save = Directory.GetFiles(s.Storage, "*SaveData.xml", SearchOption.AllDirectories).Single();
                 Assert.Contains("<int>900</int>", File.ReadAllText(save));
 
                 s.Canvas.startNewGame(0, 49, false);
-                Table(s);
+                s.Table();
                 s.Canvas.bricks.setCell(15, 0, 0);
                 s.Frames(2);
                 Assert.True(s.Shows("YOU WIN"));

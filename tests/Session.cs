@@ -10,6 +10,7 @@ using com.RP.custom.media;
 using com.RP.gui;
 using javax.microedition.lcdui.game;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -166,6 +167,29 @@ namespace Tests
                 Press(moves > 0 ? Buttons.DPadDown : Buttons.DPadUp);
             Assert.Equal(item, Selected);
             Press(Buttons.A);
+        }
+
+        public static int Played(string cue)
+        {
+            return SoundBank.AllCues.Count(c => c.Name == cue);
+        }
+
+        /// <summary>
+        /// Empties the table and its hidden bonuses but for the bricks given as (column, row,
+        /// cell) and one far brick that keeps the level going.
+        /// </summary>
+        public void Table(params int[] cells)
+        {
+            XTiledLayer bricks = Canvas.bricks;
+            for (int c = 0; c < bricks.getColumns(); c++)
+                for (int r = 0; r < bricks.getRows(); r++)
+                {
+                    bricks.setCell(c, r, 0);
+                    gamecanvas.entityMap[c, r] = 0;
+                }
+            bricks.setCell(15, 0, 51);
+            for (int i = 0; i < cells.Length; i += 3)
+                bricks.setCell(cells[i], cells[i + 1], cells[i + 2]);
         }
 
         /// <summary>

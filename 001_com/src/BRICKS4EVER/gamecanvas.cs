@@ -63,6 +63,19 @@ namespace BRICKS4EVER
         /// </summary>
         const float BALLSPEED = 5f;
         const string LEVELS = "levels.dat";
+        /// <summary>
+        /// The bonuses that the level file hides ("E" cells); each shows as its row of the bonus
+        /// sheet.
+        /// </summary>
+        internal const int BONUSLARGE = 1;
+        internal const int BONUSSMALL = 2;
+        internal const int BONUSFIRE = 3;
+        internal const int BONUSGLUE = 4;
+        internal const int BONUSPOWERBALL = 5;
+        internal const int BONUSNEWBALL = 6;
+        internal const int BONUSSLOWMOTION = 7;
+        internal const int BONUSX2 = 8;
+        internal const int BONUSX3 = 9;
 
         mainmenu menu;
         bool playing;
@@ -77,6 +90,9 @@ namespace BRICKS4EVER
         internal LayerManager lm;
         internal List<Pad> pads = new List<Pad>();
         internal List<ballclass> balls = new List<ballclass>();
+        internal List<ballclass> shots = new List<ballclass>();
+        internal List<Sprite> capsules = new List<Sprite>();
+        Image bonusSheet;
         /// <summary>
         /// Where each glued ball sits on its pad, from the pad's left edge.
         /// </summary>
@@ -299,6 +315,8 @@ namespace BRICKS4EVER
             foreach (Pad pad in pads)
                 lm.append(pad);
             ballclass.resetExplosion();
+            shots.Clear();
+            capsules.Clear();
             serve();
         }
 
@@ -315,17 +333,27 @@ namespace BRICKS4EVER
             {
                 pad.isLARGE = pad.isSMALL = pad.isGLUE = pad.isFiring = false;
                 pad.setType(Pad.NORMAL);
-                ballclass b = new ballclass(ballclass.STANDARD, 1, 1);
-                b.setLayers(bricks);
-                b.setSounds(gs);
-                b.setModifier(s => Utils.EntityPhisycs((ballclass)s));
-                b.setActive(true);
-                b.setXspeed(BALLSPEED * 0.6f);
-                b.setYspeed(-BALLSPEED * 0.8f);
-                glue(b, pad, (pad.getWidth() - b.getWidth()) / 2);
-                balls.Add(b);
-                lm.append(b);
+                ballclass b = newBall(pad, ballclass.STANDARD, balls);
+                glue(b, pad, b.getX() - pad.getX());
             }
+        }
+
+        /// <summary>
+        /// A ball (or a shot) leaving the middle of the pad upwards.
+        /// </summary>
+        ballclass newBall(Pad pad, int type, List<ballclass> list)
+        {
+            ballclass b = new ballclass(type, 1, 1);
+            b.setLayers(bricks);
+            b.setSounds(gs);
+            b.setModifier(s => Utils.EntityPhisycs((ballclass)s));
+            b.setActive(true);
+            b.setPosition(pad.getX() + (pad.getWidth() - b.getWidth()) / 2, pad.getY() - b.getHeight());
+            b.setXspeed(type == ballclass.FIRE ? 0 : BALLSPEED * 0.6f);
+            b.setYspeed(type == ballclass.FIRE ? -2 * BALLSPEED : -BALLSPEED * 0.8f);
+            list.Add(b);
+            lm.append(b);
+            return b;
         }
 
         void glue(ballclass b, Pad pad, float at)
@@ -336,13 +364,22 @@ namespace BRICKS4EVER
         }
 
         /// <summary>
-        /// A on a pad sends off the balls that rest on it.
+        /// A on a pad sends off the balls that rest on it; a fire pad with none shoots.
         /// </summary>
         void launch(Pad pad)
         {
+            bool launched = false;
             foreach (ballclass b in balls)
                 if (b.glued && b.isGluedTo == pads.IndexOf(pad))
+                {
                     b.glued = false;
+                    launched = true;
+                }
+            if (!launched && pad.isFiring)
+            {
+                newBall(pad, ballclass.FIRE, shots);
+                gs.playSoundFX(11);
+            }
         }
 
         /// <summary>
@@ -370,7 +407,11 @@ namespace BRICKS4EVER
                     // Painting moves the ball by its speed, which brings it to its place.
                     b.setPosition(pad.getX() + glueAt[b] - b.getXspeed(), pad.getY() - b.getHeight() - b.getYspeed());
                 }
-                b.update((int)bricks.getX(), (int)bricks.getY());
+                java.util.Stack hits = b.update((int)bricks.getX(), (int)bricks.getY());
+                if (hits != null)
+                    foreach (int[] hit in hits)
+                        if (hit[0] > 0 && entityMap[hit[1], hit[2]] == hit[0])
+                            release(hit[0], hit[1], hit[2]);
                 foreach (Pad pad in pads)
                     bounce(b, pad);
                 if (b.getY() > getHeight())
@@ -378,6 +419,26 @@ namespace BRICKS4EVER
                     balls.Remove(b);
                     lm.remove(b);
                     gs.playSoundFX(6);
+                }
+            }
+            foreach (ballclass shot in shots.ToArray())
+            {
+                shot.update((int)bricks.getX(), (int)bricks.getY());
+                if (!shot.isActive())
+                {
+                    shots.Remove(shot);
+                    lm.remove(shot);
+                }
+            }
+            foreach (Sprite capsule in capsules.ToArray())
+            {
+                Pad catcher = pads.Find(pad => pad.getBaseRectangle().Intersects(capsule.getBaseRectangle()));
+                if (catcher != null)
+                    apply(capsule.getFrameSequence()[0] / 12 + 1, catcher);
+                if (catcher != null || capsule.getY() > getHeight())
+                {
+                    capsules.Remove(capsule);
+                    lm.remove(capsule);
                 }
             }
             if (balls.Count == 0)
@@ -410,6 +471,72 @@ namespace BRICKS4EVER
             b.lastPad = pads.IndexOf(pad);
             pad.bounces++;
             gs.playSoundFX(2);
+            if (pad.isGLUE)
+                glue(b, pad, b.getX() - pad.getX());
+        }
+
+        /// <summary>
+        /// The bonus hidden in the cell falls from it as a capsule; the cell's bonus is used up.
+        /// </summary>
+        void release(int kind, int column, int row)
+        {
+            entityMap[column, row] = 0;
+            if (bonusSheet == null)
+                bonusSheet = Image.createImage("bonus");
+            Sprite capsule = new Sprite(bonusSheet, bonusSheet.getWidth() / 12, bonusSheet.getHeight() / 13);
+            int[] frames = new int[12];
+            for (int i = 0; i < frames.Length; i++)
+                frames[i] = (kind - 1) * 12 + i;
+            capsule.setFrameSequence(frames);
+            capsule.autoNextFrame(true);
+            capsule.setPosition(bricks.getX() + column * CELLW + (CELLW - capsule.getWidth()) / 2, bricks.getY() + row * CELLH);
+            capsule.setYspeed(3);
+            capsules.Add(capsule);
+            lm.append(capsule);
+        }
+
+        /// <summary>
+        /// The bonus of a capsule that a pad catches.
+        /// </summary>
+        void apply(int kind, Pad pad)
+        {
+            gs.playSoundFX(5);
+            switch (kind)
+            {
+                case BONUSLARGE:
+                    pad.setType(Pad.LARGE);
+                    break;
+                case BONUSSMALL:
+                    pad.setType(Pad.SMALL);
+                    break;
+                case BONUSFIRE:
+                    pad.setType(Pad.FIRE);
+                    break;
+                case BONUSGLUE:
+                    pad.setType(Pad.GLUE);
+                    break;
+                case BONUSPOWERBALL:
+                    foreach (ballclass b in balls)
+                        b.setType(ballclass.POWERBALL);
+                    break;
+                case BONUSNEWBALL:
+                    newBall(pad, ballclass.STANDARD, balls);
+                    gs.playSoundFX(4);
+                    break;
+                case BONUSSLOWMOTION:
+                    foreach (ballclass b in balls)
+                    {
+                        b.slowMotion = true;
+                        b.slowTime = java.lang.system.currentTimeMillis();
+                    }
+                    break;
+                case BONUSX2:
+                    ballclass.setMultiplier(2);
+                    break;
+                case BONUSX3:
+                    ballclass.setMultiplier(3);
+                    break;
+            }
         }
 
         internal int bricksLeft()
@@ -480,6 +607,8 @@ namespace BRICKS4EVER
             font hud = font.getFont("nsfont");
             hud.drawstring(g, "SCORE " + ballclass.getPoints(), TABLEX, 30);
             hud.drawstring(g, "LIVES " + lives, 580, 30);
+            if (ballclass.getMultiplier() > 1)
+                hud.drawstring(g, "x" + ballclass.getMultiplier(), 760, 30);
             hud.drawstring(g, "STAGE " + ((thelevel - 1) / 5 + 1) + " - LEVEL " + thelevel, 900, 30);
             if (ending != null)
                 font.getFont("f_menu").drawstring(g, ending, (getWidth() - font.getFont("f_menu").stringWidth(ending)) / 2, getHeight() / 2);

@@ -463,8 +463,8 @@ namespace com.RP.custom
 
             if (entity > 0)
             {
-                cellcol = ((int)base.getX() + ucol * layer.getCellWidth() - (int)layer.getX()) / layer.getCellWidth();
-                cellrow = ((int)base.getY() + urow * layer.getCellHeight() - (int)layer.getY()) / layer.getCellHeight();
+                cellcol = ((int)base.getX() + base.getWidth() / 2 + ucol * layer.getCellWidth() - (int)layer.getX()) / layer.getCellWidth();
+                cellrow = ((int)base.getY() + base.getHeight() / 2 + urow * layer.getCellHeight() - (int)layer.getY()) / layer.getCellHeight();
 
                 int dis = Sasquatch.helpers.Utils.pointsDistance((int)base.getX() + base.getWidth() / 2,
                     (int)base.getY() + base.getHeight() / 2,
@@ -503,10 +503,10 @@ namespace com.RP.custom
             //generic collision
              if (base.lastTileCollisionDetected()!=null)
             {
-                // The collision result is reordered into {tile, col, row}.
-                hit[1] = base.lastTileCollisionDetected()[0];
-                hit[2] = base.lastTileCollisionDetected()[1];
-                hit[0] = base.lastTileCollisionDetected()[2];
+                // The collision result is kept as {tile, col, row}.
+                hit[0] = base.lastTileCollisionDetected()[0];
+                hit[1] = base.lastTileCollisionDetected()[1];
+                hit[2] = base.lastTileCollisionDetected()[2];
                 collised.push(hit);
 
                 collide = true;
