@@ -39,6 +39,7 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         static readonly List<(string Text, string Font, Vector2 Position, Vector2 Scale)> frame = new List<(string, string, Vector2, Vector2)>();
         static readonly List<float> widths = new List<float>();
+        static readonly List<Texture2D> textures = new List<Texture2D>();
         static IReadOnlyList<string> printed = new string[0];
 
         /// <summary>Test hook: the screen lines of the last drawn frame, as printed.</summary>
@@ -47,6 +48,9 @@ namespace Microsoft.Xna.Framework.Graphics
         /// <summary>Test hook: the strings drawn in the last frame (text, font asset name, top-left position, scale).</summary>
         public static IReadOnlyList<(string Text, string Font, Vector2 Position, Vector2 Scale)> FrameStrings { get; private set; }
             = new (string, string, Vector2, Vector2)[0];
+
+        /// <summary>Test hook: the textures drawn in the last frame, in drawing order.</summary>
+        public static IReadOnlyList<Texture2D> FrameTextures { get; private set; } = new Texture2D[0];
 
         public SpriteBatch(GraphicsDevice graphicsDevice) { GraphicsDevice = graphicsDevice; }
         public GraphicsDevice GraphicsDevice { get; private set; }
@@ -57,11 +61,11 @@ namespace Microsoft.Xna.Framework.Graphics
         public void End() { }
         public void Dispose() { }
 
-        public void Draw(Texture2D texture, Vector2 position, Color color) { }
-        public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color) { }
-        public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color) { }
+        public void Draw(Texture2D texture, Vector2 position, Color color) { Record(texture); }
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color) { Record(texture); }
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color) { Record(texture); }
         public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation,
-            Vector2 origin, float scale, SpriteEffects effects, float layerDepth) { }
+            Vector2 origin, float scale, SpriteEffects effects, float layerDepth) { Record(texture); }
 
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
         {
@@ -89,7 +93,9 @@ namespace Microsoft.Xna.Framework.Graphics
             }
         }
 
-        internal static void BeginFrame() { lock (frame) { frame.Clear(); widths.Clear(); } }
+        static void Record(Texture2D texture) { lock (frame) textures.Add(texture); }
+
+        internal static void BeginFrame() { lock (frame) { frame.Clear(); widths.Clear(); textures.Clear(); } }
 
         // Composes the frame's strings into screen lines and prints them when they changed.
         internal static void EndFrame()
@@ -98,6 +104,7 @@ namespace Microsoft.Xna.Framework.Graphics
             lock (frame)
             {
                 FrameStrings = frame.ToArray();
+                FrameTextures = textures.ToArray();
                 var sorted = frame.Select((s, i) => (S: s, Width: widths[i])).OrderBy(e => e.S.Position.Y).ThenBy(e => e.S.Position.X).ToList();
                 StringBuilder line = null;
                 for (int i = 0; i < sorted.Count; i++)
