@@ -43,6 +43,7 @@ namespace Sasquatch.helpers
         protected override void LoadContent()
         {
             this.spriteBatch = new Microsoft.Xna.Framework.Graphics.SpriteBatch(GraphicsDevice);
+            this.font = Game.Content.Load<SpriteFont>("awards/pericles");
         }
 
         public override void Update(GameTime time)
@@ -53,7 +54,6 @@ namespace Sasquatch.helpers
 
         public override void Draw(GameTime time)
         {
-            // font is never loaded here, so DrawString needs it set before the first Draw.
             spriteBatch.Begin();
             spriteBatch.DrawString(font, "LOADING", new Vector2(500, 300), Color.White);
             spriteBatch.End();
