@@ -89,5 +89,19 @@ namespace Tests
             }
             Assert.False(worker.IsAlive);
         }
+
+        [Fact]
+        public void RecordStoreKeepsAStringSavedThroughUtilsAcrossClosing()
+        {
+            string file = Path.Combine(Directory.CreateTempSubdirectory("b4e").FullName, "savegame");
+            foreach (string save in new[] { "stage 3", "stage 4" })
+            {
+                com.RP.tools.Utils.OpenSG(file);
+                com.RP.tools.Utils.savedata(save);
+                com.RP.tools.Utils.CloseSG();
+                com.RP.tools.Utils.OpenSG(file);
+                Assert.Equal(save, com.RP.tools.Utils.loaddata());
+            }
+        }
     }
 }

@@ -35,6 +35,7 @@ namespace com.RP.tools
 
         public static void CloseSG()
         {
+            savedgame.closeRecordStore();
         }
 
         /// <summary>
