@@ -91,6 +91,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ObjPvrKeepsTheNewestTtlObjectsAcrossPops()
+        {
+            objPVR p = new objPVR(3);
+            for (int i = 0; i < 5; i++)
+                p.add(i);
+            Assert.Equal(3, p.getLenght());
+            Assert.Equal(4, p.getLastId());
+            Assert.Equal(4, p.pop());
+            Assert.Equal(3, p.peek());
+            p.add(5);
+            p.add(6);
+            Assert.Equal(3, p.getLenght());
+            Assert.Equal(6, p.getLastId());
+            Assert.Equal(new object[] { 6, 5, 3, null }, new[] { p.pop(), p.pop(), p.pop(), p.pop() });
+        }
+
+        [Fact]
         public void RecordStoreKeepsAStringSavedThroughUtilsAcrossClosing()
         {
             string file = Path.Combine(Directory.CreateTempSubdirectory("b4e").FullName, "savegame");

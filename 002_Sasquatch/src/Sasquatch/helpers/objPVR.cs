@@ -7,12 +7,12 @@ namespace Sasquatch.helpers {
     /// Keeps the most recent TTL objects, keyed by a frame counter that rises by one per add.
     /// </summary>
     public class objPVR {
-        private Dictionary<long, object> rec;
+        private SortedDictionary<long, object> rec;
         private long TTL;
         private long frames;
 
         public objPVR(long ttl) {
-            rec = new Dictionary<long, object>();
+            rec = new SortedDictionary<long, object>();
             TTL = ttl;
             frames = 0;
         }
@@ -37,9 +37,9 @@ namespace Sasquatch.helpers {
 
 
             if (rec.Count > TTL) {
-                // Removes the key that left the window: with TTL 3, adding key 5 leaves frames at
-                // 6 and removes key 2.
-                rec.Remove(frames - TTL - 1);
+                // Removes the oldest key, the one that left the window: with TTL 3, adding key 5
+                // removes key 2.
+                rec.Remove(rec.First().Key);
             }
         }
 
