@@ -70,6 +70,68 @@ namespace Tests
     [Collection("game")]
     public class LibraryTests
     {
+        static awards Awards(Game game)
+        {
+            return new awards(game, "awards/deck", new[] { "First", "Second", "Third" }, new[] { "awards/medal1", "awards/medal2", "awards/medal1" },
+                new[] { new[] { "First award", "well done" }, new[] { "Second award", "again" }, new[] { "Third award", "once more" } });
+        }
+
+        static void ShowsPopup(string medal, params string[] texts)
+        {
+            Assert.Equal(texts, Host.Texts());
+            Assert.Equal(new[] { medal, "awards/deck" }, SpriteBatch.FrameTextures.Select(t => t.Name));
+        }
+
+        [Fact]
+        public void AwardsPopUpInTurnAndAreSavedAndLoadedPerGamerTag()
+        {
+            string root = Directory.CreateTempSubdirectory("b4e").FullName;
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", root);
+            new Storage(Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, null, null)), "awardstest");
+            awards.setGamerTag("Player1");
+            string file = Path.Combine(root, "awardstest", "Player1-awards");
+            TextWriter stdout = Console.Out;
+            StringWriter output = new StringWriter();
+            Host h = new Host();
+            try
+            {
+                h.Components.Add(Awards(h));
+                h.Tick();
+                Console.SetOut(output);
+                awards.notifyAwardAchieved(0);
+                awards.notifyAwardAchieved(1);
+                awards.setData("level 7");
+                h.Frames(32);
+                ShowsPopup("awards/medal1", "First award", "well done");
+                h.Frames(242);
+                ShowsPopup("awards/medal2", "Second award", "again");
+                h.Frames(212);
+                Assert.Empty(SpriteBatch.FrameTextures);
+                // An award already saved is dropped, and the one queued behind it pops up.
+                awards.notifyAwardAchieved(0);
+                awards.notifyAwardAchieved(2);
+                h.Frames(33);
+                ShowsPopup("awards/medal1", "Third award", "once more");
+                h.Frames(242);
+                Assert.Empty(SpriteBatch.FrameTextures);
+                Assert.Equal(3, output.ToString().Split('\n').Count(l => l == "sound: awards/pop"));
+                Host.WaitFor(() => File.Exists(file) && File.ReadAllText(file) == "First;Second;Third;");
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+                h.Dispose();
+            }
+            using (h = new Host())
+            {
+                h.Components.Add(Awards(h));
+                h.Tick();
+                Host.WaitFor(() => awards.getAllTheAwards().All(a => a.Achieved));
+                Assert.Equal("First;Second;Third;", awards.getAwardsAchieved());
+                Assert.Equal("level 7", awards.getData());
+            }
+        }
+
         [Fact]
         public void LoaderDrawsLoadingAndStopsItsWorkerOnDispose()
         {

@@ -305,9 +305,9 @@ namespace Sasquatch.helpers.awards
             // silent.
             if (myAchievements != null && myAchievements.Contains(this.awardstitle[awards.achieved]))
             {
-                awards.paintAward = false;
-                awards.soundplayed = true;
                    awards.queue.RemoveAt(0);
+                restart();
+                awards.paintAward = awards.queue.Count > 0;
                 return;
             }
             
@@ -339,8 +339,10 @@ namespace Sasquatch.helpers.awards
                 // this title and ';'.
                 myAchievements += awardstitle[awards.achieved] + ";";
                awards. doSaveAchievement = true;
-                awards.paintAward = false;
                 awards.queue.RemoveAt(0);
+                // The next queued award, if any, pops up in its turn.
+                restart();
+                awards.paintAward = awards.queue.Count > 0;
                 return;
             }
             counter++;
@@ -374,6 +376,17 @@ namespace Sasquatch.helpers.awards
 
 
 
+        /// <summary>
+        /// Starts the popup animation over.
+        /// </summary>
+        static void restart()
+        {
+            awards.slide = 0;
+            awards.soundplayed = false;
+            awards.paintDetails = false;
+            awards.counter = 0;
+        }
+
         public static void notifyAwardAchieved(int a)
         {
             // Skips the award currently showing and any already queued. Without a gamer tag
@@ -384,10 +397,7 @@ namespace Sasquatch.helpers.awards
             {
                 // This resets the shared animation even when another award is still on screen, so
                 // the popup restarts with the queue head.
-                awards.slide = 0;
-                awards.soundplayed = false;
-                awards.paintDetails = false;
-                awards.counter = 0;
+                restart();
 
                 awards.paintAward = true;
 
