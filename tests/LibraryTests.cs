@@ -133,6 +133,48 @@ namespace Tests
         }
 
         [Fact]
+        public void CrossSellShowsTheWeightedPageWithExitAndBOnAnyPadExits()
+        {
+            using (Host h = new Host())
+            {
+                CrossSell cs = new CrossSell(h);
+                Texture2D never = new Texture2D(null, 2, 2), page = new Texture2D(null, 2, 2);
+                h.Components.Add(cs);
+                h.Loaded = () => { cs.addProposal(never, 0); cs.addProposal(page, 3); };
+                h.Tick();
+                Assert.Same(page, SpriteBatch.FrameTextures[0]);
+                Assert.Equal("crossSell/EXIT", SpriteBatch.FrameTextures[1].Name);
+                Assert.False(h.HasExited);
+                GamePad.SetState(PlayerIndex.Three, Session.Pad(Buttons.B));
+                h.Tick();
+                GamePad.SetState(PlayerIndex.Three, new GamePadState());
+                Assert.True(h.HasExited);
+            }
+        }
+
+        [Fact]
+        public void TextStripeScrollsLeftWhileShownAndComesBackFromTheRight()
+        {
+            using (Host h = new Host())
+            {
+                h.Components.Add(new TextStripe(h, new[] { "HELLO", "WORLD" }, 600));
+                TextStripe.paintAnnouncements = true;
+                List<float> xs = new List<float>();
+                for (int i = 0; i < 732; i++)
+                {
+                    h.Tick();
+                    xs.Add(SpriteBatch.FrameStrings[0].Position.X);
+                    Assert.Equal(xs[i] + 90, SpriteBatch.FrameStrings[1].Position.X);
+                }
+                Assert.Equal(new float[] { 1280, 1278, 0, -180, 1280 }, new[] { xs[0], xs[1], xs[640], xs[730], xs[731] });
+                Assert.Equal(new[] { "HELLO", "WORLD" }, Host.Texts());
+                TextStripe.paintAnnouncements = false;
+                h.Tick();
+                Assert.Empty(SpriteBatch.FrameStrings);
+            }
+        }
+
+        [Fact]
         public void LoaderDrawsLoadingAndStopsItsWorkerOnDispose()
         {
             Host h = new Host();
@@ -153,6 +195,75 @@ namespace Tests
         }
 
         [Fact]
+        public void FrameRateCounterShowsTheRateTheLowestOfTenSecondsAndTheHeap()
+        {
+            using (Host h = new Host())
+            {
+                h.Tick();
+                h.Components.Add(new FrameRateCounter(h, h.Content.Load<SpriteFont>("awards/pericles")));
+                h.Frames(60);
+                h.TargetElapsedTime = TimeSpan.FromTicks(333333);
+                h.Frames(30);
+                h.TargetElapsedTime = TimeSpan.FromTicks(166667);
+                h.Frames(60);
+                Assert.Matches(@"^fps: 60:fps: 30 gc:[1-9]\d*$", SpriteBatch.FrameStrings[1].Text);
+                Assert.Equal(new Vector2(32, 32), SpriteBatch.FrameStrings[1].Position);
+                h.Frames(7 * 60);
+                Assert.StartsWith("fps: 60:fps: 60 gc:", SpriteBatch.FrameStrings[1].Text);
+            }
+        }
+
+        [Fact]
+        public void BloomAndMandelbrotEachRunTheirPassThroughTheCallersEffectBatchAndTextures()
+        {
+            using (Host h = new Host())
+            {
+                Effect bloomFx = null, fractalFx = null;
+                SpriteBatch sb = null;
+                RenderTarget2D rt = null;
+                Bloom bloom = null;
+                Mandelbrot fractal = null;
+                h.Loaded = () =>
+                {
+                    sb = new SpriteBatch(h.GraphicsDevice);
+                    rt = new RenderTarget2D(h.GraphicsDevice, 64, 36, 1, SurfaceFormat.Color);
+                    h.GraphicsDevice.SetRenderTarget(0, rt);
+                    Bloom.setFX(bloomFx = h.Content.Load<Effect>("BloomCombine"));
+                    Bloom.setSpriteBatch(sb);
+                    bloom = new Bloom(64, 36, Vector2.Zero, 1);
+                    Image.setGraphicsDeviceManager(h.Graphics);
+                    Mandelbrot.setFX(fractalFx = h.Content.Load<Effect>("dummies"));
+                    Mandelbrot.setSpriteBatch(sb);
+                    Mandelbrot.setGradient(new Texture2D(h.GraphicsDevice, 16, 1));
+                    fractal = new Mandelbrot(32, 18, new Vector2(-0.5f, 0), 1);
+                };
+                h.Drawn = () => { sb.Begin(); bloom.paint(); fractal.paint(); sb.End(); };
+                h.Frames(2);
+                Assert.Same(bloomFx.Techniques["Bloom"], bloomFx.CurrentTechnique);
+                Assert.Same(fractalFx.Techniques["TLyapunov"], fractalFx.CurrentTechnique);
+                Assert.Equal(1.005f, fractalFx.Parameters["Zoom"].GetValueSingle());
+                Assert.Equal(2, SpriteBatch.FrameTextures.Count);
+                Assert.Same(rt.GetTexture(), SpriteBatch.FrameTextures[0]);
+                Assert.Equal(new[] { 32, 18 }, new[] { SpriteBatch.FrameTextures[1].Width, SpriteBatch.FrameTextures[1].Height });
+            }
+        }
+
+        [Fact]
+        public void BloomSettingsInterpolateBlendsTwoPresetsOverTheGivenTime()
+        {
+            BloomSettings.resetInterpolate();
+            BloomSettings b = BloomSettings.interpolate(0, 2, 300);
+            Assert.Equal("Desaturated", b.Name);
+            Assert.InRange(b.BlurAmount, 4f, 4.5f);
+            Thread.Sleep(150);
+            Assert.InRange(BloomSettings.interpolate(0, 2, 300).BloomThreshold, 0.33f, 0.45f);
+            Thread.Sleep(200);
+            b = BloomSettings.interpolate(0, 2, 300);
+            Assert.Equal(new[] { 0.5f, 8, 2, 1, 0, 1, 0 }, new[] { b.BloomThreshold, b.BlurAmount, b.BloomIntensity, b.BaseIntensity, b.BloomSaturation, b.BaseSaturation, b.RandomValue });
+            Assert.Equal(1f, BloomSettings.InterpolationProgress());
+        }
+
+        [Fact]
         public void ObjPvrKeepsTheNewestTtlObjectsAcrossPops()
         {
             objPVR p = new objPVR(3);
@@ -167,6 +278,68 @@ namespace Tests
             Assert.Equal(3, p.getLenght());
             Assert.Equal(6, p.getLastId());
             Assert.Equal(new object[] { 6, 5, 3, null }, new[] { p.pop(), p.pop(), p.pop(), p.pop() });
+        }
+
+        [Fact]
+        public void HashSetKeepsEachReferenceOnceInChainedBuckets()
+        {
+            Sasquatch.helpers.Highscores2.HashSet<string> set = new Sasquatch.helpers.Highscores2.HashSet<string>(4);
+            string[] items = Enumerable.Range(0, 10).Select(i => "item" + i).ToArray();
+            foreach (string s in items)
+                Assert.True(set.Add(s));
+            Assert.False(set.Add(items[3]));
+            string copy = new string(items[3].ToCharArray());
+            Assert.False(set.Member(copy));
+            Assert.True(set.Add(copy));
+            Assert.True(items.All(set.Member));
+            Assert.Equal(items.Concat(new[] { copy }).OrderBy(s => s), set.OrderBy(s => s));
+        }
+
+        [Fact]
+        public void TimingCountsWallTicksAtTheRateAndJumpsItIsGiven()
+        {
+            Timing.Init();
+            Assert.InRange(Timing.NowTicks - DateTime.Now.Ticks, -TimeSpan.TicksPerSecond, TimeSpan.TicksPerSecond);
+            Timing.AdjustRate(0);
+            long frozen = Timing.NowTicks;
+            Thread.Sleep(20);
+            Assert.Equal(frozen, Timing.NowTicks);
+            Timing.JumpTime(TimeSpan.TicksPerHour);
+            Assert.Equal(frozen + TimeSpan.TicksPerHour, Timing.NowTicks);
+        }
+
+        [Fact]
+        public void BubblezoomFactorsGrowCycleAndFadeOverTime()
+        {
+            bubblezoom bubble = new bubblezoom(0, 0.5f, bubblezoom.BUBBLEZOOM);
+            Vector2 first = bubble.getFactor();
+            Assert.InRange(first.X, 1.1f, 1.5f);
+            Assert.InRange(first.Y - 1, (first.X - 1) * 0.66f, (first.X - 1) * 0.67f);
+            Thread.Sleep(50);
+            Assert.InRange(bubble.getFactor().X - first.X, 0.001f, 0.01f);
+
+            bubblezoom cycle = new bubblezoom(0, 0.25f, bubblezoom.CYCLEZOOM);
+            Assert.Equal(new[] { 1.25f, 1.5f, 1.75f, 1 }, Enumerable.Range(0, 4).Select(i => cycle.getFactor().X));
+            Thread.Sleep(320);
+            Assert.Equal(new Vector2(0.75f), cycle.getFactor());
+
+            bubblezoom fading = new bubblezoom(0, 1, bubblezoom.FADINGZOOM);
+            fading.getFactor();
+            Thread.Sleep(300);
+            Assert.True(fading.getFactor().X > 1.1f);
+            Assert.InRange(fading.getFading(), 0.8f, 0.9f);
+        }
+
+        [Fact]
+        public void TitlesJitterPositionAndZoomAtMostOncePerPeriod()
+        {
+            titles t = new titles(50, 3, titles.POPCASUAL);
+            Thread.Sleep(60);
+            Vector2 pos = t.getPosition(), zoom = t.getZoom();
+            Assert.True(Math.Abs(pos.X) <= 6 && Math.Abs(pos.Y) <= 6);
+            Assert.True(zoom.X >= 0.75f && zoom.X <= 1.05f && zoom.Y >= 0.75f && zoom.Y <= 1.05f);
+            Assert.Equal(zoom, t.getFactor());
+            Assert.Equal(pos, t.getPosition());
         }
 
         [Fact]
