@@ -138,9 +138,8 @@ namespace Tests
                 s.ToMenu();
                 s.Choose("Multiplayer");
                 Assert.True(s.Shows("You need two or more controllers"));
-                s.Press(Buttons.B);
-
                 s.Press(PlayerIndex.Two, Buttons.A);
+                Assert.False(s.Shows("You need two or more controllers"));
                 Assert.Equal(PlayerIndex.Two, GameCanvas.P[1]);
                 s.Choose("Multiplayer");
                 Assert.Equal("CoOp Classic", s.Selected);

@@ -15,6 +15,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Sasquatch.helpers;
+using Sasquatch.helpers.input;
 using Xunit;
 
 namespace Tests
@@ -47,7 +48,7 @@ namespace Tests
             ((string[])GetStatic(typeof(mainmenu), "mainMenu"))[8] = "BuyMe";
             SetStatic(typeof(SaveGameStorage), "device", null);
             gamesounds.managesounds(true, true);
-            gamecanvas.resetKeybuff();
+            Players.P = new PLAYER[] { new PLAYER(1), new PLAYER(2), new PLAYER(3), new PLAYER(4) };
             GamePad.SetState(PlayerIndex.One, Pad());
             for (PlayerIndex p = PlayerIndex.Two; p <= PlayerIndex.Four; p++)
                 GamePad.SetState(p, new GamePadState());

@@ -59,9 +59,15 @@ namespace BRICKS4EVER
         const int PADSPEED = 12;
         const int LIVES = 3;
         /// <summary>
-        /// The ball's speed in pixels a move (it moves twice a frame).
+        /// The ball's speed in pixels a move (it moves twice a frame); Zen's is slower.
         /// </summary>
         const float BALLSPEED = 5f;
+        const float ZENSPEED = 3f;
+        /// <summary>
+        /// 4ever's table reaches down to the pads' row; a new row enters every ROWFRAMES frames.
+        /// </summary>
+        const int FOREVERROWS = 18;
+        const int ROWFRAMES = 900;
         const string LEVELS = "levels.dat";
         /// <summary>
         /// The bonuses that the level file hides ("E" cells); each shows as its row of the bonus
@@ -98,6 +104,20 @@ namespace BRICKS4EVER
         /// </summary>
         Dictionary<ballclass, float> glueAt = new Dictionary<ballclass, float>();
         internal int lives;
+        /// <summary>
+        /// The breakable bricks of the stage's five levels, those of the level at its start, and
+        /// those destroyed in the stage's earlier levels (Zen's record is the share destroyed).
+        /// </summary>
+        int stageBricks;
+        int levelBricks;
+        int stageDestroyed;
+        /// <summary>
+        /// 4ever: the rows cleared, the frames until the next row and which rows hold bricks.
+        /// </summary>
+        internal int rowsCleared;
+        internal int nextRow;
+        bool[] rowFull;
+        Random random = new Random();
         /// <summary>
         /// The text that a finished game shows for endFrames frames before the menu returns.
         /// </summary>
@@ -249,13 +269,19 @@ namespace BRICKS4EVER
             thelevel = lev + 1;
             lives = LIVES;
             ending = null;
+            stageBricks = 0;
+            rowsCleared = 0;
+            nextRow = ROWFRAMES;
             ballclass.resetPoints();
-            if (pads.Count == 0)
-            {
-                ballclass.setImages(Image.createImage("ball"), Image.createImage("powerball"), Image.createImage("fireball"),
-                    Image.createImage("explosion"), Image.createImage("explode"), Image.createImage("sparks"));
+            ballclass.setImages(Image.createImage("ball"), Image.createImage("powerball"), Image.createImage("fireball"),
+                Image.createImage("explosion"), Image.createImage("explode"), Image.createImage("sparks"));
+            // CoOp: player two's pad; Bipolar: a second pad of the one player.
+            pads.Clear();
+            pads.Add(newPad(0));
+            if (GameMode == 1 || GameMode == 3)
+                pads.Add(newPad(1));
+            if (GameMode == 6)
                 pads.Add(newPad(0));
-            }
             startLevel();
             playing = true;
             paused = false;
@@ -264,6 +290,8 @@ namespace BRICKS4EVER
 
         public void exitGame()
         {
+            if (ending == null)
+                keepRecord();
             playing = false;
             paused = false;
             menu.restart("", "");
@@ -276,7 +304,7 @@ namespace BRICKS4EVER
             if (player > 0)
                 pad.addPad2Resources(padLooks(player + 1));
             pad.setPlayer(player);
-            pad.setPosition(TABLEX + (CELLW * 16 - pad.getWidth()) / 2, PADY);
+            pad.setPosition(TABLEX + (CELLW * 16 / (pads.Count + 1) - pad.getWidth()) / 2 + pads.Count * CELLW * 8, PADY);
             return pad;
         }
 
@@ -297,11 +325,13 @@ namespace BRICKS4EVER
         /// </summary>
         void startLevel()
         {
-            byte[,] cells;
-            using (FileStream f = getResourceAsStream(LEVELS))
-                cells = Utils.getTileMap(f, "L" + thelevel, 0);
-            using (FileStream f = getResourceAsStream(LEVELS))
-                entityMap = Utils.getTileMap(f, "L" + thelevel, 2);
+            byte[,] cells = levelLayer(thelevel, 0);
+            entityMap = levelLayer(thelevel, 2);
+            if (GameMode == 4)
+            {
+                cells = grow(cells);
+                entityMap = grow(entityMap);
+            }
             bricks = new XTiledLayer(cells.GetLength(0), cells.GetLength(1), Image.createImage("bricks"), CELLW, CELLH);
             for (int c = 0; c < bricks.getColumns(); c++)
                 for (int r = 0; r < bricks.getRows(); r++)
@@ -313,11 +343,45 @@ namespace BRICKS4EVER
             lm.setViewWindow(0, 0, getWidth(), getHeight());
             lm.append(bricks);
             foreach (Pad pad in pads)
+            {
                 lm.append(pad);
+                pad.bounces = 0;
+            }
+            if (stageBricks == 0 || (thelevel - 1) % 5 == 0)
+            {
+                stageBricks = 0;
+                stageDestroyed = 0;
+                for (int level = (thelevel - 1) / 5 * 5 + 1; level <= (thelevel - 1) / 5 * 5 + 5; level++)
+                    stageBricks += breakable(levelLayer(level, 0));
+            }
+            else
+                stageDestroyed += levelBricks;
+            levelBricks = bricksLeft();
+            rowFull = new bool[bricks.getRows()];
+            for (int r = 0; r < rowFull.Length; r++)
+                rowFull[r] = rowBricks(r) > 0;
             ballclass.resetExplosion();
             shots.Clear();
             capsules.Clear();
             serve();
+        }
+
+        byte[,] levelLayer(int level, int layer)
+        {
+            using (FileStream f = getResourceAsStream(LEVELS))
+                return Utils.getTileMap(f, "L" + level, layer);
+        }
+
+        /// <summary>
+        /// The layer with rows added below, down to the pads.
+        /// </summary>
+        static byte[,] grow(byte[,] layer)
+        {
+            byte[,] grown = new byte[layer.GetLength(0), FOREVERROWS];
+            for (int c = 0; c < layer.GetLength(0); c++)
+                for (int r = 0; r < layer.GetLength(1); r++)
+                    grown[c, r] = layer[c, r];
+            return grown;
         }
 
         /// <summary>
@@ -349,8 +413,8 @@ namespace BRICKS4EVER
             b.setModifier(s => Utils.EntityPhisycs((ballclass)s));
             b.setActive(true);
             b.setPosition(pad.getX() + (pad.getWidth() - b.getWidth()) / 2, pad.getY() - b.getHeight());
-            b.setXspeed(type == ballclass.FIRE ? 0 : BALLSPEED * 0.6f);
-            b.setYspeed(type == ballclass.FIRE ? -2 * BALLSPEED : -BALLSPEED * 0.8f);
+            b.setXspeed(type == ballclass.FIRE ? 0 : speed() * 0.6f);
+            b.setYspeed(type == ballclass.FIRE ? -2 * BALLSPEED : -speed() * 0.8f);
             list.Add(b);
             lm.append(b);
             return b;
@@ -388,17 +452,26 @@ namespace BRICKS4EVER
         /// </summary>
         void play()
         {
+            // Bipolar: one player moves the left pad in the left half with the left stick and the
+            // right pad in the right half with the right stick; LT and RT launch and fire.
+            bool bipolar = GameMode == 6;
             for (int i = 0; i < pads.Count; i++)
             {
-                InputStatus input = Players.P[i].inputStatus;
-                float dx = input.P1_LSTICK.X * PADSPEED;
-                if (input.gamepad != null && input.gamepad.State.DPad.Left == Microsoft.Xna.Framework.Input.ButtonState.Pressed)
+                InputStatus input = Players.P[bipolar ? 0 : i].inputStatus;
+                bool right = bipolar && i == 1;
+                float dx = (right ? input.P1_RSTICK.X : input.P1_LSTICK.X) * PADSPEED;
+                if (!right && input.gamepad != null && input.gamepad.State.DPad.Left == Microsoft.Xna.Framework.Input.ButtonState.Pressed)
                     dx = -PADSPEED;
-                if (input.gamepad != null && input.gamepad.State.DPad.Right == Microsoft.Xna.Framework.Input.ButtonState.Pressed)
+                if (!right && input.gamepad != null && input.gamepad.State.DPad.Right == Microsoft.Xna.Framework.Input.ButtonState.Pressed)
                     dx = PADSPEED;
-                float x = Math.Clamp(pads[i].getX() + dx, TABLEX, TABLEX + bricks.getWidth() - pads[i].getWidth());
-                pads[i].setPosition(x, PADY);
+                int left = TABLEX + (right ? bricks.getWidth() / 2 : 0);
+                int width = bipolar ? bricks.getWidth() / 2 : bricks.getWidth();
+                pads[i].setPosition(Math.Clamp(pads[i].getX() + dx, left, left + width - pads[i].getWidth()), PADY);
             }
+            if (bipolar && Players.P[0].inputStatus.P1_LT)
+                launch(pads[0]);
+            if (bipolar && Players.P[0].inputStatus.P1_RT)
+                launch(pads[1]);
             foreach (ballclass b in balls.ToArray())
             {
                 if (b.glued)
@@ -408,6 +481,13 @@ namespace BRICKS4EVER
                     b.setPosition(pad.getX() + glueAt[b] - b.getXspeed(), pad.getY() - b.getHeight() - b.getYspeed());
                 }
                 java.util.Stack hits = b.update((int)bricks.getX(), (int)bricks.getY());
+                // Zen keeps the ball at one slow speed.
+                float v = new Vector2(b.getXspeed(), b.getYspeed()).Length();
+                if (zen() && v > 0)
+                {
+                    b.setXspeed(b.getXspeed() * ZENSPEED / v);
+                    b.setYspeed(b.getYspeed() * ZENSPEED / v);
+                }
                 if (hits != null)
                     foreach (int[] hit in hits)
                         if (hit[0] > 0 && entityMap[hit[1], hit[2]] == hit[0])
@@ -441,16 +521,60 @@ namespace BRICKS4EVER
                     lm.remove(capsule);
                 }
             }
-            if (balls.Count == 0)
+            // CoOp Classic and Bipolar need a ball a pad; Zen's lives never run out.
+            if (balls.Count == 0 || (balls.Count < pads.Count && (GameMode == 1 || GameMode == 6)))
             {
-                lives--;
+                if (!zen())
+                    lives--;
                 if (lives == 0)
                     endGame("GAME OVER");
                 else
                     serve();
             }
+            else if (GameMode == 4)
+                forever();
             else if (bricksLeft() == 0)
                 levelCleared();
+        }
+
+        bool zen()
+        {
+            return GameMode == 2 || GameMode == 3;
+        }
+
+        float speed()
+        {
+            return zen() ? ZENSPEED : BALLSPEED;
+        }
+
+        /// <summary>
+        /// 4ever: rows that lose their last breakable brick count as cleared; a new row enters at
+        /// the top when it is time or the table is empty, and bricks pushed down to the pads' row
+        /// end the game.
+        /// </summary>
+        void forever()
+        {
+            for (int r = 0; r < rowFull.Length; r++)
+                if (rowFull[r] && rowBricks(r) == 0)
+                {
+                    rowFull[r] = false;
+                    rowsCleared++;
+                }
+            if (--nextRow > 0 && bricksLeft() > 0)
+                return;
+            nextRow = ROWFRAMES;
+            for (int r = bricks.getRows() - 1; r >= 0; r--)
+                for (int c = 0; c < bricks.getColumns(); c++)
+                {
+                    bricks.setCell(c, r, r == 0 ? 50 + random.Next(11) : bricks.getCell(c, r - 1));
+                    entityMap[c, r] = r == 0 ? (byte)0 : entityMap[c, r - 1];
+                }
+            entityMap[random.Next(bricks.getColumns()), 0] = (byte)(1 + random.Next(BONUSX3));
+            Array.Copy(rowFull, 0, rowFull, 1, rowFull.Length - 1);
+            rowFull[0] = true;
+            for (int c = 0; c < bricks.getColumns() && ending == null; c++)
+                if (bricks.getCell(c, bricks.getRows() - 1) != 0)
+                    endGame("GAME OVER");
         }
 
         /// <summary>
@@ -464,9 +588,9 @@ namespace BRICKS4EVER
                 return;
             float half = pad.getWidth() / 2f;
             float offset = Math.Clamp((b.getX() + b.getWidth() / 2f - pad.getX() - half) / half, -1, 1);
-            float xspeed = BALLSPEED * 0.8f * offset;
+            float xspeed = speed() * 0.8f * offset;
             b.setXspeed(xspeed);
-            b.setYspeed(-(float)Math.Sqrt(BALLSPEED * BALLSPEED - xspeed * xspeed));
+            b.setYspeed(-(float)Math.Sqrt(speed() * speed() - xspeed * xspeed));
             b.setPosition(b.getX(), pad.getY() - b.getHeight());
             b.lastPad = pads.IndexOf(pad);
             pad.bounces++;
@@ -539,18 +663,47 @@ namespace BRICKS4EVER
             }
         }
 
+        static bool breakable(int cell)
+        {
+            return Utils.tiles[cell] != Utils.NULL && Utils.tiles[cell] != Utils.UNBRICKABLE;
+        }
+
+        static int breakable(byte[,] cells)
+        {
+            int n = 0;
+            foreach (byte cell in cells)
+                if (breakable(cell))
+                    n++;
+            return n;
+        }
+
         internal int bricksLeft()
         {
             int left = 0;
-            for (int c = 0; c < bricks.getColumns(); c++)
-                for (int r = 0; r < bricks.getRows(); r++)
-                    if (Utils.tiles[bricks.getCell(c, r)] != Utils.NULL && Utils.tiles[bricks.getCell(c, r)] != Utils.UNBRICKABLE)
-                        left++;
+            for (int r = 0; r < bricks.getRows(); r++)
+                left += rowBricks(r);
             return left;
+        }
+
+        int rowBricks(int row)
+        {
+            int n = 0;
+            for (int c = 0; c < bricks.getColumns(); c++)
+                if (breakable(bricks.getCell(c, row)))
+                    n++;
+            return n;
         }
 
         void levelCleared()
         {
+            // Bipolar: the level's bipolarity, the smaller share of the pads' rebounds over the
+            // larger.
+            if (GameMode == 6)
+            {
+                int most = Math.Max(pads[0].bounces, pads[1].bounces);
+                if (most > 0)
+                    STmodepoints[6][thelevel - 1] = Math.Max(STmodepoints[6][thelevel - 1], 100 * Math.Min(pads[0].bounces, pads[1].bounces) / most);
+            }
             if (thelevel % 5 == 0)
             {
                 keepRecord();
@@ -567,14 +720,25 @@ namespace BRICKS4EVER
         }
 
         /// <summary>
-        /// The stage's record keeps the best score.
+        /// The stage's record keeps the best: the score, Zen's share of the stage's bricks
+        /// destroyed (%), 4ever's rows cleared. Bipolar keeps its levels' bipolarity instead.
         /// </summary>
         void keepRecord()
         {
             int stage = (thelevel - 1) / 5;
-            if (ballclass.getPoints() > STAGERECORD[GameMode][stage])
+            int value = ballclass.getPoints();
+            if (GameMode == 6)
+                return;
+            if (zen())
+                value = (stageDestroyed + levelBricks - bricksLeft()) * 100 / stageBricks;
+            if (GameMode == 4)
             {
-                STAGERECORD[GameMode][stage] = ballclass.getPoints();
+                stage = 0;
+                value = rowsCleared;
+            }
+            if (value > STAGERECORD[GameMode][stage])
+            {
+                STAGERECORD[GameMode][stage] = value;
                 gs.playSoundFX(12);
             }
         }
@@ -609,7 +773,10 @@ namespace BRICKS4EVER
             hud.drawstring(g, "LIVES " + lives, 580, 30);
             if (ballclass.getMultiplier() > 1)
                 hud.drawstring(g, "x" + ballclass.getMultiplier(), 760, 30);
-            hud.drawstring(g, "STAGE " + ((thelevel - 1) / 5 + 1) + " - LEVEL " + thelevel, 900, 30);
+            if (GameMode == 4)
+                hud.drawstring(g, "ROWS " + rowsCleared, 900, 30);
+            else
+                hud.drawstring(g, "STAGE " + ((thelevel - 1) / 5 + 1) + " - LEVEL " + thelevel, 900, 30);
             if (ending != null)
                 font.getFont("f_menu").drawstring(g, ending, (getWidth() - font.getFont("f_menu").stringWidth(ending)) / 2, getHeight() / 2);
         }

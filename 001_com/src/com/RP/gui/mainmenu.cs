@@ -577,7 +577,7 @@ namespace com.RP.gui
                 }
                 else
                 {
-                    unlockedStage = this.canvas.STunlocked[1];
+                    unlockedStage = this.canvas.STunlocked[this.gamemode];
                     records = this.canvas.STAGERECORD[1];
                 }
                 // In the trial version only the first stage counts as unlocked, whatever progress

@@ -387,6 +387,7 @@ namespace javax.microedition.lcdui.game
 					if (((int)(P [0]) != count) && (XInputHelper.GamePads [(PlayerIndex)(count)].StartPressed || XInputHelper.GamePads [(PlayerIndex)(count)].APressed)) 
 					{
 						P.Add ((PlayerIndex)(count));
+						POLLEDPLAYER = P.Count - 1;
 						keyPressed (FIRE);
 						foundP [1] = true;
 					}
