@@ -1,6 +1,7 @@
 using System.Linq;
 using BRICKS4EVER;
 using com.RP.custom;
+using javax.microedition.lcdui;
 using javax.microedition.lcdui.game;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
@@ -57,7 +58,8 @@ namespace Tests
                 gamecanvas.entityMap[2, 8] = gamecanvas.BONUSLARGE;
                 ballclass b = s.Canvas.balls[0];
                 b.glued = false;
-                b.setPosition(128 + 2 * 64 + 24, 80 + 8 * 32 + 8);
+                // Its corner lies in the cells up and to the left of its centre.
+                b.setPosition(128 + 2 * 64 - 4, 80 + 8 * 32 - 4);
                 b.setYspeed(-1);
                 s.Frames(1);
                 b.glued = true;
@@ -81,6 +83,9 @@ namespace Tests
             using (Session s = Game())
             {
                 Pad pad = s.Canvas.pads[0];
+                Pad single = new Pad(new[] { Image.createImage("pad1") }, Pad.NORMAL);
+                single.setPlayer(0);
+                Assert.Equal(128, single.getWidth());
                 Catch(s, gamecanvas.BONUSLARGE);
                 Assert.Equal(192, pad.getWidth());
                 Catch(s, gamecanvas.BONUSSMALL);

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using com.RP.custom;
 using com.RP.tools;
+using javax.microedition.lcdui;
 using javax.microedition.lcdui.game;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -103,6 +104,22 @@ namespace Tests
                 s.Frames(3);
                 Assert.True(b.getYspeed() < 0 && b.getXspeed() > 2);
                 Assert.Equal(bounces + 1, Session.Played("pad rebounce"));
+
+                // Speeds in hundredths: 250 moves 2 px and carries the half.
+                b.setPosition(500, 300);
+                b.Move(250, 0);
+                Assert.Equal(502, b.getX());
+                b.Move(250, 0);
+                Assert.Equal(505, b.getX());
+
+                // A sprite just inside the view's left edge is on screen.
+                entity e = new entity(Image.createImage("ball"));
+                e.setLayers(s.Canvas.bricks);
+                e.setActive(true);
+                e.type = 0;
+                e.setPosition(130, 300);
+                Assert.False(e.update(128, 80, 1024, 640));
+                Assert.True(e.isVisible());
             }
         }
 
@@ -220,7 +237,12 @@ namespace Tests
             using (Session s = new Session())
             {
                 s.Canvas.STunlocked[0] = 1;
-                s.FastPlay();
+                s.ToMenu();
+                s.Choose("Multiplayer");
+                s.Press(PlayerIndex.Two, Buttons.A);
+                s.Choose("Multiplayer");
+                s.Choose("Back");
+                s.Choose("Fast Play");
                 s.Press(Buttons.B);
                 Assert.Equal("Resume", s.Selected);
                 Assert.True(s.Shows("Skip Level"));
@@ -236,6 +258,7 @@ namespace Tests
                 Assert.Equal("Resume", s.Selected);
                 s.Choose("Skip Level");
                 Assert.True(s.Shows("STAGE 1 - LEVEL 2"));
+                Assert.Equal(0, s.Canvas.GameMode);
 
                 GamePad.SetState(PlayerIndex.One, new GamePadState());
                 s.Frames(2);

@@ -1,4 +1,6 @@
 using System.Linq;
+using com.RP.gui;
+using javax.microedition.lcdui;
 using javax.microedition.lcdui.game;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -116,6 +118,13 @@ namespace Tests
                 s.Press(Buttons.B);
                 Assert.False(s.Shows("CONTROLS"));
                 Assert.Equal("Controls", s.Selected);
+
+                foreach (int style in new[] { messagebox.MB_NOBOX, messagebox.MB_NOPOP })
+                {
+                    messagebox box = new messagebox("Closed", 320, 180, 640, 180, 4, 6, font.getFont("nsfont"), style);
+                    box.Close();
+                    Assert.True(box.paint(GameCanvas.g));
+                }
             }
         }
 
@@ -277,6 +286,16 @@ namespace Tests
                 s.Press(Buttons.DPadLeft);
                 s.Press(Buttons.A);
                 Assert.Equal(11, s.Canvas.thelevel);
+
+                // Bipolar's stages unlock with its own progress.
+                s.Canvas.STunlocked[6] = 1;
+                s.Press(Buttons.B);
+                s.Choose("Quit");
+                s.Choose("Single Play");
+                s.Choose("Bipolar");
+                s.Press(Buttons.DPadRight);
+                s.Press(Buttons.A);
+                Assert.Equal(6, s.Canvas.thelevel);
             }
             using (Session s = new Session(trial: false))
             {

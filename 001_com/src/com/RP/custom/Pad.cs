@@ -34,14 +34,15 @@ namespace com.RP.custom
 
         bool p2resources;
         /// <summary>
-        /// Single-frame form: every entry of frm stays zero, so setType would divide by zero unless
-        /// frames are supplied through the other constructor.
+        /// Single-frame form: every strip counts as one frame.
         /// </summary>
         public Pad(Image[] image, int type) : base(image[type])
         {
             TYPE = type;
             res1 = image;
             frm = new int[image.Length];
+            for (int i = 0; i < frm.Length; i++)
+                frm[i] = 1;
             lastBlast = 0;
             bounces = 0;
         }

@@ -549,7 +549,7 @@ namespace com.RP.custom
             accuX += dx - (dx / 100) * 100;
             accuY += dy - (dy / 100) * 100;
 
-            base.Move(((dx+accuX) / 100), ((dy+accuY) / 100));
+            base.Move(dx / 100 + accuX / 100, dy / 100 + accuY / 100);
             // The slow-down factor applies to one move only and then resets to 1.
             slowDownFactor = 1;
 

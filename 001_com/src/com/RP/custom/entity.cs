@@ -276,7 +276,7 @@ namespace com.RP.custom
                 return false;
             }
             if (type == -1)return false;
-            if (base.getX() + base.getWidth() < layX + scanbounds_X ||
+            if (base.getX() + base.getWidth() < layX - scanbounds_X ||
                 base.getX() > layX + lw + scanbounds_X)
             {
                 base.setVisible( false);

@@ -941,7 +941,7 @@ namespace com.RP.gui
                         // when Skip Level was offered.
                         if (this.menuIdx == 3)
                         {
-                            this.newGame(this.gamemode, this.canvas.thelevel, false);
+                            this.newGame(this.canvas.GameMode, this.canvas.thelevel, false);
                         }
                         break;
                     case 4:

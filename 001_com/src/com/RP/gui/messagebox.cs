@@ -654,6 +654,12 @@ into the word list, starting at index.
                     }
                 }
             }
+            // Without the pop effect a closed box hides at once.
+            if (in_out == false)
+            {
+                hide = true;
+                return true;
+            }
 
 
             // * write texts * //
