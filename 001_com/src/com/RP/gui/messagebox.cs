@@ -712,9 +712,8 @@ into the word list, starting at index.
                 {
                     char c7 = write.ToCharArray()[i];
 
-                    // A trailing space, or a comma just before the last character, ends drawing of
-                    // the row.
-                    if (((i == ki - 1) && c7 == ' ') || ((i == ki - 2) && c7 == ','))
+                    // A trailing space ends drawing of the row.
+                    if ((i == ki - 1) && c7 == ' ')
                     {
                         break;
                     }

@@ -40,7 +40,7 @@ namespace com.RP.tools
 
         /// <summary>
         /// Overwrites the last record when the store already has records past id 1, otherwise adds
-        /// a new one; failures are only printed.
+        /// a new one; failures are printed and passed on to the caller.
         /// </summary>
         public static void savedata(string save)
         {
@@ -63,6 +63,7 @@ namespace com.RP.tools
             {
                 System.Console.WriteLine(ex.Message);
                 System.Console.WriteLine(ex.StackTrace);
+                throw;
             }
         }
         /// <summary>
@@ -106,7 +107,7 @@ namespace com.RP.tools
                     if (toFind >= levelName.Length)//ho trovato tutti gli elementi del nome cercato
                         break;
                 }
-                else toFind = 0;
+                else toFind = readSingle[0] == levelName[0] ? 1 : 0;
             }
 
             //due byte successivi il nome sono le dimensioni del tilemap
@@ -492,13 +493,12 @@ namespace com.RP.tools
 
         public static void pushout(ballclass sprite, int deltaoff, int vX, int vY)//la prossima velocitò x,y
         {
-            if (deltaoff == 0)
+            if (deltaoff == 0 || (vX == 0 && vY == 0))
                 return;
 
-            // Fixed point with two decimals; a speed below 100 makes module zero and the next
-            // division throws.
-            int module = sqrt(vX * vX + vY * vY) / 100;
-            int nX = ((deltaoff * 100) / module);
+            // Fixed point with two decimals: nX is the offset over the speed's length, times 10000.
+            int module = sqrt(vX * vX + vY * vY);
+            int nX = ((deltaoff * 10000) / module);
 
             int ansX = -(vX * nX / 10000);
             int ansY = -(vY * nX / 10000);
