@@ -66,8 +66,9 @@ namespace Sasquatch.fx
             // Ends the caller's batch so the shader pass can use its own blend state.
             spriteBatch.End();
 
-            // No blending, so the shaded frame replaces what lies beneath.
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            // No blending, so the shaded frame replaces what lies beneath. Immediate, so the batch
+            // sets its state here and the frame is drawn at Draw, under the pass.
+            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
             
 
             

@@ -59,8 +59,9 @@ namespace Sasquatch.fx
             // Must be called while the caller's batch is open; it is closed here and reopened with
             // AlphaBlend at the end.
             spriteBatch.End();
-            // No blending, so the shader output replaces what is underneath.
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            // No blending, so the shader output replaces what is underneath. Immediate, so the
+            // batch sets its state here and the quad is drawn at Draw, under the pass.
+            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
             Mandelbrotfx.Begin();
             Mandelbrotfx.Parameters["Tex"].SetValue(gradient);
             // Iteration count used by the effect for each pixel.
@@ -77,8 +78,6 @@ namespace Sasquatch.fx
             // fps, Zoom grows by 0.3 each second.
             Zoom += 0.005f;
             Pan += new Vector2(0.0005f, 0f);
-            // The batch is ended while the pass is still active, because a deferred batch only
-            // draws at End.
             spriteBatch.End();
             Mandelbrotfx.CurrentTechnique.Passes[0].End();
             Mandelbrotfx.End();
