@@ -31,17 +31,9 @@ namespace javax.microedition.lcdui.game
 
 		public static int FIRE = 16;
 		public static int KEY_A = FIRE;
-		public static int KEY_B = 64;
-		/// <summary>
-		/// This equals 128, so X_PRESSED becomes 1 &lt;&lt; 128. C# masks an int shift count to 5
-		/// bits, so that shift acts as 1 &lt;&lt; 0.
-		/// </summary>
-		public static int KEY_Y = 2 << 6;
-		/// <summary>
-		/// This equals 256, which also masks to a shift of 0, so Y_PRESSED and X_PRESSED share bit
-		/// 0 with each other.
-		/// </summary>
-		public static int KEY_X = 4 << 6;
+		public static int KEY_B = 5;
+		public static int KEY_Y = 6;
+		public static int KEY_X = 7;
 		public static int STICK_LEFT = 10;
 
 		/// <summary>
@@ -205,6 +197,7 @@ namespace javax.microedition.lcdui.game
 			// disposes buffer 0.
 			renderTarget.Dispose ();
 			renderTargetBuffer [1].Dispose ();
+			renderTargetBuffer [2].Dispose ();
 		}
 		
 		public int getWidth() 
@@ -497,6 +490,10 @@ namespace javax.microedition.lcdui.game
 				keyReleased(LEFT);
 			}
 
+			if(XInputHelper.GamePads[P[i]].kbBstatus == 1)
+				keyReleased(KEY_B);
+			if(XInputHelper.GamePads[P[i]].kbStartstatus == 1)
+				keyReleased(KEY_B);
 			if(XInputHelper.GamePads[P[i]].kbXstatus == 1)
 				keyReleased(KEY_X);
 			if(XInputHelper.GamePads[P[i]].kbYstatus == 1)
