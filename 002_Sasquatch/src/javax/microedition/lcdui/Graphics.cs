@@ -79,7 +79,7 @@ namespace javax.microedition.lcdui
         byte DIMMER = 0;
 
         //cose aggiunte per multiply blend
-        RenderState savedState;
+        Blend savedSourceBlend, savedDestinationBlend;
         bool multiplyBlendEnabled = false;
         Image MaskingTexture = null;
         Vector2 MaskPosition = new Vector2(0,0);
@@ -128,7 +128,8 @@ namespace javax.microedition.lcdui
             clipH = GameConstants.ScreenH;
 
             globalZoom = 1f;
-            GlobalALPHA = 255f;
+            GlobalALPHA = 1f;
+            clipRectangle = new Rectangle(clipX, clipY, clipW, clipH);
         }
 
 
@@ -221,8 +222,7 @@ namespace javax.microedition.lcdui
             // The shadow colour reuses the anchor constant BOTTOM (32) as its grey level, with
             // alpha 160 scaled by GlobalALPHA.
             OMBRA = new Color((byte)BOTTOM, (byte)BOTTOM, (byte)BOTTOM, (byte)(160f * GlobalALPHA));
-            // GlobalALPHA is expected in 0..1 here; the constructor sets it to 255, so until
-            // DoSetAlpha clamps it, the byte casts overflow.
+            // GlobalALPHA is kept in 0..1, so the byte casts do not overflow.
             byte aR = (byte)(ALPHA * GlobalALPHA);
             byte bR = (byte)((COLOR & 0xFF0000) / 0x10000);
             byte cR = (byte)((COLOR & 0xFF00) / 0x100);
@@ -339,7 +339,7 @@ namespace javax.microedition.lcdui
 
         /// <summary>
         /// Restarts the batch so sprites queued under the old blend state are flushed before
-        /// SourceBlend changes. Turning it off relies on savedState from an earlier call with true.
+        /// SourceBlend changes. Turning it off restores the blend saved by an earlier call with true.
         /// </summary>
         public void DoSetMultiplyBlend(bool a) 
         {
@@ -349,15 +349,16 @@ namespace javax.microedition.lcdui
             if (a)
             {
                 //Save the RenderState so we can revert to it later
-                savedState = spriteBatch.GraphicsDevice.RenderState;
+                savedSourceBlend = spriteBatch.GraphicsDevice.RenderState.SourceBlend;
+                savedDestinationBlend = spriteBatch.GraphicsDevice.RenderState.DestinationBlend;
 
                 //This is where the magic happens!
                 spriteBatch.GraphicsDevice.RenderState.SourceBlend = Blend.DestinationColor;
             }
             else
             {
-                spriteBatch.GraphicsDevice.RenderState.SourceBlend = savedState.SourceBlend;
-                spriteBatch.GraphicsDevice.RenderState.DestinationBlend = savedState.DestinationBlend;
+                spriteBatch.GraphicsDevice.RenderState.SourceBlend = savedSourceBlend;
+                spriteBatch.GraphicsDevice.RenderState.DestinationBlend = savedDestinationBlend;
             }
             multiplyBlendEnabled = a;
         }
@@ -534,7 +535,9 @@ namespace javax.microedition.lcdui
             else
             {
                 //salviamo lo stato attivo (gestione ZZZZOOOMMMOOOODDDD)
-                RenderState previousRenderState = spriteBatch.GraphicsDevice.RenderState;
+                bool previousAlphaBlend = spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable;
+                bool previousScissorTest = spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable;
+                bool previousAlphaTest = spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable;
                 PresentationParameters parameters = spriteBatch.GraphicsDevice.PresentationParameters;
                 Rectangle previousClipping = spriteBatch.GraphicsDevice.ScissorRectangle;
 
@@ -551,7 +554,9 @@ namespace javax.microedition.lcdui
                 spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable = true;          // enable transparency
                 spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = true;
 
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                // Immediate, so the batch sets its state here and each sprite is drawn at Draw,
+                // under the pass then active.
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                 int numPasses = 1;
                 if (fx!=null)
                 {
@@ -574,10 +579,6 @@ namespace javax.microedition.lcdui
                             maskFx.CurrentTechnique.Passes[j].Begin();
 
                         spriteBatch.Draw(texture, shadowPos, clippato, theColor2, rotation, wheretoDraw, ZoomFactor, spriteTransformation, 0);
-                        // Each pass ends the batch inside the loop so the sprite is flushed while
-                        // that pass is active. Because the batch is not begun again, a second pass
-                        // would draw into an ended batch.
-                        spriteBatch.End();
 
                         if (activateMask)
                             maskFx.CurrentTechnique.Passes[j].End();
@@ -590,13 +591,14 @@ namespace javax.microedition.lcdui
                 }
 
                 if (fx != null) { fx.End(); }
+                spriteBatch.End();
 
                 //reripristiniamo lo stato usato per il drawaggio normale
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
-                spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = previousRenderState.AlphaBlendEnable;
-                spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable = previousRenderState.ScissorTestEnable;
-                spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = previousRenderState.AlphaTestEnable;
+                spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = previousAlphaBlend;
+                spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable = previousScissorTest;
+                spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable = previousAlphaTest;
                 spriteBatch.GraphicsDevice.ScissorRectangle = previousClipping;
 
                 
@@ -686,8 +688,8 @@ namespace javax.microedition.lcdui
         }
 
         /// <summary>
-        /// A new 1x1 texture is created on every call so the fill can carry the current colour. The
-        /// effect argument is resolved but not used in drawing.
+        /// The white 1x1 texture made by init is drawn tinted with the current colour. The effect
+        /// argument is resolved but not used in drawing.
         /// </summary>
         public void DoFillRect(int x, int y, int w, int h, Effect fx)
         {
@@ -695,10 +697,8 @@ namespace javax.microedition.lcdui
                 fx = dummyFx;
 
             Rectangle cliprect = new Rectangle(x, y, w, h);
-            dummyRect = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
-            dummyRect.SetData(new Color[] { theColor });
             
-            spriteBatch.Draw(dummyRect, cliprect, Color.White);
+            spriteBatch.Draw(dummyRect, cliprect, theColor);
         }
         
         /// <summary>
@@ -748,13 +748,10 @@ namespace javax.microedition.lcdui
             Rectangle l4 = new Rectangle(x + w, y, 1, h);
 
 
-            dummyRect = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
-            dummyRect.SetData(new Color[] { theColor });
-
-            spriteBatch.Draw(dummyRect, l1, Color.White);
-            spriteBatch.Draw(dummyRect, l2, Color.White);
-            spriteBatch.Draw(dummyRect, l3, Color.White);
-            spriteBatch.Draw(dummyRect, l4, Color.White);
+            spriteBatch.Draw(dummyRect, l1, theColor);
+            spriteBatch.Draw(dummyRect, l2, theColor);
+            spriteBatch.Draw(dummyRect, l3, theColor);
+            spriteBatch.Draw(dummyRect, l4, theColor);
         }
 
         public void drawRoundRect(int x, int y, int w, int h, int r1, int r2)
@@ -816,9 +813,10 @@ namespace javax.microedition.lcdui
         {
             x += translateX;
             y += translateY;
-            // clipRectangle is read when the action runs, not when it is queued, so strings are
-            // clipped by the clip in force at render time, which differs from drawImage.
-            drawActions[lastDrawAction] = delegate { DoDrawString(s, f, x, y, z, fx, clipRectangle); };
+            // As in drawImage, the clip is captured now, shifted by the translation in force.
+            Rectangle theclip = clipRectangle;
+            theclip.Offset(translateX, translateY);
+            drawActions[lastDrawAction] = delegate { DoDrawString(s, f, x, y, z, fx, theclip); };
             lastDrawAction++;
         }
 
@@ -826,7 +824,9 @@ namespace javax.microedition.lcdui
         {
             x += translateX;
             y += translateY;
-            drawActions[lastDrawAction] = delegate { DoDrawString(s, f, x, y, z, fx, clipRectangle); };
+            Rectangle theclip = clipRectangle;
+            theclip.Offset(translateX, translateY);
+            drawActions[lastDrawAction] = delegate { DoDrawString(s, f, x, y, z, fx, theclip); };
             lastDrawAction++;
         }
 
@@ -865,7 +865,9 @@ namespace javax.microedition.lcdui
             Vector2 o = Vector2.Zero;
 
             //salviamo lo stato corrente vuoto (gestione ZZZZOOOMMMOOOODDDD)
-            RenderState previousRenderState = spriteBatch.GraphicsDevice.RenderState;
+            bool previousAlphaBlend = spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable;
+            bool previousScissorTest = spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable;
+            bool previousAlphaTest = spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable;
             PresentationParameters parameters = spriteBatch.GraphicsDevice.PresentationParameters;
             Rectangle previousClipping = spriteBatch.GraphicsDevice.ScissorRectangle;
 
@@ -891,9 +893,9 @@ namespace javax.microedition.lcdui
 
             //reripristiniamo lo stato usato per il drawaggio normale
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-            spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = previousRenderState.AlphaBlendEnable;
-            spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable = previousRenderState.ScissorTestEnable;
-            spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = previousRenderState.AlphaTestEnable;
+            spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = previousAlphaBlend;
+            spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable = previousScissorTest;
+            spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable = previousAlphaTest;
             spriteBatch.GraphicsDevice.ScissorRectangle = previousClipping;
         }
         
@@ -914,7 +916,9 @@ namespace javax.microedition.lcdui
             }
 
             //salviamo lo stato corrente vuoto (gestione ZZZZOOOMMMOOOODDDD)
-            RenderState previousRenderState = spriteBatch.GraphicsDevice.RenderState;
+            bool previousAlphaBlend = spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable;
+            bool previousScissorTest = spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable;
+            bool previousAlphaTest = spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable;
             PresentationParameters parameters = spriteBatch.GraphicsDevice.PresentationParameters;
             Rectangle previousClipping = spriteBatch.GraphicsDevice.ScissorRectangle;
 
@@ -928,10 +932,8 @@ namespace javax.microedition.lcdui
             spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable = true;          // enable transparency
             spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = true;
 
-            // This second centring offset is added on top of the one already applied above, so
-            // effect-drawn text is shifted twice.
-            stringPos += (Vector2.One - z) * f.MeasureString(s) / 2f;
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            // Immediate, so each string is drawn at DrawString, under the pass then active.
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
 
             fx.Begin();
             
@@ -942,18 +944,17 @@ namespace javax.microedition.lcdui
 
                 spriteBatch.DrawString(f, s, stringPos, theColor, 0f, o, z, SpriteEffects.None, 1f);
 
-                spriteBatch.End();
-
                 fx.CurrentTechnique.Passes[i].End();
             }
 
             fx.End();
+            spriteBatch.End();
 
             //reripristiniamo lo stato usato per il drawaggio normale
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-            spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = previousRenderState.AlphaBlendEnable;
-            spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable = previousRenderState.ScissorTestEnable;
-            spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = previousRenderState.AlphaTestEnable;
+            spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = previousAlphaBlend;
+            spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable = previousScissorTest;
+            spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable = previousAlphaTest;
             spriteBatch.GraphicsDevice.ScissorRectangle = previousClipping;
         }
         private void drawStringFast(StringBuilder s, SpriteFont f, int x, int y, Vector2 z, Effect fx, Rectangle rct)
@@ -999,7 +1000,7 @@ namespace javax.microedition.lcdui
 
         public void releaseBuffer(float ZoomFactor)
         {
-            releaseBuffer(1.0f, false);
+            releaseBuffer(ZoomFactor, false);
         }
 
         /// <summary>
@@ -1071,20 +1072,19 @@ namespace javax.microedition.lcdui
             {
                 uint tempColor = COLOR;
                 byte tempALPHA = ALPHA;
-                COLOR = 0x00FEFEFE;
-                ALPHA = 192;
+                DoSetColor(0xC0FEFEFE);
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.None);
-                // Queues a fill instead of drawing it at once, so the highlight frame behind the
-                // zoomed area appears later in the frame, not between these batch calls.
-                // Translation is subtracted first because fillRect adds it back.
-                fillRect(destAreaZ.X - 10 - translateX, destAreaZ.Y - 10 - translateY, destAreaZ.Width + 20, destAreaZ.Height + 20);
-                COLOR = tempColor;
-                ALPHA = tempALPHA;
+                // The highlight frame behind the zoomed area is drawn at once, between these batch
+                // calls.
+                DoFillRect(destAreaZ.X - 10, destAreaZ.Y - 10, destAreaZ.Width + 20, destAreaZ.Height + 20, null);
+                DoSetColor(((uint)tempALPHA << 24) | tempColor);
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
                 
                 spriteBatch.Draw(renderBufferTexture[buffer2use], destAreaZ , sourceAreaZ, paintingColor);
+                spriteBatch.End();
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 // Area zoom lasts for one release only; setAreaZoom must be called again for each
                 // frame.
                 enableAreaZoom = false;

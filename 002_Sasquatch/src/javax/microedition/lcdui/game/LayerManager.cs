@@ -127,7 +127,7 @@ namespace javax.microedition.lcdui.game
             // target point (x, y). For example, a window at 100,0 painted at 0,0 shifts by -100,0.
             g.translate(x - this.x, y - this.y);
             // The clip is set in translated coordinates, so it covers exactly the view window.
-            g.setClip(0, 0, width, height);
+            g.setClip(this.x, this.y, width, height);
             for (int i = 0; i < layers.Count; i++)
             {
                 if (layers[i].isReadyToRemoveNow())
