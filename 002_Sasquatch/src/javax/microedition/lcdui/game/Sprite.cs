@@ -131,6 +131,12 @@ namespace javax.microedition.lcdui.game
             pics = images;
             frames = pics.Length;
             oldSize = frames;
+            pics_pixels = new Microsoft.Xna.Framework.Graphics.Color[frames][];
+            for (int i = 0; i < frames; i++)
+            {
+                pics_pixels[i] = new Microsoft.Xna.Framework.Graphics.Color[getWidth() * getHeight()];
+                images[i].GetData(0, new Microsoft.Xna.Framework.Rectangle(0, 0, getWidth(), getHeight()), pics_pixels[i], 0, getWidth() * getHeight());
+            }
             setRawFrameSequence();
             PixelCollisionDisabled = false;
             init();
@@ -201,9 +207,8 @@ namespace javax.microedition.lcdui.game
             for (int i = 0; i < w; i++)
                 for (int j = 0; j < h; j++)
                 {
-                    // Reads index i*h+j, which walks the buffer as if it were stored column by
-                    // column. GetData in setImage fills it row by row (x + y*width).
-                    var color = pics_pixels[0][i * h + j];
+                    // GetData in setImage fills the buffer row by row (x + y*width).
+                    var color = pics_pixels[0][i + j * w];
                     if (color.A > 0)
                     {
                         if (i < minx)
@@ -809,7 +814,7 @@ namespace javax.microedition.lcdui.game
                             // unrotated at their cell position.
                             var thistransform = Microsoft.Xna.Framework.Matrix.CreateTranslation(new Microsoft.Xna.Framework.Vector3(new Microsoft.Xna.Framework.Vector2(t.getX() + i * t.getCellWidth(), t.getY() + j * t.getCellHeight()), 0.0f));
 
-                            var r = IntersectPixels(spriteTransform, getWidth(), getHeight(), pics_pixels[getFrameSequence()[currentFrameIndex]],
+                            var r = IntersectPixels(spriteTransform, getWidth(), getHeight(), pics_pixels[getFrameSequence()[getFrame()]],
                                 thistransform, t.getCellWidth(), t.getCellHeight(), t.getPixelData(i, j), color, false);
                             if (r.collides)
                             {
@@ -860,7 +865,7 @@ namespace javax.microedition.lcdui.game
         {
             // Pixels of the frame the current sequence position points to, which is the buffer
             // other sprites compare against.
-            return pics_pixels[getFrameSequence()[currentFrameIndex]];
+            return pics_pixels[getFrameSequence()[getFrame()]];
         }
 
         public Microsoft.Xna.Framework.Graphics.Color[] getPixelData(int absoluteFrame)
@@ -896,14 +901,15 @@ namespace javax.microedition.lcdui.game
         /// <summary>
         /// Walks A's local collision rectangle clipped to B's bounds, maps each A pixel into B with
         /// one step vector per axis, and counts pixels where both alphas are non-zero. With fast
-        /// set, the first hit returns a new collisionInfo. Otherwise the result goes into the
-        /// shared C.
+        /// set, the first hit returns at once. Each call returns a new collisionInfo, so callers can
+        /// add up or keep several.
         /// </summary>
         private collisionInfo IntersectPixels(Microsoft.Xna.Framework.Matrix transformA, int widthA, int heightA,
                                      Microsoft.Xna.Framework.Graphics.Color[] dataA,
                                      Microsoft.Xna.Framework.Matrix transformB, int widthB, int heightB,
                                      Microsoft.Xna.Framework.Graphics.Color[] dataB, Microsoft.Xna.Framework.Graphics.Color color, bool fast)
         {
+            collisionInfo C = new collisionInfo();
             int numberofRows = 0;
             averageIntersectionPoint = Microsoft.Xna.Framework.Vector2.Zero;
             Microsoft.Xna.Framework.Rectangle bounds = getCollisionRectangle(true);
@@ -1112,6 +1118,7 @@ namespace javax.microedition.lcdui.game
         {
             ReferencePixel = new Microsoft.Xna.Framework.Vector2(0, 0);
             NameOfImage = image.Name;
+            pic = image;
             rotation = 0.0f; ZoomFactor = 1.0f;
             AlphaFactor = 255;
             if (rawWidth != frameWidth || rawHeight != frameHeight)
@@ -1125,6 +1132,7 @@ namespace javax.microedition.lcdui.game
 
             }
 
+            int previousSize = oldSize;
             if (image != null)
             {
                 // This reads image before the null check below runs, so a null image fails here.
@@ -1160,7 +1168,7 @@ namespace javax.microedition.lcdui.game
 
             // A custom sequence is kept when the frame count does not exceed the previous one. A
             // larger sheet discards it and restarts at frame 0.
-            if (oldSize <= getRawFrameCount())
+            if (oldSize <= previousSize)
             {
                 if (customFrameSequence == null)
                 {
@@ -1327,7 +1335,8 @@ namespace javax.microedition.lcdui.game
                     collisionInfo result = collidesWith(sprite, true, fast);
                     if (result.collides)
                     {
-
+                        // The list keeps this result; later tests fill a new C.
+                        C = new collisionInfo();
                         lastObjectCollisionInfo.Add(result);
                         withwall = sprite;
                         REMOTEELASTICITY = sprite.ELASTICITY;
@@ -1465,7 +1474,7 @@ namespace javax.microedition.lcdui.game
         System.Collections.Generic.List<Sprite> nearObj;
         bool checkDone = false;//flag to identify if scan is already done
         //parameters can be changed by the modifier method
-        System.Collections.Generic.List<Object> lastObjectCollision;
+        System.Collections.Generic.List<Object> lastObjectCollision = new System.Collections.Generic.List<Object>();
         System.Collections.Generic.List<collisionInfo> lastObjectCollisionInfo;
         int[] lastTileCollision;
         Action<Sprite> modifier;
