@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using javax.microedition.lcdui;
 using javax.microedition.lcdui.game;
@@ -27,6 +28,26 @@ namespace Tests
         {
             s.setPosition(x, y);
             return s;
+        }
+
+        /// <summary>
+        /// Paints the layer under a 100x100 clip and returns the tiles it queued as {cell x, cell y,
+        /// tile x, tile y}: each is drawn clipped to its cell, the sheet shifted so the tile falls in it.
+        /// </summary>
+        static List<int[]> Paint(TiledLayer layer, Graphics g)
+        {
+            int from = g.lastDrawAction;
+            g.setClip(0, 0, 100, 100);
+            layer.paint(g);
+            List<int[]> tiles = new List<int[]>();
+            for (int i = from; i < g.lastDrawAction; i++)
+            {
+                object draw = g.drawActions[i].Target;
+                Type type = draw.GetType();
+                Rectangle clip = (Rectangle)type.GetField("theclip").GetValue(draw);
+                tiles.Add(new[] { clip.X, clip.Y, clip.X - (int)type.GetField("x").GetValue(draw), clip.Y - (int)type.GetField("y").GetValue(draw) });
+            }
+            return tiles;
         }
 
         [Fact]
@@ -104,6 +125,61 @@ namespace Tests
             a.setLayerManager(lm);
             a.update();
             Assert.Equal(new object[] { b, c }, a.lastObjectCollisionDetectedInfo().Select(i => i.collides ? i.obj : null));
+        }
+
+        [Fact]
+        public void ATiledLayerWithoutAnImageCollidesByBoxes()
+        {
+            TiledLayer layer = new TiledLayer(2, 2, null, 4, 4);
+            layer.setCell(1, 1, 1);
+            Sprite s = At(new Sprite(Picture(4, 4, o)), 0, 0);
+            Assert.False(s.collidesWith(layer, false));
+            s.setPosition(3, 3);
+            Assert.True(s.collidesWith(layer, false));
+        }
+
+        [Fact]
+        public void ThePixelsOfACellAreItsTilesAndNoneForAnEmptyOne()
+        {
+            Color r = Color.Red, g = Color.Green;
+            TiledLayer layer = new TiledLayer(2, 1, Picture(4, 2, r, r, g, g, r, r, g, g), 2, 2);
+            layer.setCell(0, 0, 2);
+            Assert.Equal(Enumerable.Repeat(g, 4), layer.getPixelData(0, 0));
+            Assert.Equal(new Color[4], layer.getPixelData(1, 0));
+        }
+
+        [Fact]
+        public void OverlappedRowsShowWholeTileRowsOfTheSheet()
+        {
+            XTiledLayer layer = new XTiledLayer(1, 1, Picture(4, 8, o), 4, 4);
+            layer.setOverlap(1);
+            layer.setCell(0, 0, 2);
+            layer.setPosition(0, 10);
+            Assert.Equal(new[] { 0, 9, 0, 4 }, Paint(layer, new Graphics(new Game())).Single());
+        }
+
+        [Fact]
+        public void PriorityTilesOnTheFirstRowShownAreDrawn()
+        {
+            XTiledLayer layer = new XTiledLayer(1, 3, Picture(8, 4, o), 4, 4);
+            layer.fillCells(0, 0, 1, 3, 1);
+            layer.setCell(0, 1, 2);
+            layer.setTilePriority(2, 1);
+            layer.setPosition(0, -4);
+            Assert.Equal(new[] { new[] { 0, 0, 4, 0 }, new[] { 0, 4, 0, 0 } }, Paint(layer, new Graphics(new Game())));
+        }
+
+        [Fact]
+        public void AnAnimatedTileUnderAPriorityCellLeavesTheSequenceOfOtherCells()
+        {
+            XTiledLayer layer = new XTiledLayer(2, 2, Picture(12, 4, o), 4, 4);
+            layer.setCell(0, 1, 1);
+            layer.setTilePriority(1, 1);
+            layer.setCell(1, 1, 1);
+            layer.setAnimatedTile(1, new byte[] { 3, 2 });
+            Graphics g = new Graphics(new Game());
+            int[] shown = { Paint(layer, g).Single(d => d[0] == 4 && d[1] == 4)[2], Paint(layer, g).Single(d => d[0] == 4 && d[1] == 4)[2] };
+            Assert.Equal(new[] { 4, 8 }, shown);
         }
     }
 }

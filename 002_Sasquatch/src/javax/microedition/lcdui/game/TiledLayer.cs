@@ -76,10 +76,12 @@ namespace javax.microedition.lcdui.game
             this.tiles = image;
 
             mydata = new Color[cellHeight * cellWidth];
-            // Reads the tile image even when it is null, so a null image throws here despite the
-            // dummy flag.
-            colordata = new Color[this.tiles.getWidth() * this.tiles.getHeight()];
-            this.tiles.GetData<Color>(colordata);
+            // A dummy layer has no tile image, so it has no colour data either.
+            if (!dummy)
+            {
+                colordata = new Color[this.tiles.getWidth() * this.tiles.getHeight()];
+                this.tiles.GetData<Color>(colordata);
+            }
         }
 
 
@@ -199,21 +201,9 @@ namespace javax.microedition.lcdui.game
 
                                 if (animseq[0] == tile)
                                 {
-                                    // Lookahead tiles share one frame counter stored in slot 1 of
-                                    // the sequence, overwriting that frame; it cycles from index 2
-                                    // to the end.
-                                    if (animseq[1] >= (animseq.Length - 1))
-                                    {
-                                        animseq[1] = 2;
-                                    }
-                                    else
-                                    {
-                                        animseq[1]++;
-                                    }
-
-                                    // Advances once per drawn cell, so speed depends on how many
-                                    // such cells are visible.
-                                    tile = animseq[animseq[1]];
+                                    // Shows the frame of the cell's own counter, which the
+                                    // normal path advances (and wraps) when it reaches that row.
+                                    tile = animseq[this.gridcounter[w, h + 1] % (animseq.Length - 1) + 1];
                                     break;
                                 }
                             }
@@ -233,7 +223,7 @@ namespace javax.microedition.lcdui.game
                         if (tile != 0 && priority[w, h + 1] == 1)
                         {
                             g.clipRect(myx + deltaX, myy + deltaY, cellWidth, cellHeight);
-                            g.drawImage(this.tiles, myx - x * cellWidth + deltaX, myy - y * (cellHeight - overlap) + deltaY, 20);
+                            g.drawImage(this.tiles, myx - x * cellWidth + deltaX, myy - y * cellHeight + deltaY, 20);
                         }
                         g.setClip(bb, br, bw, by); 
                     }
@@ -276,13 +266,14 @@ namespace javax.microedition.lcdui.game
 
                     g.setClip(clipx, clipy, clipwidth, clipheight);
 
-                    // Priority cells are skipped here because the previous row already drew them.
-                    if (tile != 0 && priority[w, h] == 0)
+                    // Priority cells are skipped here because the previous row already drew them,
+                    // but for the first row shown, which has no previous row.
+                    if (tile != 0 && (priority[w, h] == 0 || h == this.startRow))
                     {
                         // Clips to one cell, then shifts the whole sheet so only the wanted tile
                         // shows in it.
                         g.clipRect(xclip + deltaX, yclip + deltaY, cellWidth, cellHeight);
-                        g.drawImage(this.tiles, xclip - tilesX * cellWidth + deltaX, yclip - tilesY * (cellHeight - overlap) + deltaY, 20);
+                        g.drawImage(this.tiles, xclip - tilesX * cellWidth + deltaX, yclip - tilesY * cellHeight + deltaY, 20);
                     }
                     g.setClip(clipx, clipy, clipwidth, clipheight);    
 
@@ -339,6 +330,8 @@ namespace javax.microedition.lcdui.game
             {
                 dummy = false;
                 this.tiles = image;
+                colordata = new Color[this.tiles.getWidth() * this.tiles.getHeight()];
+                this.tiles.GetData<Color>(colordata);
             }
             else
             {
@@ -407,10 +400,13 @@ namespace javax.microedition.lcdui.game
 
             int id = grid[c, r];
             id -= 1;
-            // id 0 becomes -1; the segment is built but the whole colour array is returned.
-            ArraySegment<Color> g= new ArraySegment<Color>(colordata,id * cellWidth*cellHeight, cellHeight * cellWidth);
-    
-            return g.Array;
+            // The tile's rows are copied from its place in the sheet; an empty cell (id -1) stays
+            // transparent.
+            Color[] g = new Color[cellHeight * cellWidth];
+            int sheetColumns = this.tiles.getWidth() / cellWidth;
+            for (int y = 0; id >= 0 && y < cellHeight; y++)
+                Array.Copy(colordata, ((id / sheetColumns) * cellHeight + y) * this.tiles.getWidth() + (id % sheetColumns) * cellWidth, g, y * cellWidth, cellWidth);
+            return g;
         }
        }
 }
