@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using javax.microedition.lcdui;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -354,6 +355,20 @@ namespace Tests
                 com.RP.tools.Utils.OpenSG(file);
                 Assert.Equal(save, com.RP.tools.Utils.loaddata());
             }
+        }
+
+        [Fact]
+        public void SaveGameStorageSkipsAPlayerWhoIsNotSignedIn()
+        {
+            string root = Directory.CreateTempSubdirectory("b4e").FullName;
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", root);
+            Session.SetStatic(typeof(SaveGameStorage), "device", null);
+            SaveGameStorage storage = new SaveGameStorage(new Game(), "savetest");
+            Task save = Task.Run(() => storage.Save(PlayerIndex.Two, new SaveGame()));
+            Assert.True(save.Wait(2000));
+            Assert.False(Directory.Exists(Path.Combine(root, "savetest")));
+            storage.Save(PlayerIndex.One, new SaveGame { bloomSettingsIndex = 8 });
+            Assert.Equal(8, ((SaveGame)storage.Load(PlayerIndex.One, typeof(SaveGame))).bloomSettingsIndex);
         }
     }
 }

@@ -67,12 +67,15 @@ namespace Sasquatch.helpers {
         // The serializer is built for SaveGame, so sg is expected to be a SaveGame.
         XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
 
+        try {
         serializer.Serialize(stream, sg);
 
         stream.Flush();
+        } finally {
         stream.Close();
         // Disposing the container commits the written file to the device.
         container.Dispose();
+        }
     }
       public bool isInited() { return state_inited;}
       public bool isLoaded() { return state_loaded; }
@@ -83,8 +86,11 @@ namespace Sasquatch.helpers {
       
       DOINITSTORAGE=true;
       player2init=P;
-      // Blocks the calling thread, polling every 200 ms, until initStorage reports a device.
-      while(!initStorage(P,titleName)) { Thread.Sleep(200); }
+      // A selector the player cancelled before is shown again for this save or load.
+      if(selectiondone && device==null) ContainerSelectionRequested=selectiondone=false;
+      // Blocks the calling thread, polling every 200 ms, until initStorage reports a device or
+      // ends the request: the player is not signed in or cancelled the selector.
+      while(!initStorage(P,titleName) && DOINITSTORAGE) { Thread.Sleep(200); }
 
       } 
 
@@ -108,10 +114,10 @@ namespace Sasquatch.helpers {
         }
 
 
-        // No selector is shown for a player who is not signed in; the caller keeps polling.
-        if (!PlayerIsSignedIn) return false;
+        // No selector is shown for a player who is not signed in, and the request ends.
+        if (!PlayerIsSignedIn) { DOINITSTORAGE=false; return false; }
 
-          // At most one selector request is made, and only while no other Guide screen is open.
+          // One selector request is open at a time, and only while no other Guide screen is open.
           if (!Guide.IsVisible && !ContainerSelectionRequested) { 
              ContainerSelectionRequested=true;
 
