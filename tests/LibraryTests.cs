@@ -4,9 +4,11 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using javax.microedition.lcdui;
+using javax.microedition.rms;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -355,6 +357,18 @@ namespace Tests
                 com.RP.tools.Utils.OpenSG(file);
                 Assert.Equal(save, com.RP.tools.Utils.loaddata());
             }
+            // Each store keeps the slices it was given, in its own file.
+            string a = file + "-a", b = file + "-b";
+            RecordStore sa = RecordStore.openRecordStore(a, true), sb = RecordStore.openRecordStore(b, true);
+            byte[] buffer = Encoding.ASCII.GetBytes("xxabcdyy");
+            sa.addRecord(buffer, 2, 4);
+            sb.addRecord(buffer, 0, 2);
+            sb.setRecord(0, buffer, 6, 2);
+            buffer[2] = (byte)'z';
+            sa.closeRecordStore();
+            sb.closeRecordStore();
+            Assert.Equal("abcd", Encoding.ASCII.GetString(RecordStore.openRecordStore(a, false).getRecord(0)));
+            Assert.Equal("yy", Encoding.ASCII.GetString(RecordStore.openRecordStore(b, false).getRecord(0)));
         }
 
         [Fact]

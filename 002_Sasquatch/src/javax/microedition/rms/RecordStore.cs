@@ -18,13 +18,14 @@ namespace javax.microedition.rms
         int[] header;
         java.util.Vector db;
         /// <summary>
-        /// Static, so opening a second store redirects every instance's getName and save to the
-        /// latest name.
+        /// The name of the store opened last, which listRecordStores gives; each store saves under
+        /// its own name.
         /// </summary>
         static string recordStoreName;
+        string name;
         public RecordStore(string StoreName)
         {
-            recordStoreName = StoreName;
+            name = recordStoreName = StoreName;
             db = new java.util.Vector();
             header = new int[64];
             if(!File.Exists(recordStoreName)) return;
@@ -61,14 +62,16 @@ namespace javax.microedition.rms
         /// </summary>
         public int addRecord(byte[] data, int offset, int numBytes)
         {
-            int myid = db.Add(data);
+            byte[] record = new byte[numBytes];
+            Array.Copy(data, offset, record, 0, numBytes);
+            int myid = db.Add(record);
             return myid;
         }
         public void closeRecordStore()
         {
             // Recreates the file, dropping the old contents before the new header and records go
             // in.
-            fs = File.Open(recordStoreName, FileMode.Create, FileAccess.ReadWrite);
+            fs = File.Open(name, FileMode.Create, FileAccess.ReadWrite);
             Array.Clear(header, 0, header.Length);
             int hCounter = 0;
             int length=0;
@@ -108,7 +111,7 @@ namespace javax.microedition.rms
         }
         public string getName()
         {
-            return recordStoreName;
+            return name;
         }
         /// <summary>
         /// Same as the record count, since IDs are list positions.
@@ -166,7 +169,9 @@ namespace javax.microedition.rms
         }
         public void setRecord(int recordId, byte[] newData, int offset, int numBytes)
         {
-            db.setElementAt(newData, recordId);
+            byte[] record = new byte[numBytes];
+            Array.Copy(newData, offset, record, 0, numBytes);
+            db.setElementAt(record, recordId);
         }
     }
 }
