@@ -132,6 +132,19 @@ namespace Tests
                 Host.WaitFor(() => awards.getAllTheAwards().All(a => a.Achieved));
                 Assert.Equal("First;Second;Third;", awards.getAwardsAchieved());
                 Assert.Equal("level 7", awards.getData());
+                // Data set with no gamer tag is not saved, and the worker goes on for the next one.
+                awards.setGamerTag(null);
+                awards.setData("signed out");
+                Host.WaitFor(() => !(bool)Session.GetStatic(typeof(awards), "doSaveData"));
+                awards.setGamerTag("Player1");
+                awards.setData("level 8");
+                Host.WaitFor(() => File.ReadAllText(Path.Combine(root, "awardstest", "Player1-data")) == "level 8");
+                // Another gamer's own files are loaded in place of the first one's.
+                File.WriteAllText(Path.Combine(root, "awardstest", "Player2-data"), "level 2");
+                awards.setGamerTag("Player2");
+                Host.WaitFor(() => awards.getData() == "level 2");
+                Assert.Null(awards.getAwardsAchieved());
+                Assert.DoesNotContain(awards.getAllTheAwards(), a => a.Achieved);
             }
         }
 

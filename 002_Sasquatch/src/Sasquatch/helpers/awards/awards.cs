@@ -38,6 +38,7 @@ namespace Sasquatch.helpers.awards
         /// </summary>
         private static Awardment[] allTheAwards;
         private StorageContainer container;
+        private String loaded;
 
         private Boolean isrunning;
         private SpriteBatch spriteBatch = null;
@@ -107,7 +108,7 @@ namespace Sasquatch.helpers.awards
                 {
 
                     //Let's load our achievements
-                    if (awards.player != null && awards.player != "" && Storage.Instance != null && Storage.Instance.context != null && container == null)
+                    if (awards.player != null && awards.player != "" && Storage.Instance != null && Storage.Instance.context != null && (container == null || loaded != player))
                     {
                         container = Storage.Instance.context.GetContainer();
                         if (container != null)
@@ -119,6 +120,13 @@ namespace Sasquatch.helpers.awards
                             else
                                 container = Storage.Instance.context.GetContainer();
                             String filename = "";
+                            // Another gamer's awards and data are dropped before this one's load.
+                            if (loaded != null)
+                            {
+                                myAchievements = myData = null;
+                                for (int j = 0; j < allTheAwards.Length; j++) allTheAwards[j].Achieved = false;
+                            }
+                            loaded = player;
                             // Files are named after the gamer tag, so every profile gets its own
                             // award and data file.
                             filename = Path.Combine(container.Path, player + "-awards");
@@ -147,7 +155,7 @@ namespace Sasquatch.helpers.awards
                                 {
                                     // If your Awards ready contains the name of the
                                     // achievement set it to Achieved:
-                                    if (myAchievements.Contains(allTheAwards[j].Name))
+                                    if ((";" + myAchievements).Contains(";" + allTheAwards[j].Name + ";"))
                                     {
                                         allTheAwards[j].Achieved = true;
                                     }
@@ -160,12 +168,12 @@ namespace Sasquatch.helpers.awards
 
                     if (doSaveAchievement && Storage.Instance != null && Storage.Instance.context != null && container != null)
                     {
-                        // break leaves the whole worker loop, and the thread ends. After that
-                        // nothing else is saved or loaded.
+                        // Without a gamer tag nothing is saved; the worker goes on with its next
+                        // pass.
                         if (player == null || player == "")
                         {
                             doSaveAchievement = false;
-                            break;
+                            continue;
                         }
                         
                         if (container.IsDisposed)
@@ -202,7 +210,7 @@ namespace Sasquatch.helpers.awards
                         {
                             // If your Awards ready contains the name of the
                             // achievement set it to Achieved:
-                            if (myAchievements.Contains(allTheAwards[j].Name))
+                            if ((";" + myAchievements).Contains(";" + allTheAwards[j].Name + ";"))
                             {
                                 allTheAwards[j].Achieved = true;
                             }
@@ -214,7 +222,7 @@ namespace Sasquatch.helpers.awards
                         if (player == null || player == "")
                         {
                             doSaveData = false;
-                            break;
+                            continue;
                         }
                         
                         if (container.IsDisposed)
@@ -248,7 +256,7 @@ namespace Sasquatch.helpers.awards
                             {
                                 // If your Awards ready contains the name of the
                                 // achievement set it to Achieved:
-                                if (myAchievements.Contains(allTheAwards[j].Name))
+                                if ((";" + myAchievements).Contains(";" + allTheAwards[j].Name + ";"))
                                 {
                                     allTheAwards[j].Achieved = true;
                                 }
@@ -303,7 +311,7 @@ namespace Sasquatch.helpers.awards
             awards.achieved = awards.queue[0];
             // An award already saved is dropped without a popup, which keeps repeat unlocks
             // silent.
-            if (myAchievements != null && myAchievements.Contains(this.awardstitle[awards.achieved]))
+            if (myAchievements != null && (";" + myAchievements).Contains(";" + this.awardstitle[awards.achieved] + ";"))
             {
                    awards.queue.RemoveAt(0);
                 restart();
