@@ -397,5 +397,22 @@ namespace Tests
             storage.Save(PlayerIndex.One, new SaveGame { bloomSettingsIndex = 8 });
             Assert.Equal(8, ((SaveGame)storage.Load(PlayerIndex.One, typeof(SaveGame))).bloomSettingsIndex);
         }
+
+        [Fact]
+        public void RainParticlesPastTheBottomEdgeStartAgainAtTheTop()
+        {
+            Graphics g = new Graphics(new Game());
+            Particles rain = new Particles(new Image(null, 60, 10), 10, 10, Particles.PARTICLE_TYPE_RAIN);
+            rain.initSystem(0);
+            particle[] parts = (particle[])typeof(Particles).GetField("parts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rain);
+            for (int i = 0; i < 300; i++)
+            {
+                rain.paint(g);
+                g.lastDrawAction = 0;
+            }
+            bool[] atBottom = parts.Select(p => p.isActive() && p.getParameters()[1] >= 720).ToArray();
+            rain.paint(g);
+            Assert.DoesNotContain(Enumerable.Range(0, parts.Length), i => atBottom[i] && parts[i].getParameters()[1] >= 720);
+        }
     }
 }

@@ -449,8 +449,7 @@ namespace Sasquatch.fx
 							p.update(paramsRain);
 							p.paint(g, this.pics);
 						} else {
-							// newRain is filled but never passed to update. The same particle
-							// carries on below the screen edge.
+							// Past the bottom edge the particle starts again at the top.
 							double[] newRain = new double[7];
 							newRain[0] = -getWidth() / 2
                                         + R.NextDouble()* 1280;
@@ -458,6 +457,8 @@ namespace Sasquatch.fx
 							newRain[2] = 0;
 							newRain[3] = R.NextDouble() * maxinitialspeed;
 							newRain[4] = maxttl * R.NextDouble();
+							p.init(newRain[0], newRain[1], newRain[2], newRain[3], (int)newRain[4], 0);
+							paramsRain = newRain;
 						}
 
 						// Smoke particles inside the screen are updated and painted twice in one
