@@ -385,6 +385,18 @@ namespace Tests
         }
 
         [Fact]
+        public void VectorSetSizeTruncatesOrPadsWithNulls()
+        {
+            java.util.Vector v = new java.util.Vector();
+            foreach (string s in new[] { "a", "b", "c" })
+                v.addElement(s);
+            v.setSize(2);
+            Assert.Equal(new object[] { "a", "b" }, v.ToArray());
+            v.setSize(4);
+            Assert.Equal(new object[] { "a", "b", null, null }, v.ToArray());
+        }
+
+        [Fact]
         public void SaveGameStorageSkipsAPlayerWhoIsNotSignedIn()
         {
             string root = Directory.CreateTempSubdirectory("b4e").FullName;

@@ -41,8 +41,10 @@ namespace java.util{
             return Count;
         }
         public void setSize(int v){
-            // Ignores the requested size and always empties the vector.
-            Clear();TrimToSize();
+            // Truncates to v elements, or pads with nulls up to v.
+            if(v<Count){RemoveRange(v,Count-v);}
+            while(Count<v){Add(null);}
+            TrimToSize();
         }
         public void removeAllElements(){
             Clear();
