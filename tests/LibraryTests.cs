@@ -294,6 +294,10 @@ namespace Tests
             Assert.Equal(3, p.getLenght());
             Assert.Equal(6, p.getLastId());
             Assert.Equal(new object[] { 6, 5, 3, null }, new[] { p.pop(), p.pop(), p.pop(), p.pop() });
+            for (int i = 0; i < 5; i++)
+                p.add(i);
+            p.setTTL(1);
+            Assert.Equal(new object[] { 4, null }, new[] { p.pop(), p.pop() });
         }
 
         [Fact]

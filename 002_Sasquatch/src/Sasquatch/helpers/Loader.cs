@@ -65,6 +65,8 @@ namespace Sasquatch.helpers
             isrunning = false;
             thread.Join();
             thread = null;
+            if (spriteBatch != null) spriteBatch.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

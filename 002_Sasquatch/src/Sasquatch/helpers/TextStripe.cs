@@ -104,6 +104,8 @@ namespace Sasquatch.helpers
                 thread.Join();
 
             thread = null;
+            if (spriteBatch != null) spriteBatch.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

@@ -194,6 +194,9 @@ namespace javax.microedition.media
                 if(c.IsPlaying)
                 {
                     c.Stop(AudioStopOptions.AsAuthored);
+                    // A stopped cue cannot play again, so a fresh one takes its place.
+                    c = theplayer.GetCue(sd);
+                    cues[sd] = c;
                 }
                 c.Play();
             }
