@@ -4,8 +4,11 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using javax.microedition.lcdui;
+using javax.microedition.rms;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -129,6 +132,19 @@ namespace Tests
                 Host.WaitFor(() => awards.getAllTheAwards().All(a => a.Achieved));
                 Assert.Equal("First;Second;Third;", awards.getAwardsAchieved());
                 Assert.Equal("level 7", awards.getData());
+                // Data set with no gamer tag is not saved, and the worker goes on for the next one.
+                awards.setGamerTag(null);
+                awards.setData("signed out");
+                Host.WaitFor(() => !(bool)Session.GetStatic(typeof(awards), "doSaveData"));
+                awards.setGamerTag("Player1");
+                awards.setData("level 8");
+                Host.WaitFor(() => File.ReadAllText(Path.Combine(root, "awardstest", "Player1-data")) == "level 8");
+                // Another gamer's own files are loaded in place of the first one's.
+                File.WriteAllText(Path.Combine(root, "awardstest", "Player2-data"), "level 2");
+                awards.setGamerTag("Player2");
+                Host.WaitFor(() => awards.getData() == "level 2");
+                Assert.Null(awards.getAwardsAchieved());
+                Assert.DoesNotContain(awards.getAllTheAwards(), a => a.Achieved);
             }
         }
 
@@ -278,6 +294,10 @@ namespace Tests
             Assert.Equal(3, p.getLenght());
             Assert.Equal(6, p.getLastId());
             Assert.Equal(new object[] { 6, 5, 3, null }, new[] { p.pop(), p.pop(), p.pop(), p.pop() });
+            for (int i = 0; i < 5; i++)
+                p.add(i);
+            p.setTTL(1);
+            Assert.Equal(new object[] { 4, null }, new[] { p.pop(), p.pop() });
         }
 
         [Fact]
@@ -354,6 +374,61 @@ namespace Tests
                 com.RP.tools.Utils.OpenSG(file);
                 Assert.Equal(save, com.RP.tools.Utils.loaddata());
             }
+            // Each store keeps the slices it was given, in its own file.
+            string a = file + "-a", b = file + "-b";
+            RecordStore sa = RecordStore.openRecordStore(a, true), sb = RecordStore.openRecordStore(b, true);
+            byte[] buffer = Encoding.ASCII.GetBytes("xxabcdyy");
+            sa.addRecord(buffer, 2, 4);
+            sb.addRecord(buffer, 0, 2);
+            sb.setRecord(0, buffer, 6, 2);
+            buffer[2] = (byte)'z';
+            sa.closeRecordStore();
+            sb.closeRecordStore();
+            Assert.Equal("abcd", Encoding.ASCII.GetString(RecordStore.openRecordStore(a, false).getRecord(0)));
+            Assert.Equal("yy", Encoding.ASCII.GetString(RecordStore.openRecordStore(b, false).getRecord(0)));
+        }
+
+        [Fact]
+        public void VectorSetSizeTruncatesOrPadsWithNulls()
+        {
+            java.util.Vector v = new java.util.Vector();
+            foreach (string s in new[] { "a", "b", "c" })
+                v.addElement(s);
+            v.setSize(2);
+            Assert.Equal(new object[] { "a", "b" }, v.ToArray());
+            v.setSize(4);
+            Assert.Equal(new object[] { "a", "b", null, null }, v.ToArray());
+        }
+
+        [Fact]
+        public void SaveGameStorageSkipsAPlayerWhoIsNotSignedIn()
+        {
+            string root = Directory.CreateTempSubdirectory("b4e").FullName;
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", root);
+            Session.SetStatic(typeof(SaveGameStorage), "device", null);
+            SaveGameStorage storage = new SaveGameStorage(new Game(), "savetest");
+            Task save = Task.Run(() => storage.Save(PlayerIndex.Two, new SaveGame()));
+            Assert.True(save.Wait(2000));
+            Assert.False(Directory.Exists(Path.Combine(root, "savetest")));
+            storage.Save(PlayerIndex.One, new SaveGame { bloomSettingsIndex = 8 });
+            Assert.Equal(8, ((SaveGame)storage.Load(PlayerIndex.One, typeof(SaveGame))).bloomSettingsIndex);
+        }
+
+        [Fact]
+        public void RainParticlesPastTheBottomEdgeStartAgainAtTheTop()
+        {
+            Graphics g = new Graphics(new Game());
+            Particles rain = new Particles(new Image(null, 60, 10), 10, 10, Particles.PARTICLE_TYPE_RAIN);
+            rain.initSystem(0);
+            particle[] parts = (particle[])typeof(Particles).GetField("parts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rain);
+            for (int i = 0; i < 300; i++)
+            {
+                rain.paint(g);
+                g.lastDrawAction = 0;
+            }
+            bool[] atBottom = parts.Select(p => p.isActive() && p.getParameters()[1] >= 720).ToArray();
+            rain.paint(g);
+            Assert.DoesNotContain(Enumerable.Range(0, parts.Length), i => atBottom[i] && parts[i].getParameters()[1] >= 720);
         }
     }
 }
