@@ -29,15 +29,6 @@ namespace javax.microedition.lcdui
         public  const int BLEND_ADDITIVE = 1;
         public  const int BLEND_ALPHABLEND = 2;
 
-        /// <summary>
-        /// Names for the blend modes that setBlendMode takes.
-        /// </summary>
-        public static class BlendState
-        {
-            public const int Additive = BLEND_ADDITIVE;
-            public const int AlphaBlend = BLEND_ALPHABLEND;
-        }
-
         private uint COLOR = 0xFF000000;
         private byte ALPHA = 255;
         public int player = 0;

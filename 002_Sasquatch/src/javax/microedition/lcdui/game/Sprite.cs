@@ -588,7 +588,7 @@ namespace javax.microedition.lcdui.game
                                     k++;
                                 }
                                 mataditos[k] = new Microsoft.Xna.Framework.Vector2((float)getX(), (float)getY());
-                                g.setBlendMode(Graphics.BlendState.Additive);
+                                g.setBlendMode(Graphics.BLEND_ADDITIVE);
                                 // Needs at least five stored positions. The curve runs from the
                                 // oldest point through the middle one to the current position,
                                 // with the last point repeated as the end tangent.
@@ -609,7 +609,7 @@ namespace javax.microedition.lcdui.game
                                         g.drawImage(pics[(int)currentframe], (int)smoothpoint.X, (int)smoothpoint.Y, Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, val2);
                                     }
                                 }
-                                g.setBlendMode(Graphics.BlendState.AlphaBlend);
+                                g.setBlendMode(Graphics.BLEND_ALPHABLEND);
                             }
                             long[] seq2 = new long[4];
                             seq2[0] = currentframe;
@@ -632,7 +632,7 @@ namespace javax.microedition.lcdui.game
                                     k2++;
                                 }
                                 mataditos2[k2] = new Microsoft.Xna.Framework.Vector2((float)getX(), (float)getY());
-                                g.setBlendMode(Graphics.BlendState.Additive);
+                                g.setBlendMode(Graphics.BLEND_ADDITIVE);
                                 if (k2 > 4)
                                 {
                                     // Coarser and fainter than TRAIL_TRAIL, about 12 stamps in 0.1
@@ -649,7 +649,7 @@ namespace javax.microedition.lcdui.game
                                         g.drawImage(pics[(int)currentframe], (int)smoothpoint.X, (int)smoothpoint.Y, Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, val2);
                                     }
                                 }
-                                g.setBlendMode(Graphics.BlendState.AlphaBlend);
+                                g.setBlendMode(Graphics.BLEND_ALPHABLEND);
                             }
                             long[] seq3 = new long[4];
                             seq3[0] = currentframe;
