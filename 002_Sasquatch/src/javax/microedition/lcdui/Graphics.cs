@@ -210,9 +210,8 @@ namespace javax.microedition.lcdui
         {
             COLOR = c & 0x00FFFFFF;
             ALPHA = (byte)((c & 0xFF000000) >> 24);
-            // The shadow colour reuses the anchor constant BOTTOM (32) as its grey level, with
-            // alpha 160 scaled by GlobalALPHA.
-            OMBRA = new Color((byte)BOTTOM, (byte)BOTTOM, (byte)BOTTOM, (byte)(160f * GlobalALPHA));
+            // The shadow colour is grey 32, with alpha 160 scaled by GlobalALPHA.
+            OMBRA = new Color(32, 32, 32, (byte)(160f * GlobalALPHA));
             // GlobalALPHA is kept in 0..1, so the byte casts do not overflow.
             byte aR = (byte)(ALPHA * GlobalALPHA);
             byte bR = (byte)((COLOR & 0xFF0000) / 0x10000);
@@ -431,9 +430,8 @@ namespace javax.microedition.lcdui
             Color theColor2;
             theColor2 = new Color(theColor.R, theColor.G, theColor.B, (byte)(alpha * GlobalALPHA));
 
-            // The shadow grey reuses BASELINE (64) as its channel value, with alpha 120 scaled by
-            // GlobalALPHA.
-            Color Shadow = new Color((byte)BASELINE, (byte)BASELINE, (byte)BASELINE, (byte)((120 * GlobalALPHA)));
+            // The shadow is grey 64, with alpha 120 scaled by GlobalALPHA.
+            Color Shadow = new Color(64, 64, 64, (byte)((120 * GlobalALPHA)));
 
             // Only transformation codes 1, 2, 3 and 6 are mapped; every other value draws
             // unflipped.
