@@ -85,7 +85,7 @@ public class BloomSettings
     	
     	// For example, with millis = 1000, a call 250 ms after the start gives 1 - 750/1000 =
     	// 0.25.
-    	slide = 1 - (float)(startOfInterpolate + millis  - system.currentTimeMillis()) / (float)millis;
+    	slide = 1 - (startOfInterpolate + millis - system.currentTimeMillis()) / (float)millis;
 		
 		// Holds at e once the time is up. millis must be nonzero.
 		if(slide > 1) slide = 1;

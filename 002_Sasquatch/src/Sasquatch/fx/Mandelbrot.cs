@@ -73,7 +73,7 @@ namespace Sasquatch.fx
             Mandelbrotfx.Parameters["WarmUp"].SetValue((int)WarmUp);
             Mandelbrotfx.CurrentTechnique.Passes[0].Begin();
             // The image only supplies a w by h quad for the shader to fill.
-            spriteBatch.Draw((Texture2D)dummyTexture, Vector2.Zero, Color.Black);
+            spriteBatch.Draw(dummyTexture, Vector2.Zero, Color.Black);
             // Advances once per paint call, so the animation speed follows the frame rate: at 60
             // fps, Zoom grows by 0.3 each second.
             Zoom += 0.005f;

@@ -172,8 +172,8 @@ namespace com.RP.custom
         public void init()
         {
             if (TYPE != FIRE)
-            base.setTrail(true, 300, (byte)1);
-            sparks = new Particles(isparks, isparks.getWidth() / 6, isparks.getHeight(), (byte)0);
+            base.setTrail(true, 300, TRAIL_TRAIL);
+            sparks = new Particles(isparks, isparks.getWidth() / 6, isparks.getHeight(), Particles.PARTICLE_TYPE_SPARKSRAINING);
             // The explosion animation lasts 20 frames, after which paint drops the entry.
             int[] seq = {0,1,0,1,2,1,2,1,2,3,2,3,2,3,4,3,4,3,4,4};
             explosion.setFrameSequence(seq);
@@ -245,7 +245,7 @@ namespace com.RP.custom
             explode[2] = 0;
             // The scale is stored times 1000, so 100 starts the flash at 0.1 scale.
             explode[3] = 100; //Default alpha
-            ((System.Collections.ArrayList)explist).Add(explode);
+            explist.Add(explode);
         }
 
 
@@ -385,10 +385,10 @@ namespace com.RP.custom
             {
                 explosion.setFrame(exp[2]);
                 explosion.setPosition(
-                    (int)exp[0] * layer.getCellWidth() - 
+                    exp[0] * layer.getCellWidth() - 
                     ((explosion.getWidth() -layer.getCellWidth()) / 2) + layer.getX()
                     ,
-                    (int)exp[1] *  layer.getCellHeight()-
+                    exp[1] *  layer.getCellHeight()-
                     ((explosion.getHeight() - layer.getCellHeight()) / 2) + layer.getY()
                     );
                 
@@ -416,7 +416,7 @@ namespace com.RP.custom
                 explode.paint(g);
                 g.setBlendMode(2);
                 if (exp[2] < explosion.getFrameSequenceLength())
-                    ((System.Collections.ArrayList)tempstk).Add(exp);
+                    tempstk.Add(exp);
             }
             // Only explosions with frames left are kept; the list is rebuilt every paint.
             explist = tempstk;

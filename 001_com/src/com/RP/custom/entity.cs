@@ -268,8 +268,8 @@ namespace com.RP.custom
         public bool update(int layX, int layY, int lw, int lh)
         {
         
-            int scanbounds_X = (int)(layer.getCellWidth() *2);
-            int scanbounds_Y = (int)(layer.getCellHeight() * 2);
+            int scanbounds_X = layer.getCellWidth() * 2;
+            int scanbounds_Y = layer.getCellHeight() * 2;
             if (!active)
             {
                 base.setVisible(false);

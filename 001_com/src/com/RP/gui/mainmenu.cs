@@ -325,7 +325,7 @@ namespace com.RP.gui
             if (randNum == null)
             {
                 randNum = new java.util.Random();
-                randNum.setSeed((double)java.lang.system.currentTimeMillis());
+                randNum.setSeed(java.lang.system.currentTimeMillis());
             }
             // Clearing hide makes paint draw again after newGame or resume hid the menu.
             this.hide = false;
@@ -369,9 +369,9 @@ namespace com.RP.gui
                 {
                     if (this.bgImage != null)
                     {
-                        g.drawImage((Texture2D)this.bgImage, 0, 0, 20);
+                        g.drawImage(this.bgImage, 0, 0, 20);
                     }
-                    g.drawImage((Texture2D)this.splash, splashX, splashY, 20);
+                    g.drawImage(this.splash, splashX, splashY, 20);
                     return;
                 }
                 this.getmoregames = Image.createImage("gmg");
@@ -391,7 +391,7 @@ namespace com.RP.gui
             }
             if (this.bgImage != null)
             {
-                g.drawImage((Texture2D)this.bgImage, 0, 0, 20);
+                g.drawImage(this.bgImage, 0, 0, 20);
             }
             if (!this.firstKeyPressed)
             {
@@ -441,15 +441,15 @@ namespace com.RP.gui
                 }
                 else
                 {
-                    g.drawImage((Texture2D)this.stars, 0, 0, 20);
+                    g.drawImage(this.stars, 0, 0, 20);
                 }
                 if (this.storyteller > 0 && this.storyteller < 4)
                 {
-                    g.drawImage((Texture2D)this.story[this.storyteller - 1], (width - this.story[this.storyteller - 1].getWidth()) / 2, 30, 20);
+                    g.drawImage(this.story[this.storyteller - 1], (width - this.story[this.storyteller - 1].getWidth()) / 2, 30, 20);
                 }
                 if (this.storyteller == 4)
                 {
-                    g.drawImage((Texture2D)this.story[2], (width - this.story[2].getWidth()) / 2, 30, 20);
+                    g.drawImage(this.story[2], (width - this.story[2].getWidth()) / 2, 30, 20);
                 }
                 g.setColor(uint.MaxValue);
                 for (int line = 0; line < introTXT[this.storyteller].Length; line++)
@@ -476,10 +476,10 @@ namespace com.RP.gui
                 // speed (0.5..2.5 px per paint), [5] animation column. [5] starts at 0. y starts
                 // between -height and -1, so every particle enters from above the screen.
                 double[] particle = new double[6];
-                particle[1] = (double)(-(double)height + (double)randNum.nextInt(height));
-                particle[0] = (double)randNum.nextInt(width);
-                particle[2] = (double)randNum.nextInt(11);
-                particle[3] = (double)(30 + randNum.nextInt(100));
+                particle[1] = -(double)height + randNum.nextInt(height);
+                particle[0] = randNum.nextInt(width);
+                particle[2] = randNum.nextInt(11);
+                particle[3] = 30 + randNum.nextInt(100);
                 particle[4] = 0.5 + randNum.NextDouble() * 2.0;
                 this.back.Add(particle);
             }
@@ -492,12 +492,12 @@ namespace com.RP.gui
                 // the row and vector[5] (0..10.75) the column. For example, row 3 and column 5.5
                 // give frame 41.
                 this.anim1.setFrame((int)vector[2] * 12 + (int)vector[5]);
-                this.anim1.setPosition((float)((int)vector[0]), (float)((int)vector[1]));
+                this.anim1.setPosition((int)vector[0], (int)vector[1]);
                 // Particles grow toward mid-screen. The zoom is vector[3]/300 plus up to 3 for
                 // nearness to the vertical center. With height 720: a particle at y=360 with
                 // vector[3]=30 gets 0.1 + 3 = 3.1, and one at y=0 gets 0.1 + 1.5 = 1.6.
-                this.anim1.setZoom((float)vector[3] / 300f + ((float)height - System.Math.Abs(((float)(height / 2) - (float)vector[1]))) / ((float)height) * 3f);
-                this.anim1.setAlpha((byte)96);
+                this.anim1.setZoom((float)vector[3] / 300f + (height - System.Math.Abs(height / 2 - (float)vector[1])) / height * 3f);
+                this.anim1.setAlpha(96);
                 vector[1] += vector[4];
                 // The column advances by 0.25, so each sprite frame holds for four paints. It
                 // wraps at 11, so column 11 is never shown.
@@ -507,7 +507,7 @@ namespace com.RP.gui
                     vector[5] = 0.0;
                 }
                 this.anim1.paint(g);
-                if (vector[1] < (double)height)
+                if (vector[1] < height)
                 {
                     survivors.Add(vector);
                 }
@@ -515,7 +515,7 @@ namespace com.RP.gui
             this.back = survivors;
             if (this.bgImage2 != null)
             {
-                g.drawImage((Texture2D)this.bgImage2, (width - this.bgImage2.getWidth()) / 2, height - this.bgImage2.getHeight() + 40, 20);
+                g.drawImage(this.bgImage2, (width - this.bgImage2.getWidth()) / 2, height - this.bgImage2.getHeight() + 40, 20);
             }
             // A message box is modal. Nothing behind it is drawn, and input goes only to it. When
             // its paint returns true, the box is dropped and the menu returns on the next frame.
@@ -530,7 +530,7 @@ namespace com.RP.gui
             }
             int textindent = 140;
             string suffix = "";
-            this.anim1.setPosition(300f, (float)(height / 2));
+            this.anim1.setPosition(300f, height / 2);
             this.anim1.setFrame(0);
             if (menumode != 3)
             {
@@ -543,7 +543,7 @@ namespace com.RP.gui
                 int lineHeight = font.getFont("f_menu").getBaselinePosition() * 5 / 4;
                 // Opacity follows the spacing, so the menu fades in while it unfolds. It reaches
                 // full opacity once muovipos equals the line height.
-                g.setAlpha((float)this.muovipos / (float)lineHeight);
+                g.setAlpha(this.muovipos / (float)lineHeight);
                 for (int item = 0; item < itemCount; item++)
                 {
                     if (item == this.menuIdx)
@@ -551,7 +551,7 @@ namespace com.RP.gui
                         g.setColor(uint.MaxValue);
                         // The bar uses the full line height, not muovipos. It therefore sits at
                         // the item's final position while the text is still sliding into place.
-                        g.drawImage((Texture2D)this.menubar, 0, textindent + item * font.getFont("f_menu").getBaselinePosition() * 5 / 4 + 10, 20);
+                        g.drawImage(this.menubar, 0, textindent + item * font.getFont("f_menu").getBaselinePosition() * 5 / 4 + 10, 20);
                         font.getFont("f_menu_selected").drawstring(g, this.theMenu[item] + suffix, (width - font.getFont("f_menu_selected").stringWidth(this.theMenu[item] + suffix)) / 2, textindent + item * this.muovipos);
                     }
                     else
@@ -594,15 +594,15 @@ namespace com.RP.gui
                 float[,] array = new float[this.stages.Length - this.stagesIdx, 5];
                 for (int stage = this.stagesIdx; stage < this.stages.Length; stage++)
                 {
-                    float scale = 1f / (((float)(stage - this.stagesIdx)) + 1f);
+                    float scale = 1f / (stage - this.stagesIdx + 1f);
                     byte alpha = (byte)(255f * scale);
-                    int posY = height / 2 - (int)((float)this.stages[stage].getHeight() * scale) / 2;
-                    array[stage - this.stagesIdx, 0] = (float)posX;
-                    array[stage - this.stagesIdx, 1] = (float)posY;
+                    int posY = height / 2 - (int)(this.stages[stage].getHeight() * scale) / 2;
+                    array[stage - this.stagesIdx, 0] = posX;
+                    array[stage - this.stagesIdx, 1] = posY;
                     array[stage - this.stagesIdx, 2] = scale;
-                    array[stage - this.stagesIdx, 3] = (float)alpha;
-                    array[stage - this.stagesIdx, 4] = (float)stage;
-                    posX += (int)((float)this.stages[stage].getWidth() * scale) / 4 * 3;
+                    array[stage - this.stagesIdx, 3] = alpha;
+                    array[stage - this.stagesIdx, 4] = stage;
+                    posX += (int)(this.stages[stage].getWidth() * scale) / 4 * 3;
                 }
                 // isunlocked is refreshed only while the stage carousel is painted. The select
                 // handler for mode 3 reads the value from the last painted frame.
@@ -618,10 +618,10 @@ namespace com.RP.gui
                 // larger, nearer cards on top of the smaller ones they overlap.
                 for (int row = array.GetLength(0) - 1; row >= 0; row--)
                 {
-                    g.drawImage((Texture2D)this.stages[(int)array[row, 4]], (int)array[row, 0], (int)array[row, 1], 20, 0, 0.0f, Vector2.Zero, array[row, 2], (byte)array[row, 3]);
-                    if (array[row, 4] > (float)unlockedStage)
+                    g.drawImage(this.stages[(int)array[row, 4]], (int)array[row, 0], (int)array[row, 1], 20, 0, 0.0f, Vector2.Zero, array[row, 2], (byte)array[row, 3]);
+                    if (array[row, 4] > unlockedStage)
                     {
-                        g.drawImage((Texture2D)this.locked, (int)array[row, 0] + 10, (int)array[row, 1] + 15, 20, 0, 0.0f, Vector2.Zero, array[row, 2], (byte)array[row, 3]);
+                        g.drawImage(this.locked, (int)array[row, 0] + 10, (int)array[row, 1] + 15, 20, 0, 0.0f, Vector2.Zero, array[row, 2], (byte)array[row, 3]);
                     }
                 }
                 string stageTitle = "STAGE " + (this.stagesIdx + 1);
@@ -684,14 +684,14 @@ namespace com.RP.gui
                     this.controls = Image.createImage("controls");
                 }
                 g.setColor(uint.MaxValue);
-                g.drawImage((Texture2D)this.controls, (width - this.controls.getWidth()) / 2, (height - this.controls.getHeight()) / 2, 20);
+                g.drawImage(this.controls, (width - this.controls.getWidth()) / 2, (height - this.controls.getHeight()) / 2, 20);
                 font.getFont("f_menu_selected").drawstring(g, "CONTROLS", (width - font.getFont("f_menu_selected").stringWidth("CONTROLS")) / 2, (height - this.controls.getHeight()) / 2 + 70);
                 font.getFont("nsfont").drawstring(g, "~ close", width - 180, height - 70);
             }
             if (this.showGMG)
             {
                 g.setColor(uint.MaxValue);
-                g.drawImage((Texture2D)this.getmoregames, 0, 0, 20);
+                g.drawImage(this.getmoregames, 0, 0, 20);
                 font.getFont("nsfont").drawstring(g, "~ close", 80, height - 70);
             }
             // The same bloom index to label mapping is used by the options menu.

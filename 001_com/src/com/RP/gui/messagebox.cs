@@ -757,7 +757,7 @@ into the word list, starting at index.
                                 // The offset centres the row's code-free width inside the box. i
                                 // is stepped back because "^:" is one character shorter than the
                                 // other codes.
-                                centerthis = ((boxW - boxFont.stringWidth(tmpstr)) >> 1) - (int) borderH;
+                                centerthis = ((boxW - boxFont.stringWidth(tmpstr)) >> 1) - borderH;
                                 i--;
                                 break;
                         }

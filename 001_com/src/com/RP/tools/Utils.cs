@@ -137,8 +137,8 @@ namespace com.RP.tools
                         // In sprite mode stored values shift up by one, so 255 becomes empty 0 and
                         // 0 becomes 1.
                         if (data == 255)//-1 becomes 255 with the byte cast
-                            tilemap[x, y] = (byte)(0);//una sprite nulla è rappresentata con indice 0
-                        else tilemap[x, y] = data = (byte)(data + (byte)1);
+                            tilemap[x, y] = 0;//una sprite nulla è rappresentata con indice 0
+                        else tilemap[x, y] = data = (byte)(data + 1);
                     }
                     else
                         tilemap[x, y] = data;
@@ -215,7 +215,7 @@ namespace com.RP.tools
                 fProjectionX = 1;
                 // Penetration depth, later multiplied by the projection sign to give the push back
                 // into the table.
-                out_x = (int)(tableXstart - (int)sprite.getX());
+                out_x = tableXstart - (int)sprite.getX();
                 sprite.gs.playSoundFX(3);
             }
             else if (sprite.getX() + sprite.getWidth() >= tableXend)
@@ -234,7 +234,7 @@ namespace com.RP.tools
                 hasTouchedWall = true;
 
                 fProjectionY = 1;
-                out_y = (int)(tableYstart - (int)sprite.getY());
+                out_y = tableYstart - (int)sprite.getY();
                 sprite.gs.playSoundFX(3);
             }
             else if (sprite.getY() + sprite.getHeight() >= tableYend)

@@ -360,7 +360,7 @@ namespace javax.microedition.lcdui
 
         public void drawImage(Texture2D img, int x, int y, int anchor, Effect fx)
         {
-            drawImage(img, x, y, anchor, 255, (float)0f, new Vector2(0,0), (float)1, (byte)255, fx);
+            drawImage(img, x, y, anchor, 255, 0f, new Vector2(0,0), 1, 255, fx);
         }
 
 
@@ -509,7 +509,7 @@ namespace javax.microedition.lcdui
                 maskFx.Parameters["tw"].SetValue((float)texture.Width);
                 maskFx.Parameters["th"].SetValue((float)texture.Height);
 
-                maskFx.Parameters["alpha"].SetValue((float)alpha/255f);
+                maskFx.Parameters["alpha"].SetValue(alpha / 255f);
             }
             else
             {
@@ -750,32 +750,32 @@ namespace javax.microedition.lcdui
 
         public void DoDrawRoundRect(int x, int y, int w, int h, int r1, int r2, Rectangle cliprect)
         {
-            byte aC = (byte)(ALPHA);
+            byte aC = ALPHA;
             byte bC = (byte)((COLOR & 0xFF0000) / 0x10000);
             byte cC = (byte)((COLOR & 0xFF00) / 0x100);
             byte dC = (byte)((COLOR & 0xFF));
             Rectangle limits = new Rectangle(x, y, w, h);
 
             Geom2dFx.Begin();
-            Geom2dFx.Parameters["r"].SetValue((float)bC / 255f);
-            Geom2dFx.Parameters["g"].SetValue((float)cC / 255f);
-            Geom2dFx.Parameters["b"].SetValue((float)dC / 255f);
-            Geom2dFx.Parameters["a"].SetValue((float)aC / 255f);
+            Geom2dFx.Parameters["r"].SetValue(bC / 255f);
+            Geom2dFx.Parameters["g"].SetValue(cC / 255f);
+            Geom2dFx.Parameters["b"].SetValue(dC / 255f);
+            Geom2dFx.Parameters["a"].SetValue(aC / 255f);
 
             // The rectangle is passed to the shader as fractions of the screen, with w and h
             // carrying the right and bottom edges rather than sizes. For example x=160, w=80 on a
             // 320-wide screen gives x 0.5 and w 0.75.
-            Geom2dFx.Parameters["x"].SetValue((float)x / (float)SCREENSIZEW);
-            Geom2dFx.Parameters["y"].SetValue((float)y / (float)SCREENSIZEH);
-            Geom2dFx.Parameters["w"].SetValue((float)(x + w) / (float)SCREENSIZEW);
-            Geom2dFx.Parameters["h"].SetValue((float)(y + h) / (float)SCREENSIZEH);
-            Geom2dFx.Parameters["filled"].SetValue((float)0f);
+            Geom2dFx.Parameters["x"].SetValue(x / (float)SCREENSIZEW);
+            Geom2dFx.Parameters["y"].SetValue(y / (float)SCREENSIZEH);
+            Geom2dFx.Parameters["w"].SetValue((x + w) / (float)SCREENSIZEW);
+            Geom2dFx.Parameters["h"].SetValue((y + h) / (float)SCREENSIZEH);
+            Geom2dFx.Parameters["filled"].SetValue(0f);
 
             for (int i = 0; i < Geom2dFx.CurrentTechnique.Passes.Count; i++)
             {
                 Geom2dFx.CurrentTechnique.Passes[i].Begin();
 
-                spriteBatch.Draw((Texture2D)dummyGeometryBuffer, new Vector2(0, 0), Color.White);
+                spriteBatch.Draw(dummyGeometryBuffer, new Vector2(0, 0), Color.White);
 
                 Geom2dFx.CurrentTechnique.Passes[i].End();
             }
@@ -976,7 +976,7 @@ namespace javax.microedition.lcdui
             base.GraphicsDevice.SetRenderTarget(0, renderBuffer[buffer2use+1]);
 
             //takes the renderbuffer as texture to which apply FX renering
-            renderBufferTexture[buffer2use] = (Texture2D)renderBuffer[buffer2use].GetTexture();
+            renderBufferTexture[buffer2use] = renderBuffer[buffer2use].GetTexture();
 
             base.GraphicsDevice.Clear(Color.TransparentBlack);
             base.GraphicsDevice.RenderState.ScissorTestEnable = true;
@@ -1008,7 +1008,7 @@ namespace javax.microedition.lcdui
             base.GraphicsDevice.SetRenderTarget(0, renderBuffer[buffer2use-1]);
 
             //takes the renderbuffer as texture to which apply FX renering
-            renderBufferTexture[buffer2use] = (Texture2D)renderBuffer[buffer2use].GetTexture();
+            renderBufferTexture[buffer2use] = renderBuffer[buffer2use].GetTexture();
 
             base.GraphicsDevice.Clear(Color.TransparentBlack);
             
@@ -1021,10 +1021,10 @@ namespace javax.microedition.lcdui
             Vector2 orgPos = new Vector2(origx, origy);
             Vector2 ori = new Vector2(0, 0);
             Rectangle theTexturearea = new Rectangle(0, 0, renderBufferTexture[buffer2use].Width, renderBufferTexture[buffer2use].Height);
-            float rot = MathHelper.ToRadians((float)rotation);
+            float rot = MathHelper.ToRadians(rotation);
             SpriteEffects spriteTransformation = SpriteEffects.None;
-            Color paintingColor = new Color((byte)255, (byte)255, (byte)255, 255);
-            Color shadgColor = new Color((byte)25, (byte)25, (byte)25, 180);
+            Color paintingColor = new Color(255, 255, 255, 255);
+            Color shadgColor = new Color(25, 25, 25, 180);
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             spriteBatch.Draw(renderBufferTexture[buffer2use-1], new Vector2(origx, origy), null, paintingColor, rot, ori, 1f, spriteTransformation, 0);
             
@@ -1051,7 +1051,7 @@ namespace javax.microedition.lcdui
                 }
                 else if (superimpose)
                 {
-                    spriteBatch.Draw(renderBufferTexture[buffer2use], orgPos, theTexturearea, new Color(DIMMER,DIMMER,DIMMER, (byte)255), rot, zoompos, ZoomFactor, spriteTransformation, 0);
+                    spriteBatch.Draw(renderBufferTexture[buffer2use], orgPos, theTexturearea, new Color(DIMMER,DIMMER,DIMMER, 255), rot, zoompos, ZoomFactor, spriteTransformation, 0);
                 }
             }
             

@@ -582,7 +582,7 @@ namespace javax.microedition.lcdui.game
                                 Microsoft.Xna.Framework.Vector2[] mataditos = new Microsoft.Xna.Framework.Vector2[ltrails2.Count + 1];
                                 foreach (long[] data in ltrails2)
                                 {
-                                    mataditos[k] = new Microsoft.Xna.Framework.Vector2((float)data[1], (float)data[2]);
+                                    mataditos[k] = new Microsoft.Xna.Framework.Vector2(data[1], data[2]);
                                     if (data[3] + TRAIL_MS < java.lang.system.currentTimeMillis())
                                         trails.removeElement(data);
                                     k++;
@@ -606,7 +606,7 @@ namespace javax.microedition.lcdui.game
                                           mataditos[k],   //double next (gives challenge)
                                            a);
                                         byte val2 = (byte)(AlphaFactor * 0.4f * a);
-                                        g.drawImage(pics[(int)currentframe], (int)smoothpoint.X, (int)smoothpoint.Y, Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, val2);
+                                        g.drawImage(pics[currentframe], (int)smoothpoint.X, (int)smoothpoint.Y, Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, val2);
                                     }
                                 }
                                 g.setBlendMode(Graphics.BLEND_ALPHABLEND);
@@ -626,7 +626,7 @@ namespace javax.microedition.lcdui.game
                                 Microsoft.Xna.Framework.Vector2[] mataditos2 = new Microsoft.Xna.Framework.Vector2[ltrails3.Count + 1];
                                 foreach (long[] data in ltrails3)
                                 {
-                                    mataditos2[k2] = new Microsoft.Xna.Framework.Vector2((float)data[1], (float)data[2]);
+                                    mataditos2[k2] = new Microsoft.Xna.Framework.Vector2(data[1], data[2]);
                                     if (data[3] + TRAIL_MS < java.lang.system.currentTimeMillis())
                                         trails.removeElement(data);
                                     k2++;
@@ -646,7 +646,7 @@ namespace javax.microedition.lcdui.game
                                           mataditos2[k2],   //double next (gives challenge)
                                            a);
                                         byte val2 = (byte)(AlphaFactor * 0.1f * a);
-                                        g.drawImage(pics[(int)currentframe], (int)smoothpoint.X, (int)smoothpoint.Y, Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, val2);
+                                        g.drawImage(pics[currentframe], (int)smoothpoint.X, (int)smoothpoint.Y, Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, val2);
                                     }
                                 }
                                 g.setBlendMode(Graphics.BLEND_ALPHABLEND);
@@ -968,7 +968,7 @@ namespace javax.microedition.lcdui.game
 
                                 if (fast)
                                 {
-                                    var result0 = Microsoft.Xna.Framework.Vector2.Subtract(centerOfElement, averageIntersectionPoint / (float)numberofRows);
+                                    var result0 = Microsoft.Xna.Framework.Vector2.Subtract(centerOfElement, averageIntersectionPoint / numberofRows);
                                     result0.Normalize();
                                     return new collisionInfo() { collides = true, position = inside, normal = result0, quantity = numberofRows };
                                 }
