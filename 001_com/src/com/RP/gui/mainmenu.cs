@@ -38,7 +38,7 @@ namespace com.RP.gui
 
         private int[] muovi = new int[10] { 0, 1, 2, 3, 4, 4, 3, 2, 1, 0 };
 
-        private int comingfrom = -1;
+        private int comingfrom = NULLMENU;
 
         private static int mbstyle = messagebox.MB_SCROLL;
 
@@ -188,17 +188,17 @@ namespace com.RP.gui
             this.startupTime = java.lang.system.currentTimeMillis();
             this.canvas = canvas;
 
-            this.init(0, -1);
+            this.init(MAINMENUMODE, NULLMENU);
         }
 
         public void restart(string a, string b)
         {
-            this.init(0, -1);
+            this.init(MAINMENUMODE, NULLMENU);
         }
 
         public void pausemenu()
         {
-            this.init(1, -1);
+            this.init(PAUSEMENUMODE, NULLMENU);
         }
 
         private void init(int menumode, int comingfrom)
@@ -254,7 +254,7 @@ namespace com.RP.gui
             // array, which only decide whether the help hint appears.
             switch (menumode)
             {
-                case 0:
+                case MAINMENUMODE:
                     this.theMenu = mainMenu;
                     modehelptxt = mainMenuhelptxt;
                     // The theme is restarted only after the start prompt has been passed. Before
@@ -265,7 +265,7 @@ namespace com.RP.gui
                         this.playtheme = true;
                     }
                     break;
-                case 1:
+                case PAUSEMENUMODE:
                     // Skip Level is offered only in modes 0, 1 and 6, and only while the current
                     // level lies before the end of the unlocked stages (STunlocked * 5 levels).
                     // Every other case gets the three-item pause menu.
@@ -279,7 +279,7 @@ namespace com.RP.gui
                     }
                     modehelptxt = pauseMenuhelptxt;
                     break;
-                case 2:
+                case OPTIONMENUMODE:
                     this.theMenu = optionsMenu;
                     modehelptxt = optionMenuhelptxt;
                     // The Visual Fx label is synced from the canvas, because the value may have
@@ -310,11 +310,11 @@ namespace com.RP.gui
                         optionsMenu[2] = "Sound OFF";
                     }
                     break;
-                case 4:
+                case SINGLEMENUMODE:
                     this.theMenu = singleMenu;
                     modehelptxt = singleMenuhelptxt;
                     break;
-                case 5:
+                case MULTIMENUMODE:
                     this.theMenu = multiMenu;
                     modehelptxt = multiMenuhelptxt;
                     break;
@@ -340,7 +340,7 @@ namespace com.RP.gui
             width = Width;
             height = Height;
             // The clip is reset to the full screen, both here and after drawing.
-            g.setColor(4278190080u);
+            g.setColor(0xFF000000u);
             g.setClip(0, 0, width, height);
             // The splash runs over several paints. The first paint loads the splash images and
             // returns. The splash then shows for 3.5 seconds. One more paint loads the menu assets
@@ -369,9 +369,9 @@ namespace com.RP.gui
                 {
                     if (this.bgImage != null)
                     {
-                        g.drawImage(this.bgImage, 0, 0, 20);
+                        g.drawImage(this.bgImage, 0, 0, Graphics.TOP | Graphics.LEFT);
                     }
-                    g.drawImage(this.splash, splashX, splashY, 20);
+                    g.drawImage(this.splash, splashX, splashY, Graphics.TOP | Graphics.LEFT);
                     return;
                 }
                 this.getmoregames = Image.createImage("gmg");
@@ -391,7 +391,7 @@ namespace com.RP.gui
             }
             if (this.bgImage != null)
             {
-                g.drawImage(this.bgImage, 0, 0, 20);
+                g.drawImage(this.bgImage, 0, 0, Graphics.TOP | Graphics.LEFT);
             }
             if (!this.firstKeyPressed)
             {
@@ -441,15 +441,15 @@ namespace com.RP.gui
                 }
                 else
                 {
-                    g.drawImage(this.stars, 0, 0, 20);
+                    g.drawImage(this.stars, 0, 0, Graphics.TOP | Graphics.LEFT);
                 }
                 if (this.storyteller > 0 && this.storyteller < 4)
                 {
-                    g.drawImage(this.story[this.storyteller - 1], (width - this.story[this.storyteller - 1].getWidth()) / 2, 30, 20);
+                    g.drawImage(this.story[this.storyteller - 1], (width - this.story[this.storyteller - 1].getWidth()) / 2, 30, Graphics.TOP | Graphics.LEFT);
                 }
                 if (this.storyteller == 4)
                 {
-                    g.drawImage(this.story[2], (width - this.story[2].getWidth()) / 2, 30, 20);
+                    g.drawImage(this.story[2], (width - this.story[2].getWidth()) / 2, 30, Graphics.TOP | Graphics.LEFT);
                 }
                 g.setColor(uint.MaxValue);
                 for (int line = 0; line < introTXT[this.storyteller].Length; line++)
@@ -515,14 +515,13 @@ namespace com.RP.gui
             this.back = survivors;
             if (this.bgImage2 != null)
             {
-                g.drawImage(this.bgImage2, (width - this.bgImage2.getWidth()) / 2, height - this.bgImage2.getHeight() + 40, 20);
+                g.drawImage(this.bgImage2, (width - this.bgImage2.getWidth()) / 2, height - this.bgImage2.getHeight() + 40, Graphics.TOP | Graphics.LEFT);
             }
             // A message box is modal. Nothing behind it is drawn, and input goes only to it. When
             // its paint returns true, the box is dropped and the menu returns on the next frame.
             if (message != null)
             {
-                bool flag = message.paint(g);
-                if (flag)
+                if (message.paint(g))
                 {
                     message = null;
                 }
@@ -532,7 +531,7 @@ namespace com.RP.gui
             string suffix = "";
             this.anim1.setPosition(300f, height / 2);
             this.anim1.setFrame(0);
-            if (menumode != 3)
+            if (menumode != STAGESMENUMODE)
             {
                 int itemCount = this.theMenu.Length;
                 // muovipos is the current item spacing. It grows by 2 per paint up to one line
@@ -551,15 +550,15 @@ namespace com.RP.gui
                         g.setColor(uint.MaxValue);
                         // The bar uses the full line height, not muovipos. It therefore sits at
                         // the item's final position while the text is still sliding into place.
-                        g.drawImage(this.menubar, 0, textindent + item * font.getFont("f_menu").getBaselinePosition() * 5 / 4 + 10, 20);
+                        g.drawImage(this.menubar, 0, textindent + item * font.getFont("f_menu").getBaselinePosition() * 5 / 4 + 10, Graphics.TOP | Graphics.LEFT);
                         font.getFont("f_menu_selected").drawstring(g, this.theMenu[item] + suffix, (width - font.getFont("f_menu_selected").stringWidth(this.theMenu[item] + suffix)) / 2, textindent + item * this.muovipos);
                     }
                     else
                     {
-                        g.setColor(4292730333u);
+                        g.setColor(0xFFDDDDDDu);
                         font.getFont("f_menu").drawstring(g, this.theMenu[item] + suffix, (width - font.getFont("f_menu").stringWidth(this.theMenu[item] + suffix)) / 2, textindent + item * this.muovipos);
                     }
-                    g.setColor(4278190080u);
+                    g.setColor(0xFF000000u);
                 }
                 if (this.muovipos < lineHeight)
                 {
@@ -591,17 +590,17 @@ namespace com.RP.gui
                 // Cards from the selected one onward shrink as 1/(n+1). The selected card is 1.0
                 // and alpha 255, the next 0.5 and 127, then 0.333 and 85. Each card steps right by
                 // 3/4 of the previous card's scaled width, so the cards overlap.
-                float[,] array = new float[this.stages.Length - this.stagesIdx, 5];
+                float[,] cards = new float[this.stages.Length - this.stagesIdx, 5];
                 for (int stage = this.stagesIdx; stage < this.stages.Length; stage++)
                 {
                     float scale = 1f / (stage - this.stagesIdx + 1f);
                     byte alpha = (byte)(255f * scale);
                     int posY = height / 2 - (int)(this.stages[stage].getHeight() * scale) / 2;
-                    array[stage - this.stagesIdx, 0] = posX;
-                    array[stage - this.stagesIdx, 1] = posY;
-                    array[stage - this.stagesIdx, 2] = scale;
-                    array[stage - this.stagesIdx, 3] = alpha;
-                    array[stage - this.stagesIdx, 4] = stage;
+                    cards[stage - this.stagesIdx, 0] = posX;
+                    cards[stage - this.stagesIdx, 1] = posY;
+                    cards[stage - this.stagesIdx, 2] = scale;
+                    cards[stage - this.stagesIdx, 3] = alpha;
+                    cards[stage - this.stagesIdx, 4] = stage;
                     posX += (int)(this.stages[stage].getWidth() * scale) / 4 * 3;
                 }
                 // isunlocked is refreshed only while the stage carousel is painted. The select
@@ -616,12 +615,12 @@ namespace com.RP.gui
                 }
                 // Cards are drawn from the farthest back to the selected one. This keeps the
                 // larger, nearer cards on top of the smaller ones they overlap.
-                for (int row = array.GetLength(0) - 1; row >= 0; row--)
+                for (int row = cards.GetLength(0) - 1; row >= 0; row--)
                 {
-                    g.drawImage(this.stages[(int)array[row, 4]], (int)array[row, 0], (int)array[row, 1], 20, 0, 0.0f, Vector2.Zero, array[row, 2], (byte)array[row, 3]);
-                    if (array[row, 4] > unlockedStage)
+                    g.drawImage(this.stages[(int)cards[row, 4]], (int)cards[row, 0], (int)cards[row, 1], Graphics.TOP | Graphics.LEFT, Sprite.TRANS_NONE, 0.0f, Vector2.Zero, cards[row, 2], (byte)cards[row, 3]);
+                    if (cards[row, 4] > unlockedStage)
                     {
-                        g.drawImage(this.locked, (int)array[row, 0] + 10, (int)array[row, 1] + 15, 20, 0, 0.0f, Vector2.Zero, array[row, 2], (byte)array[row, 3]);
+                        g.drawImage(this.locked, (int)cards[row, 0] + 10, (int)cards[row, 1] + 15, Graphics.TOP | Graphics.LEFT, Sprite.TRANS_NONE, 0.0f, Vector2.Zero, cards[row, 2], (byte)cards[row, 3]);
                     }
                 }
                 string stageTitle = "STAGE " + (this.stagesIdx + 1);
@@ -684,14 +683,14 @@ namespace com.RP.gui
                     this.controls = Image.createImage("controls");
                 }
                 g.setColor(uint.MaxValue);
-                g.drawImage(this.controls, (width - this.controls.getWidth()) / 2, (height - this.controls.getHeight()) / 2, 20);
+                g.drawImage(this.controls, (width - this.controls.getWidth()) / 2, (height - this.controls.getHeight()) / 2, Graphics.TOP | Graphics.LEFT);
                 font.getFont("f_menu_selected").drawstring(g, "CONTROLS", (width - font.getFont("f_menu_selected").stringWidth("CONTROLS")) / 2, (height - this.controls.getHeight()) / 2 + 70);
                 font.getFont("nsfont").drawstring(g, "~ close", width - 180, height - 70);
             }
             if (this.showGMG)
             {
                 g.setColor(uint.MaxValue);
-                g.drawImage(this.getmoregames, 0, 0, 20);
+                g.drawImage(this.getmoregames, 0, 0, Graphics.TOP | Graphics.LEFT);
                 font.getFont("nsfont").drawstring(g, "~ close", 80, height - 70);
             }
             // The same bloom index to label mapping is used by the options menu.
@@ -774,10 +773,10 @@ namespace com.RP.gui
                 message.userinput(code);
                 return;
             }
-            int num = this.theMenu.Length;
+            int itemCount = this.theMenu.Length;
             // In the full version the last main-menu entry is relabelled. Because mainMenu is
             // static, the new label also stays for later visits.
-            if (this.menumode == 0 && !gamecanvas.isTrial )
+            if (this.menumode == MAINMENUMODE && !gamecanvas.isTrial )
             {
                 this.theMenu[8] = "Get More Games";
             }
@@ -788,9 +787,9 @@ namespace com.RP.gui
                 gs.playSoundFX(1);
                 this.showControls = false;
                 this.showGMG = false;
-                if (this.menumode == 3)
+                if (this.menumode == STAGESMENUMODE)
                 {
-                    this.init(0, this.menumode);
+                    this.init(MAINMENUMODE, this.menumode);
                 }
             }
             // While an overlay is shown, every key except B is ignored.
@@ -804,14 +803,14 @@ namespace com.RP.gui
                 gs.playSoundFX(1);
                 switch (this.menumode)
                 {
-                    case 0:
+                    case MAINMENUMODE:
                         if (this.menuIdx == 0)
                         {
                             this.newGame(0, 0, false);
                         }
                         if (this.menuIdx == 1)
                         {
-                            this.init(4, this.menumode);
+                            this.init(SINGLEMENUMODE, this.menumode);
                         }
                         if (this.menuIdx == 2)
                         {
@@ -820,7 +819,7 @@ namespace com.RP.gui
                             if (this.canvas.isPADconnected(1))
                             {
                                 this.gamemode = 1;
-                                this.init(5, this.menumode);
+                                this.init(MULTIMENUMODE, this.menumode);
                             }
                             else if (message == null)
                             {
@@ -830,7 +829,7 @@ namespace com.RP.gui
                         }
                         if (this.menuIdx == 3)
                         {
-                            this.init(2, this.menumode);
+                            this.init(OPTIONMENUMODE, this.menumode);
                         }
                         if (this.menuIdx == 4)
                         {
@@ -856,27 +855,27 @@ namespace com.RP.gui
                             hallOfFame += "#^:^c:CLASSIC ^c:MODE#";
                             for (int level = 0; level < this.canvas.STAGERECORD[0].Length; level++)
                             {
-                                hallOfFame = string.Concat(new object[] { hallOfFame, "Stage ", level + 1, ": ", this.canvas.STAGERECORD[0][level], "#" });
+                                hallOfFame += "Stage " + (level + 1) + ": " + this.canvas.STAGERECORD[0][level] + "#";
                             }
                             hallOfFame += "#^:^c:CLASSIC ^c:CoOp ^c:MODE#";
                             for (int level = 0; level < this.canvas.STAGERECORD[1].Length; level++)
                             {
-                                hallOfFame = string.Concat(new object[] { hallOfFame, "Stage ", level + 1, ": ", this.canvas.STAGERECORD[1][level], "#" });
+                                hallOfFame += "Stage " + (level + 1) + ": " + this.canvas.STAGERECORD[1][level] + "#";
                             }
                             hallOfFame += "#^:^c:ZEN ^c:MODE#";
                             for (int level = 0; level < this.canvas.STAGERECORD[2].Length; level++)
                             {
-                                hallOfFame = string.Concat(new object[] { hallOfFame, "Stage ", level + 1, ": ", this.canvas.STAGERECORD[2][level], "%#" });
+                                hallOfFame += "Stage " + (level + 1) + ": " + this.canvas.STAGERECORD[2][level] + "%#";
                             }
                             hallOfFame += "#^:^c:ZEN ^c:CoOp ^c:MODE#";
                             for (int level = 0; level < this.canvas.STAGERECORD[3].Length; level++)
                             {
-                                hallOfFame = string.Concat(new object[] { hallOfFame, "Stage ", level + 1, ": ", this.canvas.STAGERECORD[3][level], "%#" });
+                                hallOfFame += "Stage " + (level + 1) + ": " + this.canvas.STAGERECORD[3][level] + "%#";
                             }
                             hallOfFame += "#^:^c:4EVER ^c:MODE#";
                             for (int level = 0; level < this.canvas.STAGERECORD[4].Length; level++)
                             {
-                                hallOfFame = string.Concat(new object[] { hallOfFame, "Stage ", level + 1, ": ", this.canvas.STAGERECORD[4][level], " rows#" });
+                                hallOfFame += "Stage " + (level + 1) + ": " + this.canvas.STAGERECORD[4][level] + " rows#";
                             }
                             hallOfFame += "#^:^c:BIPOLAR ^c:MODE#";
                             int pointsSum = 0;
@@ -895,7 +894,7 @@ namespace com.RP.gui
                             }
                             // The same zero guard applies here. The average is integer division,
                             // so it is rounded down.
-                            hallOfFame = string.Concat(new object[] { hallOfFame, "Average Bipolarity# ^b:", levelsPlayed, " level(s) played: ^a:", pointsSum / levelsPlayed, "%#" });
+                            hallOfFame += "Average Bipolarity# ^b:" + levelsPlayed + " level(s) played: ^a:" + pointsSum / levelsPlayed + "%#";
                             message = new messagebox(hallOfFame, width / 4, height / 10, boxWidth, boxHeight, 4, 6, font.getFont("nsfont"), mbstyle);
                         }
                         // In the full version this item opens the more-games screen. In the trial
@@ -903,7 +902,7 @@ namespace com.RP.gui
                         // is not already visible. Otherwise it shows the profile message.
                         if (this.menuIdx == 8)
                         {
-                            if (this.menumode == 0 && !gamecanvas.isTrial)
+                            if (this.menumode == MAINMENUMODE && !gamecanvas.isTrial)
                             {
                                 this.showGMG = true;
                                 return;
@@ -922,7 +921,7 @@ namespace com.RP.gui
                             }
                         }
                         break;
-                    case 1:
+                    case PAUSEMENUMODE:
                         if (this.menuIdx == 0)
                         {
                             // Resume hides the menu before handing control back to the game.
@@ -931,7 +930,7 @@ namespace com.RP.gui
                         }
                         if (this.menuIdx == 1)
                         {
-                            this.init(2, this.menumode);
+                            this.init(OPTIONMENUMODE, this.menumode);
                         }
                         if (this.menuIdx == 2)
                         {
@@ -944,11 +943,11 @@ namespace com.RP.gui
                             this.newGame(this.canvas.GameMode, this.canvas.thelevel, false);
                         }
                         break;
-                    case 4:
+                    case SINGLEMENUMODE:
                         if (this.menuIdx == 0)
                         {
                             this.gamemode = 0;
-                            this.init(3, this.menumode);
+                            this.init(STAGESMENUMODE, this.menumode);
                         }
                         if (this.menuIdx == 1)
                         {
@@ -961,19 +960,19 @@ namespace com.RP.gui
                         if (this.menuIdx == 3)
                         {
                             this.gamemode = 6;
-                            this.init(3, this.menumode);
+                            this.init(STAGESMENUMODE, this.menumode);
                         }
                         if (this.menuIdx == 4)
                         {
                             // Back returns to the menu recorded on entry, and clears comingfrom.
-                            this.init(this.comingfrom, -1);
+                            this.init(this.comingfrom, NULLMENU);
                         }
                         break;
-                    case 5:
+                    case MULTIMENUMODE:
                         if (this.menuIdx == 0)
                         {
                             this.gamemode = 1;
-                            this.init(3, this.menumode);
+                            this.init(STAGESMENUMODE, this.menumode);
                         }
                         if (this.menuIdx == 1)
                         {
@@ -981,13 +980,13 @@ namespace com.RP.gui
                         }
                         if (this.menuIdx == 2)
                         {
-                            this.init(this.comingfrom, -1);
+                            this.init(this.comingfrom, NULLMENU);
                         }
                         break;
-                    case 2:
+                    case OPTIONMENUMODE:
                         if (this.menuIdx == 0)
                         {
-                            this.init(this.comingfrom, -1);
+                            this.init(this.comingfrom, NULLMENU);
                         }
                         if (this.menuIdx == 1)
                         {
@@ -1054,7 +1053,7 @@ namespace com.RP.gui
                             }
                         }
                         break;
-                    case 3:
+                    case STAGESMENUMODE:
                         if (this.isunlocked)
                         {
                             // Each stage covers five levels, so stage index 2 starts at level 10.
@@ -1092,7 +1091,7 @@ namespace com.RP.gui
                 gs.playSoundFX(0);
                 this.menuIdx--;
             }
-            else if ((Players.P[0].inputStatus.keyState & GameCanvas.DOWN_PRESSED) != 0 && this.menuIdx + 1 < num)
+            else if ((Players.P[0].inputStatus.keyState & GameCanvas.DOWN_PRESSED) != 0 && this.menuIdx + 1 < itemCount)
             {
                 gs.playSoundFX(0);
                 this.menuIdx++;
