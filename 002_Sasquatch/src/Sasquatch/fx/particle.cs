@@ -87,7 +87,7 @@ namespace Sasquatch.fx
         public void paint(Graphics g, Image[] pics)
         {
 				 // color indexes pics; the position is truncated toward zero.
-				 g.drawImage(pics[color], (int)startX, (int)startY, 20 /* TOP | LEFT */);
+				 g.drawImage(pics[color], (int)startX, (int)startY, Graphics.TOP | Graphics.LEFT);
 				
 			
 

@@ -117,8 +117,7 @@ namespace javax.microedition.lcdui.game
 		{
 			// Converts the frame rate to a fixed step. For example, an FPS of 30 gives about 33.3
 			// ms.
-			TimeSpan ttt = TimeSpan.FromMilliseconds(1000.0 / GameConstants.FPS);
-			game.TargetElapsedTime = ttt;
+			game.TargetElapsedTime = TimeSpan.FromMilliseconds(1000.0 / GameConstants.FPS);
 			// Each new canvas clears the join list. The foundP flags belong to the instance and
 			// start false, so players must join again.
 			P = new List<PlayerIndex>();

@@ -370,9 +370,7 @@ namespace javax.microedition.lcdui.game
 
         public void Rotate(float degree)
         {
-            var a = this.rotation;
-            a += degree;
-            this.setRotation(a);
+            this.setRotation(this.rotation + degree);
         }
 
         public void setRotation(float degree)
@@ -530,11 +528,11 @@ namespace javax.microedition.lcdui.game
                     // Frame grid for the unsliced path. For a 128-wide sheet of 32-wide frames,
                     // frame 5 sits at column 1, row 1, and the whole sheet is drawn shifted by
                     // (-32,-32) under a clip of one frame.
-                    int imgWidth = pic.getWidth() / rawWidth;
-                    int imgHeight = pic.getHeight() / rawHeight;
+                    int sheetColumns = pic.getWidth() / rawWidth;
+                    int sheetRows = pic.getHeight() / rawHeight;
 
-                    int column = currentframe % imgWidth;
-                    int row = currentframe / imgWidth;
+                    int column = currentframe % sheetColumns;
+                    int row = currentframe / sheetColumns;
 
                     int offX = -rawWidth * column;
                     int offY = -rawHeight * row;
@@ -561,8 +559,8 @@ namespace javax.microedition.lcdui.game
                                     // The elapsed/TRAIL_MS division is done on integers, so the
                                     // factor stays 1 until the entry reaches TRAIL_MS. With
                                     // AlphaFactor 255 each ghost draws at alpha 76.
-                                    byte val2 = (byte)(AlphaFactor * 0.3f * (1 - ((java.lang.system.currentTimeMillis() - data[3]) / TRAIL_MS)));
-                                    g.drawImage(pics[(int)data[0]], (int)data[1], (int)data[2], Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, val2);
+                                    byte ghostAlpha = (byte)(AlphaFactor * 0.3f * (1 - ((java.lang.system.currentTimeMillis() - data[3]) / TRAIL_MS)));
+                                    g.drawImage(pics[(int)data[0]], (int)data[1], (int)data[2], Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, ghostAlpha);
                                     if (data[3] + TRAIL_MS < java.lang.system.currentTimeMillis())
                                         trails.removeElement(data);
                                 }
@@ -579,15 +577,15 @@ namespace javax.microedition.lcdui.game
                             if (trails != null)
                             {
                                 int k = 0;
-                                Microsoft.Xna.Framework.Vector2[] mataditos = new Microsoft.Xna.Framework.Vector2[ltrails2.Count + 1];
+                                Microsoft.Xna.Framework.Vector2[] trailPoints = new Microsoft.Xna.Framework.Vector2[ltrails2.Count + 1];
                                 foreach (long[] data in ltrails2)
                                 {
-                                    mataditos[k] = new Microsoft.Xna.Framework.Vector2(data[1], data[2]);
+                                    trailPoints[k] = new Microsoft.Xna.Framework.Vector2(data[1], data[2]);
                                     if (data[3] + TRAIL_MS < java.lang.system.currentTimeMillis())
                                         trails.removeElement(data);
                                     k++;
                                 }
-                                mataditos[k] = new Microsoft.Xna.Framework.Vector2((float)getX(), (float)getY());
+                                trailPoints[k] = new Microsoft.Xna.Framework.Vector2((float)getX(), (float)getY());
                                 g.setBlendMode(Graphics.BLEND_ADDITIVE);
                                 // Needs at least five stored positions. The curve runs from the
                                 // oldest point through the middle one to the current position,
@@ -600,13 +598,13 @@ namespace javax.microedition.lcdui.game
                                     for (float a = 0.0f; a <= 1.1; a += 0.05f)
                                     {
                                         var smoothpoint = Microsoft.Xna.Framework.Vector2.CatmullRom(
-                                           mataditos[0],                    //prev
-                                         mataditos[(int)Math.Ceiling(k / 2.0)],   //actual
-                                         mataditos[k],  //next
-                                          mataditos[k],   //double next (gives challenge)
+                                           trailPoints[0],                    //prev
+                                         trailPoints[(int)Math.Ceiling(k / 2.0)],   //actual
+                                         trailPoints[k],  //next
+                                          trailPoints[k],   //double next (gives challenge)
                                            a);
-                                        byte val2 = (byte)(AlphaFactor * 0.4f * a);
-                                        g.drawImage(pics[currentframe], (int)smoothpoint.X, (int)smoothpoint.Y, Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, val2);
+                                        byte stampAlpha = (byte)(AlphaFactor * 0.4f * a);
+                                        g.drawImage(pics[currentframe], (int)smoothpoint.X, (int)smoothpoint.Y, Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, stampAlpha);
                                     }
                                 }
                                 g.setBlendMode(Graphics.BLEND_ALPHABLEND);
@@ -623,15 +621,15 @@ namespace javax.microedition.lcdui.game
                             if (trails != null)
                             {
                                 int k2 = 0;
-                                Microsoft.Xna.Framework.Vector2[] mataditos2 = new Microsoft.Xna.Framework.Vector2[ltrails3.Count + 1];
+                                Microsoft.Xna.Framework.Vector2[] lightTrailPoints = new Microsoft.Xna.Framework.Vector2[ltrails3.Count + 1];
                                 foreach (long[] data in ltrails3)
                                 {
-                                    mataditos2[k2] = new Microsoft.Xna.Framework.Vector2(data[1], data[2]);
+                                    lightTrailPoints[k2] = new Microsoft.Xna.Framework.Vector2(data[1], data[2]);
                                     if (data[3] + TRAIL_MS < java.lang.system.currentTimeMillis())
                                         trails.removeElement(data);
                                     k2++;
                                 }
-                                mataditos2[k2] = new Microsoft.Xna.Framework.Vector2((float)getX(), (float)getY());
+                                lightTrailPoints[k2] = new Microsoft.Xna.Framework.Vector2((float)getX(), (float)getY());
                                 g.setBlendMode(Graphics.BLEND_ADDITIVE);
                                 if (k2 > 4)
                                 {
@@ -640,13 +638,13 @@ namespace javax.microedition.lcdui.game
                                     for (float a = 0.0f; a <= 1.1; a += 0.1f)
                                     {
                                         var smoothpoint = Microsoft.Xna.Framework.Vector2.CatmullRom(
-                                           mataditos2[0],                    //prev
-                                         mataditos2[(int)Math.Ceiling(k2 / 2.0)],   //actual
-                                         mataditos2[k2],  //next
-                                          mataditos2[k2],   //double next (gives challenge)
+                                           lightTrailPoints[0],                    //prev
+                                         lightTrailPoints[(int)Math.Ceiling(k2 / 2.0)],   //actual
+                                         lightTrailPoints[k2],  //next
+                                          lightTrailPoints[k2],   //double next (gives challenge)
                                            a);
-                                        byte val2 = (byte)(AlphaFactor * 0.1f * a);
-                                        g.drawImage(pics[currentframe], (int)smoothpoint.X, (int)smoothpoint.Y, Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, val2);
+                                        byte stampAlpha = (byte)(AlphaFactor * 0.1f * a);
+                                        g.drawImage(pics[currentframe], (int)smoothpoint.X, (int)smoothpoint.Y, Graphics.TOP | Graphics.LEFT, transform, getRotation(false), ReferencePixel, ZoomFactor, stampAlpha);
                                     }
                                 }
                                 g.setBlendMode(Graphics.BLEND_ALPHABLEND);
@@ -847,8 +845,7 @@ namespace javax.microedition.lcdui.game
                     for (int j = topTileY; j <= bottomTileY; j++)
                         if (i >= 0 && i < t.getColumns() && j >= 0 && j < t.getRows() && t.getCell(i, j) != 0)
                         {
-                            bool collision = getCollisionRectangle(true).Intersects(new Microsoft.Xna.Framework.Rectangle((int)t.getX() + i * t.getCellWidth(), (int)t.getY() + j * t.getCellHeight(), t.getCellWidth(), t.getCellHeight()));
-                            if (collision)
+                            if (getCollisionRectangle(true).Intersects(new Microsoft.Xna.Framework.Rectangle((int)t.getX() + i * t.getCellWidth(), (int)t.getY() + j * t.getCellHeight(), t.getCellWidth(), t.getCellHeight())))
                             {
                                 C.collides = true;
                                 return C;
@@ -910,7 +907,7 @@ namespace javax.microedition.lcdui.game
                                      Microsoft.Xna.Framework.Graphics.Color[] dataB, Microsoft.Xna.Framework.Graphics.Color color, bool fast)
         {
             collisionInfo C = new collisionInfo();
-            int numberofRows = 0;
+            int hitPixels = 0;
             averageIntersectionPoint = Microsoft.Xna.Framework.Vector2.Zero;
             Microsoft.Xna.Framework.Rectangle bounds = getCollisionRectangle(true);
             var centerOfElement = new Microsoft.Xna.Framework.Vector2(bounds.Center.X, bounds.Center.Y);
@@ -964,13 +961,13 @@ namespace javax.microedition.lcdui.game
                                 var inside = Microsoft.Xna.Framework.Vector2.Transform(new Microsoft.Xna.Framework.Vector2(xA, yA), transformA);
                                 poin.Add(inside);
                                 averageIntersectionPoint += inside;
-                                numberofRows++;
+                                hitPixels++;
 
                                 if (fast)
                                 {
-                                    var result0 = Microsoft.Xna.Framework.Vector2.Subtract(centerOfElement, averageIntersectionPoint / numberofRows);
-                                    result0.Normalize();
-                                    return new collisionInfo() { collides = true, position = inside, normal = result0, quantity = numberofRows };
+                                    var fastNormal = Microsoft.Xna.Framework.Vector2.Subtract(centerOfElement, averageIntersectionPoint / hitPixels);
+                                    fastNormal.Normalize();
+                                    return new collisionInfo() { collides = true, position = inside, normal = fastNormal, quantity = hitPixels };
                                 }
                             }
                         }
@@ -981,13 +978,13 @@ namespace javax.microedition.lcdui.game
                 // Move to the next pixel in the column
                 yPosInB += stepY;
             }
-            if (numberofRows > 0)
+            if (hitPixels > 0)
             {
-                averageIntersectionPoint /= numberofRows;
+                averageIntersectionPoint /= hitPixels;
                 Microsoft.Xna.Framework.Vector2 normal;
                 // A single hit has no extent, so the normal points from that point back toward the
                 // sprite centre.
-                if (numberofRows == 1)
+                if (hitPixels == 1)
                 {
                     normal = Microsoft.Xna.Framework.Vector2.Subtract(centerOfElement, averageIntersectionPoint);
                     normal.Normalize();
@@ -1010,7 +1007,7 @@ namespace javax.microedition.lcdui.game
                 C.collides = true;
                 C.position = averageIntersectionPoint;
                 C.normal = normal;
-                C.quantity = numberofRows;
+                C.quantity = hitPixels;
                 return C;
             }
 
@@ -1243,7 +1240,7 @@ namespace javax.microedition.lcdui.game
 
         public void prevFrame()
         {
-            currentFrameIndex = --currentFrameIndex;
+            currentFrameIndex--;
             if (currentFrameIndex < 0)
             {
                 currentFrameIndex = getFrameSequenceLength() - 1;
@@ -1325,10 +1322,10 @@ namespace javax.microedition.lcdui.game
             {
                 if (sprite != null && !Equals(sprite) && !sprite.isEnabledSpritesCollision())
                 {
-                    collisionInfo i = new collisionInfo();
-                    i.collides = false;
-                    i.obj = sprite;
-                    lastObjectCollisionInfo.Add(i);
+                    collisionInfo info = new collisionInfo();
+                    info.collides = false;
+                    info.obj = sprite;
+                    lastObjectCollisionInfo.Add(info);
                 }
                 if (sprite != null && !Equals(sprite))
                 {

@@ -218,14 +218,14 @@ namespace javax.microedition.lcdui.game
                         deltaX = this.startCol * cellWidth + (int)preX;
                         deltaY = startRow * (cellHeight - overlap) + (int)preY;
 
-                        int bb = g.getClipX(), br = g.getClipY(), bw = g.getClipWidth(), by = g.getClipHeight();
+                        int oldx = g.getClipX(), oldy = g.getClipY(), oldw = g.getClipWidth(), oldh = g.getClipHeight();
 
                         if (tile != 0 && priority[w, h + 1] == 1)
                         {
                             g.clipRect(myx + deltaX, myy + deltaY, cellWidth, cellHeight);
-                            g.drawImage(this.tiles, myx - x * cellWidth + deltaX, myy - y * cellHeight + deltaY, 20);
+                            g.drawImage(this.tiles, myx - x * cellWidth + deltaX, myy - y * cellHeight + deltaY, Graphics.TOP | Graphics.LEFT);
                         }
-                        g.setClip(bb, br, bw, by); 
+                        g.setClip(oldx, oldy, oldw, oldh); 
                     }
                     tile = grid[w, h];
 
@@ -273,7 +273,7 @@ namespace javax.microedition.lcdui.game
                         // Clips to one cell, then shifts the whole sheet so only the wanted tile
                         // shows in it.
                         g.clipRect(xclip + deltaX, yclip + deltaY, cellWidth, cellHeight);
-                        g.drawImage(this.tiles, xclip - tilesX * cellWidth + deltaX, yclip - tilesY * cellHeight + deltaY, 20);
+                        g.drawImage(this.tiles, xclip - tilesX * cellWidth + deltaX, yclip - tilesY * cellHeight + deltaY, Graphics.TOP | Graphics.LEFT);
                     }
                     g.setClip(clipx, clipy, clipwidth, clipheight);    
 
@@ -402,11 +402,11 @@ namespace javax.microedition.lcdui.game
             id -= 1;
             // The tile's rows are copied from its place in the sheet; an empty cell (id -1) stays
             // transparent.
-            Color[] g = new Color[cellHeight * cellWidth];
+            Color[] pixels = new Color[cellHeight * cellWidth];
             int sheetColumns = this.tiles.getWidth() / cellWidth;
             for (int y = 0; id >= 0 && y < cellHeight; y++)
-                Array.Copy(colordata, ((id / sheetColumns) * cellHeight + y) * this.tiles.getWidth() + (id % sheetColumns) * cellWidth, g, y * cellWidth, cellWidth);
-            return g;
+                Array.Copy(colordata, ((id / sheetColumns) * cellHeight + y) * this.tiles.getWidth() + (id % sheetColumns) * cellWidth, pixels, y * cellWidth, cellWidth);
+            return pixels;
         }
        }
 }
