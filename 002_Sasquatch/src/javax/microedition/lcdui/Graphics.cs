@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework.Audio;
 
 using Sasquatch.helpers;
 using Sasquatch.fx;
+using javax.microedition.lcdui.game;
 namespace javax.microedition.lcdui
 {
     public class Graphics : GraphicsDeviceManager
@@ -213,11 +214,11 @@ namespace javax.microedition.lcdui
             // The shadow colour is grey 32, with alpha 160 scaled by GlobalALPHA.
             OMBRA = new Color(32, 32, 32, (byte)(160f * GlobalALPHA));
             // GlobalALPHA is kept in 0..1, so the byte casts do not overflow.
-            byte aR = (byte)(ALPHA * GlobalALPHA);
-            byte bR = (byte)((COLOR & 0xFF0000) / 0x10000);
-            byte cR = (byte)((COLOR & 0xFF00) / 0x100);
-            byte dR = (byte)((COLOR & 0xFF));
-            theColor = new Color(bR, cR, dR, aR);
+            byte alpha = (byte)(ALPHA * GlobalALPHA);
+            byte red = (byte)((COLOR & 0xFF0000) / 0x10000);
+            byte green = (byte)((COLOR & 0xFF00) / 0x100);
+            byte blue = (byte)((COLOR & 0xFF));
+            theColor = new Color(red, green, blue, alpha);
         }
 
         public uint getColor() 
@@ -427,26 +428,25 @@ namespace javax.microedition.lcdui
             ZoomFactor = ZoomFactor + globalZoom - 1f;
             float rotation = MathHelper.ToRadians(rot);
             SpriteEffects spriteTransformation = SpriteEffects.None;
-            Color theColor2;
-            theColor2 = new Color(theColor.R, theColor.G, theColor.B, (byte)(alpha * GlobalALPHA));
+            Color drawColor = new Color(theColor.R, theColor.G, theColor.B, (byte)(alpha * GlobalALPHA));
 
             // The shadow is grey 64, with alpha 120 scaled by GlobalALPHA.
             Color Shadow = new Color(64, 64, 64, (byte)((120 * GlobalALPHA)));
 
-            // Only transformation codes 1, 2, 3 and 6 are mapped; every other value draws
-            // unflipped.
+            // Only TRANS_ROT180, TRANS_ROT270, TRANS_MIRROR and TRANS_MIRROR_ROT180 are mapped;
+            // every other value draws unflipped.
             switch (transformation)
             {
-                case 3:
+                case Sprite.TRANS_ROT180:
                     spriteTransformation = SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically;
                     break;
-                case 6:
+                case Sprite.TRANS_ROT270:
                     spriteTransformation = SpriteEffects.None;
                     break;
-                case 2:
+                case Sprite.TRANS_MIRROR:
                     spriteTransformation = SpriteEffects.FlipHorizontally;
                     break;
-                case 1:
+                case Sprite.TRANS_MIRROR_ROT180:
                     spriteTransformation = SpriteEffects.FlipVertically;
                     break;
             }
@@ -479,20 +479,20 @@ namespace javax.microedition.lcdui
 
             Rectangle.Intersect(ref clippato, ref cliprect, out clippato);
             clippato.Offset(-x + (int)refP.X, -y + (int)refP.Y);
-            Vector2 shadowPos = new Vector2(x, y);            
-            Vector2 pos = new Vector2(x + 4, y + 4);
+            Vector2 drawPos = new Vector2(x, y);            
+            Vector2 shadowPos = new Vector2(x + 4, y + 4);
             if (SHADOW)
-                spriteBatch.Draw(texture, pos, clippato, Shadow, rotation, refP, ZoomFactor, spriteTransformation, 0);
+                spriteBatch.Draw(texture, shadowPos, clippato, Shadow, rotation, refP, ZoomFactor, spriteTransformation, 0);
                 
-            Vector2 wheretoDraw = new Vector2();
+            Vector2 drawOrigin = new Vector2();
 
-            wheretoDraw.X = refP.X;
-            wheretoDraw.Y = refP.Y;
+            drawOrigin.X = refP.X;
+            drawOrigin.Y = refP.Y;
 
             // Starting the draw at the clipped source origin keeps the visible part in its
             // original screen position after trimming.
-            shadowPos.X += clippato.X;
-            shadowPos.Y += clippato.Y;
+            drawPos.X += clippato.X;
+            drawPos.Y += clippato.Y;
 
             if (activateMask && MaskingTexture != null)
             {
@@ -520,7 +520,7 @@ namespace javax.microedition.lcdui
             
 
             if (fx == null && !activateMask)
-                spriteBatch.Draw(texture, shadowPos, clippato, theColor2, rotation, wheretoDraw, ZoomFactor, spriteTransformation, 0);
+                spriteBatch.Draw(texture, drawPos, clippato, drawColor, rotation, drawOrigin, ZoomFactor, spriteTransformation, 0);
             else
             {
                 //salviamo lo stato attivo (gestione ZZZZOOOMMMOOOODDDD)
@@ -537,8 +537,7 @@ namespace javax.microedition.lcdui
 
                 spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable = true;
                 
-                Rectangle origin = cliprect;
-                spriteBatch.GraphicsDevice.ScissorRectangle = origin;
+                spriteBatch.GraphicsDevice.ScissorRectangle = cliprect;
 
                 spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable = true;          // enable transparency
                 spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable = true;
@@ -567,7 +566,7 @@ namespace javax.microedition.lcdui
                         if (activateMask)
                             maskFx.CurrentTechnique.Passes[j].Begin();
 
-                        spriteBatch.Draw(texture, shadowPos, clippato, theColor2, rotation, wheretoDraw, ZoomFactor, spriteTransformation, 0);
+                        spriteBatch.Draw(texture, drawPos, clippato, drawColor, rotation, drawOrigin, ZoomFactor, spriteTransformation, 0);
 
                         if (activateMask)
                             maskFx.CurrentTechnique.Passes[j].End();
@@ -685,9 +684,9 @@ namespace javax.microedition.lcdui
             if (fx == null)
                 fx = dummyFx;
 
-            Rectangle cliprect = new Rectangle(x, y, w, h);
+            Rectangle area = new Rectangle(x, y, w, h);
             
-            spriteBatch.Draw(dummyRect, cliprect, theColor);
+            spriteBatch.Draw(dummyRect, area, theColor);
         }
         
         /// <summary>
@@ -750,17 +749,17 @@ namespace javax.microedition.lcdui
 
         public void DoDrawRoundRect(int x, int y, int w, int h, int r1, int r2, Rectangle cliprect)
         {
-            byte aC = ALPHA;
-            byte bC = (byte)((COLOR & 0xFF0000) / 0x10000);
-            byte cC = (byte)((COLOR & 0xFF00) / 0x100);
-            byte dC = (byte)((COLOR & 0xFF));
+            byte alpha = ALPHA;
+            byte red = (byte)((COLOR & 0xFF0000) / 0x10000);
+            byte green = (byte)((COLOR & 0xFF00) / 0x100);
+            byte blue = (byte)((COLOR & 0xFF));
             Rectangle limits = new Rectangle(x, y, w, h);
 
             Geom2dFx.Begin();
-            Geom2dFx.Parameters["r"].SetValue(bC / 255f);
-            Geom2dFx.Parameters["g"].SetValue(cC / 255f);
-            Geom2dFx.Parameters["b"].SetValue(dC / 255f);
-            Geom2dFx.Parameters["a"].SetValue(aC / 255f);
+            Geom2dFx.Parameters["r"].SetValue(red / 255f);
+            Geom2dFx.Parameters["g"].SetValue(green / 255f);
+            Geom2dFx.Parameters["b"].SetValue(blue / 255f);
+            Geom2dFx.Parameters["a"].SetValue(alpha / 255f);
 
             // The rectangle is passed to the shader as fractions of the screen, with w and h
             // carrying the right and bottom edges rather than sizes. For example x=160, w=80 on a
@@ -1029,7 +1028,7 @@ namespace javax.microedition.lcdui
             spriteBatch.Draw(renderBufferTexture[buffer2use-1], new Vector2(origx, origy), null, paintingColor, rot, ori, 1f, spriteTransformation, 0);
             
             Vector2 zoompos = new Vector2();
-            Vector2 origpos = new Vector2(origx + 10, origy + 10);
+            Vector2 shadowPos = new Vector2(origx + 10, origy + 10);
 
             if (SHADOW)
             {
@@ -1037,7 +1036,7 @@ namespace javax.microedition.lcdui
                 // example a width of 320 at zoom 1.5 moves the origin by 80.
                 zoompos.X = ori.X - theTexturearea.X + theTexturearea.Width * (ZoomFactor - 1) / 2f;
                 zoompos.Y = ori.Y - theTexturearea.Y + theTexturearea.Height * (ZoomFactor - 1) / 2f;
-                spriteBatch.Draw(renderBufferTexture[buffer2use], origpos, theTexturearea, shadgColor, rot, zoompos, ZoomFactor, spriteTransformation, 0);
+                spriteBatch.Draw(renderBufferTexture[buffer2use], shadowPos, theTexturearea, shadgColor, rot, zoompos, ZoomFactor, spriteTransformation, 0);
             }
             
             zoompos.X = ori.X - theTexturearea.X + theTexturearea.Width * (ZoomFactor - 1) / 2f;

@@ -222,8 +222,7 @@ namespace javax.microedition.media
 
          public static void start(string sd)
         {
-            // 0 is OVERLAP.
-            start(sd,0);          
+            start(sd,OVERLAP);          
         }
         private static Cue ThemeCue;
          public static void startTheme(string sd)
