@@ -97,8 +97,8 @@ namespace com.RP.gui
             textshadow_dist = 2;
             // Width is rounded down to a whole number of frame tiles so the top and bottom borders
             // fit exactly; for example a width of 200 with 16-pixel tiles becomes 12 * 16 = 192.
-            int wm = (boxw / corniceup.getWidth());
-            boxw = wm * corniceup.getWidth();
+            int tileCount = boxw / corniceup.getWidth();
+            boxw = tileCount * corniceup.getWidth();
             boxFont = f;
             boxLeft = left;
             boxTop = top;
@@ -254,11 +254,11 @@ namespace com.RP.gui
             }
 
         }
-        public void setVisibility(bool hide)
+        public void setVisibility(bool visible)
         {
             // True reopens the box. hide is cleared so paint draws again, and the pop-in animation
             // restarts from the current size.
-            in_out = hide;
+            in_out = visible;
 
             if (in_out)
             {
@@ -313,17 +313,17 @@ into the word list, starting at index.
 
         private void trimTosize(String t, int index)
         {
-            int index2 = 0;
-            int st2;
+            int chunkWidth = 0;
+            int insertAt;
             String tmp = "";
 
-            st2 = index;
+            insertAt = index;
 
             for (int i = 0; i < t.Length; i++)
             {
                 if (t.ToCharArray()[i] != '^')
                 {
-                    index2 += boxFont.charWidth(t.ToCharArray()[i]);
+                    chunkWidth += boxFont.charWidth(t.ToCharArray()[i]);
                     tmp += t.ToCharArray()[i];
                 }
                 else
@@ -341,20 +341,20 @@ into the word list, starting at index.
 
                 // A chunk is cut once it reaches the inner width less room for three dots. The
                 // first chunk replaces the word at index and later chunks are inserted after it.
-                if (index2 >= (boxW - borderH * 2 - boxFont.charWidth('.') * 3))
+                if (chunkWidth >= (boxW - borderH * 2 - boxFont.charWidth('.') * 3))
                 {
 
 
-                    if (index == st2)
+                    if (index == insertAt)
                     {
-                        words.setElementAt(tmp, st2);
+                        words.setElementAt(tmp, insertAt);
                     }
                     else
                     {
-                        words.insertElementAt(tmp, st2);
+                        words.insertElementAt(tmp, insertAt);
                     }
 
-                    st2++;
+                    insertAt++;
                 }
             }
         }
@@ -518,7 +518,7 @@ into the word list, starting at index.
         //note for boxW, boxH: use odd numbers
         public bool paint(Graphics g)
         {
-            int c1, c3;
+            int midTiles;
 
             if (hide)
             {
@@ -579,7 +579,7 @@ into the word list, starting at index.
 
                 // * CORNICI * //
 
-                c1 = cW / corniceup.getWidth() - 2;
+                midTiles = cW / corniceup.getWidth() - 2;
 
                 if (corniceup != null)
                 {
@@ -588,14 +588,14 @@ into the word list, starting at index.
                     corniceup.setFrame(0);
                     corniceup.paint(g);
 
-                    for (int j = 0; j < c1; j++)
+                    for (int j = 0; j < midTiles; j++)
                     {
                         corniceup.setPosition(boxLeft + (j + 1) * corniceup.getWidth(), boxTop - corniceup.getHeight() + 1);
                         corniceup.setFrame(1);
                         corniceup.paint(g);
                     }
 
-                    corniceup.setPosition(boxLeft + (c1 + 1) * corniceup.getWidth(), boxTop - corniceup.getHeight() + 1);
+                    corniceup.setPosition(boxLeft + (midTiles + 1) * corniceup.getWidth(), boxTop - corniceup.getHeight() + 1);
                     corniceup.setFrame(2);
                     corniceup.paint(g);
                 }
@@ -607,16 +607,16 @@ into the word list, starting at index.
                     cornicedown.setFrame(0);
                     cornicedown.paint(g);
 
-                    for (c3 = 0; c3 < c1; c3++)
+                    for (int j = 0; j < midTiles; j++)
                     {
                         // The bottom tiles are spaced by the top sprite's width, so both strips
                         // must share the same tile width.
-                        cornicedown.setPosition(boxLeft + (c3 + 1) * corniceup.getWidth(), boxTop + cH - 1);
+                        cornicedown.setPosition(boxLeft + (j + 1) * corniceup.getWidth(), boxTop + cH - 1);
                         cornicedown.setFrame(1);
                         cornicedown.paint(g);
                     }
 
-                    cornicedown.setPosition(boxLeft + (c1 + 1) * corniceup.getWidth(), boxTop + cH - 1);
+                    cornicedown.setPosition(boxLeft + (midTiles + 1) * corniceup.getWidth(), boxTop + cH - 1);
                     cornicedown.setFrame(2);
                     cornicedown.paint(g);
                 }
@@ -685,13 +685,13 @@ into the word list, starting at index.
                 curpageIncrement = curPage;
             }
 
-            int c4 = rows.size();
+            int rowCount = rows.size();
 
             int curwidth = 0;
 
             for (int b = 0; b < daLines; b++)
             {
-                if (curpageIncrement + b >= c4)
+                if (curpageIncrement + b >= rowCount)
                 {
                     break;
                 }
@@ -710,25 +710,25 @@ into the word list, starting at index.
 
                 for (int ki = write.Length, i = 0; i < ki; i++)
                 {
-                    char c7 = write.ToCharArray()[i];
+                    char ch = write.ToCharArray()[i];
 
                     // A trailing space ends drawing of the row.
-                    if ((i == ki - 1) && c7 == ' ')
+                    if ((i == ki - 1) && ch == ' ')
                     {
                         break;
                     }
-                    if (c7 == ' ')
+                    if (ch == ' ')
                     {
                         // A space resets the colour, so a colour code applies to one word only.
                         format = textcolor;
-                        curwidth += boxFont.charWidth(c7);
+                        curwidth += boxFont.charWidth(ch);
                         continue;
                     }
-                    else if (c7 == '^')
+                    else if (ch == '^')
                     {
-                        c7 = write.ToCharArray()[i + 1];
+                        ch = write.ToCharArray()[i + 1];
 
-                        switch (c7)
+                        switch (ch)
                         {
                             case 'a':
                                 format = 0xffd07700;
@@ -789,8 +789,8 @@ into the word list, starting at index.
                     }
                     else
                     {
-                        boxFont.drawstring(g, "" + c7, boxLeft + borderH + curwidth + centerthis, boxTop + borderV + lineHeight * b);
-                        curwidth += boxFont.charWidth(c7);
+                        boxFont.drawstring(g, "" + ch, boxLeft + borderH + curwidth + centerthis, boxTop + borderV + lineHeight * b);
+                        curwidth += boxFont.charWidth(ch);
                     }
 
                 }
@@ -805,10 +805,10 @@ into the word list, starting at index.
 
                     // The scroll thumb height is the inner height split by the page count. For
                     // example, 78 / 3 = 26 pixels per page.
-                    c4 = (boxH - borderV * 2) / numpages;
+                    int thumbHeight = (boxH - borderV * 2) / numpages;
 
                     g.setColor(0xff00ff);
-                    g.fillRect(boxLeft + boxW - borderH * 2 + 1, boxTop + borderV + curPage * c4 + 1, borderH * 2 - 2, c4);
+                    g.fillRect(boxLeft + boxW - borderH * 2 + 1, boxTop + borderV + curPage * thumbHeight + 1, borderH * 2 - 2, thumbHeight);
                 }
                 else
                 {
@@ -821,12 +821,12 @@ into the word list, starting at index.
                         // holds that row's width.
                         int spacer = boxFont.charWidth('.');
 
-                        for (int col1 = 0; col1 < curDotNum; col1++)
+                        for (int dot = 0; dot < curDotNum; dot++)
                         {
                             g.setColor(0xffffffff);
-                            // col1 / 4 puts up to four dots in a row, one more every four frames,
+                            // dot / 4 puts up to four dots in a row, one more every four frames,
                             // so they appear to grow.
-                            boxFont.drawstring(g, ".", boxLeft + borderH + curwidth + col1 / 4 * spacer, boxTop + borderV + lineHeight * (daLines - 1));
+                            boxFont.drawstring(g, ".", boxLeft + borderH + curwidth + dot / 4 * spacer, boxTop + borderV + lineHeight * (daLines - 1));
                         }
                     }
 
@@ -855,7 +855,7 @@ into the word list, starting at index.
 
         }
 
-        public void userinput(int kB)
+        public void userinput(int keyCode)
         {
             // Input is ignored while a timeout runs, so timed boxes close only by themselves.
             if (timer > 0)
@@ -863,7 +863,7 @@ into the word list, starting at index.
                 return;
             }
 
-            if ((kB == GameCanvas.FIRE))
+            if ((keyCode == GameCanvas.FIRE))
             {
                 // FIRE on the last page closes the box. Otherwise it turns the page.
                 if (curPage >= numpages - 1)
@@ -878,17 +878,17 @@ into the word list, starting at index.
                 // frame.
                 BRICKS4EVER.gamecanvas.resetKeybuff();
             }
-            else if (kB == GameCanvas.UP)
+            else if (keyCode == GameCanvas.UP)
             {
                 prevPage();
                 BRICKS4EVER.gamecanvas.resetKeybuff();
             }
-            else if (kB == GameCanvas.DOWN)
+            else if (keyCode == GameCanvas.DOWN)
             {
                 nextPage();
                 BRICKS4EVER.gamecanvas.resetKeybuff();
             }
-            else if (kB == GameCanvas.KEY_B)
+            else if (keyCode == GameCanvas.KEY_B)
             {
                 BRICKS4EVER.gamecanvas.resetKeybuff();
                 Close();
