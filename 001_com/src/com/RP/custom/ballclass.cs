@@ -104,7 +104,7 @@ namespace com.RP.custom
         public static void push_Hitted_items(int item)
         {
             if(hitted_items!=null)
-            hitted_items.push((int.Parse("" + item)));
+            hitted_items.push(item);
         }
 
         
@@ -239,13 +239,13 @@ namespace com.RP.custom
 
         public static void addExplosion(int c, int r)
         {
-            int[] explode = new int[4];
-            explode[0] = c;
-            explode[1] = r;
-            explode[2] = 0;
+            int[] entry = new int[4];
+            entry[0] = c;
+            entry[1] = r;
+            entry[2] = 0;
             // The scale is stored times 1000, so 100 starts the flash at 0.1 scale.
-            explode[3] = 100; //Default alpha
-            explist.Add(explode);
+            entry[3] = 100; //Default alpha
+            explist.Add(entry);
         }
 
 

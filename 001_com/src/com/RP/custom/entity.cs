@@ -339,9 +339,9 @@ namespace com.RP.custom
 
         
 
-        public void setSounds(gamesounds clas)
+        public void setSounds(gamesounds sounds)
         {
-            gs = clas;
+            gs = sounds;
         }
 
 

@@ -90,7 +90,7 @@ namespace com.RP.tools
         /// Scans the stream byte by byte for the level name, then reads width and height bytes and
         /// width times height cell bytes in row order.
         /// </summary>
-        static byte[,] loadLevelLayer(FileStream i, string levelName, int mode)
+        static byte[,] loadLevelLayer(FileStream stream, string levelName, int mode)
         {
             int xMap, yMap;
             int toFind = 0;
@@ -100,7 +100,7 @@ namespace com.RP.tools
             // buffer unchanged.
             while (true)
             {//lettura dello stream dati cercando il nome dell'oggetto
-                i.Read(readSingle, 0, 1);
+                stream.Read(readSingle, 0, 1);
                 if (readSingle[0] == levelName.Substring(toFind, 1).ToCharArray()[0])
                 {
                     toFind++;
@@ -111,14 +111,11 @@ namespace com.RP.tools
             }
 
             //due byte successivi il nome sono le dimensioni del tilemap
-            byte b0 = 0;
-            b0 = (byte)i.ReadByte();
-            xMap = b0;
+            xMap = (byte)stream.ReadByte();
             // Never true, since the value comes from a byte already in 0..255.
             if (xMap < 0)
                 xMap += 256;
-            b0 = (byte)i.ReadByte();
-            yMap = b0;
+            yMap = (byte)stream.ReadByte();
             if (yMap < 0)
                 yMap += 256;
 
@@ -130,7 +127,7 @@ namespace com.RP.tools
             for (int y = 0; y < yMap; y++)
                 for (int x = 0; x < xMap; x++)
                 {
-                    i.Read(data0, 0, 1);
+                    stream.Read(data0, 0, 1);
                     data = data0[0];
                     if (mode == 1)//sprite layer
                     {
@@ -156,14 +153,14 @@ namespace com.RP.tools
         /// <summary>
         /// Legge da un file lo stream dati e crea un tileMap
         /// </summary>
-        public static byte[,] getTileMap(FileStream i, string levelName, int l)
+        public static byte[,] getTileMap(FileStream stream, string levelName, int layer)
         {
-            int add = 1;
-            if (l == 2)//enemy rappresentati diversamente
-                add = 0;
+            int mode = 1;
+            if (layer == 2)//enemy rappresentati diversamente
+                mode = 0;
 
             // For example level "L1" and layer 0 searches for the tag "L1B!".
-            return loadLevelLayer(i, levelName + ltag[l] + "!", add);
+            return loadLevelLayer(stream, levelName + ltag[layer] + "!", mode);
         }
 
 
@@ -174,12 +171,12 @@ namespace com.RP.tools
         /// <summary>
         /// Imposta la zona all'interno della quale il movimento della sprite è consentito
         /// </summary>
-        public static void setArea(int x, int y, int w, int h)
+        public static void setArea(int x, int y, int right, int bottom)
         {
             tableXstart = x;
             tableYstart = y;
-            tableXend = w;
-            tableYend = h;
+            tableXend = right;
+            tableYend = bottom;
         }
 
         public static int g = 0;
@@ -248,8 +245,8 @@ namespace com.RP.tools
             }
 
 
-            // Type 2 balls are removed on any wall contact.
-            if (hasTouchedWall && sprite.getType() == 2)
+            // Fire shots are removed on any wall contact.
+            if (hasTouchedWall && sprite.getType() == ballclass.FIRE)
             {
                 sprite.setGarbage(true);
                 sprite.setActive(false);
@@ -274,7 +271,7 @@ namespace com.RP.tools
         }
 
         /// <summary>
-        /// Applies the effect of the last tile hit; returns true only for a type 1 ball hitting a
+        /// Applies the effect of the last tile hit; returns true only for a power ball hitting a
         /// breakable tile.
         /// </summary>
         public static bool EntityPhisycs(ballclass sprite)
@@ -289,7 +286,7 @@ namespace com.RP.tools
             {//rimuove l'elemento
 
                 sprite.setPoints(100);
-                if (sprite.getType() == 1)
+                if (sprite.getType() == ballclass.POWERBALL)
                 {
                     sprite.setPoints(150);
                     tilesLayer.setCell(his[1], his[2], 0);
@@ -304,7 +301,7 @@ namespace com.RP.tools
             }
             else if (tiles[his[0]] == DOUBLEBRICK)
             {
-                if (sprite.getType() == 1)
+                if (sprite.getType() == ballclass.POWERBALL)
                 {
                     sprite.setPoints(150);
                     tilesLayer.setCell(his[1], his[2], 0);
@@ -320,7 +317,7 @@ namespace com.RP.tools
             else if (tiles[his[0]] == QUADBRICK || tiles[his[0]] == QUADBRICK1 || tiles[his[0]] == QUADBRICK2)
             {
 
-                if (sprite.getType() == 1)
+                if (sprite.getType() == ballclass.POWERBALL)
                 {
                     sprite.setPoints(300);
                     tilesLayer.setCell(his[1], his[2], 0);
@@ -350,14 +347,14 @@ namespace com.RP.tools
                 }
             }
             ballclass.addExplosion(his[1], his[2]);
-            if (sprite.getType() == 2)
+            if (sprite.getType() == ballclass.FIRE)
             {
                 sprite.setGarbage(true);
                 sprite.setActive(false);
             }
 
 
-            if (sprite.getType() == 1 && tiles[his[0]] != UNBRICKABLE)
+            if (sprite.getType() == ballclass.POWERBALL && tiles[his[0]] != UNBRICKABLE)
             {
 
                 sprite.modifierResult = true;
@@ -444,14 +441,14 @@ namespace com.RP.tools
             if (penetrationtest)
                 return;
 
-            float Ax = p.getXspeed();
-            float Bx = p.getYspeed();
+            float speedX = p.getXspeed();
+            float speedY = p.getYspeed();
 
-            float s = Ax * dx + Bx * dy;
+            float s = speedX * dx + speedY * dy;
             float fTan_Vx = s * dx;
             float fTan_Vy = s * dy;
-            float fPerp_Vx = Ax - fTan_Vx;
-            float fPerp_Vy = Bx - fTan_Vy;
+            float fPerp_Vx = speedX - fTan_Vx;
+            float fPerp_Vy = speedY - fTan_Vy;
 
             float fFriction_X, fFriction_Y;
             float fBounce_Tan_X, fBounce_Tan_Y;
