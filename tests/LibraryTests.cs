@@ -64,9 +64,18 @@ namespace Tests
         public static void WaitFor(Func<bool> done)
         {
             Stopwatch clock = Stopwatch.StartNew();
-            while (!done() && clock.ElapsedMilliseconds < 8000)
+            while (!Done(done) && clock.ElapsedMilliseconds < 8000)
                 Thread.Sleep(50);
-            Assert.True(done());
+            Assert.True(Done(done));
+        }
+
+        /// <summary>
+        /// A file that a worker is still writing cannot be read yet: not done.
+        /// </summary>
+        static bool Done(Func<bool> done)
+        {
+            try { return done(); }
+            catch (IOException) { return false; }
         }
     }
 
