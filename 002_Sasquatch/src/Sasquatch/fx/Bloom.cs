@@ -53,8 +53,8 @@ namespace Sasquatch.fx
             Zoom = zoom;
 
             // Needs a render target bound, since the cast fails on the back buffer.
-            RenderTarget2D a  = (RenderTarget2D)spriteBatch.GraphicsDevice.GetRenderTarget(0);
-            dummyTexture = a.GetTexture();
+            RenderTarget2D target = (RenderTarget2D)spriteBatch.GraphicsDevice.GetRenderTarget(0);
+            dummyTexture = target.GetTexture();
             
         }
 

@@ -63,11 +63,11 @@ namespace Sasquatch.helpers {
 
             string fps = string.Format("fps: {0}", frameRate);
 
-            string fps2 = string.Format("fps: {0}", lowest);
+            string lowestFps = string.Format("fps: {0}", lowest);
             spriteBatch.Begin();
             // Drawn one pixel down and right in black as a shadow behind the white text.
-            spriteBatch.DrawString(spriteFont, fps+":"+fps2+" gc:"+garbage.ToString(), new Vector2(33, 33), Color.Black);
-            spriteBatch.DrawString(spriteFont, fps+":"+fps2+" gc:"+garbage.ToString(), new Vector2(32, 32), Color.White);
+            spriteBatch.DrawString(spriteFont, fps+":"+lowestFps+" gc:"+garbage.ToString(), new Vector2(33, 33), Color.Black);
+            spriteBatch.DrawString(spriteFont, fps+":"+lowestFps+" gc:"+garbage.ToString(), new Vector2(32, 32), Color.White);
             spriteBatch.End();
         }
     }

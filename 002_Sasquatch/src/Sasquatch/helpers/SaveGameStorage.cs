@@ -180,11 +180,11 @@ namespace Sasquatch.helpers {
         if (!File.Exists(filename)) {
           // If not, create the file
           
-           FileStream err=File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
+           FileStream file=File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
           
           
           // Dispose the container, to commit changes
-           err.Close();   container.Dispose();
+           file.Close();   container.Dispose();
           
             // A missing save counts as loaded with no data.
             state_loaded=true;

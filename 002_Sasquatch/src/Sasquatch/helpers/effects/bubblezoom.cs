@@ -125,11 +125,11 @@ namespace Sasquatch.helpers.effects
 
 			// The +1 avoids division by zero on the first call. The growth per call is
 			// intensity/10 divided by the milliseconds elapsed, so it shrinks over time.
-			int oS = (int) (system.currentTimeMillis() - startTime) + 1;
-			float factor = 1f / (oS);	
+			int elapsed = (int) (system.currentTimeMillis() - startTime) + 1;
+			float factor = 1f / (elapsed);	
 			x += factor * intensity / 10;
 			y += factor * intensity / 10;
-			return 1 - oS/3000f;
+			return 1 - elapsed/3000f;
 		}
 
 		private void proceduralZoom()
@@ -139,10 +139,10 @@ namespace Sasquatch.helpers.effects
 			firstrun = false;
 				}
 
-			int oS = (int) (system.currentTimeMillis() - startTime) + 1;
+			int elapsed = (int) (system.currentTimeMillis() - startTime) + 1;
 			// For example, at 9 ms factor is 2/10, so x grows by 0.1 times intensity and y by
 			// about 0.067 times intensity.
-			float factor = 2f / (oS);	
+			float factor = 2f / (elapsed);	
 			x += factor / 2 * intensity;
 			y += factor / 3 * intensity;
 
@@ -150,9 +150,9 @@ namespace Sasquatch.helpers.effects
 		
 		private void cycleZoom()
 		{
-			int v = (int) (system.currentTimeMillis() - localTime);
+			int elapsed = (int) (system.currentTimeMillis() - localTime);
 			// Reverses direction every 300 ms, stepping by intensity on each call.
-			if(v > 300)
+			if(elapsed > 300)
 			{
 				localTime = system.currentTimeMillis();
 				reverse = !reverse;
