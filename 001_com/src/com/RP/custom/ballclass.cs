@@ -412,9 +412,9 @@ namespace com.RP.custom
                 explode.setAlpha((byte) (64 + random.Next(128)) );
                 
                 exp[3] += 60 + random.Next(60);
-                g.setBlendMode(1);
+                g.setBlendMode(Graphics.BLEND_ADDITIVE);
                 explode.paint(g);
-                g.setBlendMode(2);
+                g.setBlendMode(Graphics.BLEND_ALPHABLEND);
                 if (exp[2] < explosion.getFrameSequenceLength())
                     tempstk.Add(exp);
             }
