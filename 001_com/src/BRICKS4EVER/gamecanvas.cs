@@ -760,6 +760,7 @@ namespace BRICKS4EVER
             if (ending == null)
             {
                 play();
+                ballclass.time++;
                 lm.paint(g, 0, 0);
             }
             else if (--endFrames == 0)

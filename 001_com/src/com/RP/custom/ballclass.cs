@@ -18,6 +18,7 @@ namespace com.RP.custom
         /// scale*1000}.
         /// </summary>
         private static Stack explist = new Stack();
+        private static int explosionsPaintedAt = -1;
         public const int STANDARD = 0;
         public const int POWERBALL = 1;
         public const int FIRE = 2;
@@ -381,7 +382,10 @@ namespace com.RP.custom
             Stack tempstk = new Stack();
             if (layer != null)
             {
-                foreach(int[] exp in explist)
+                // The explosions are shared by all balls: the first ball painted in a frame advances and draws them.
+                bool firstPaint = explosionsPaintedAt != time;
+                explosionsPaintedAt = time;
+                foreach(int[] exp in firstPaint ? explist : new Stack())
             {
                 explosion.setFrame(exp[2]);
                 explosion.setPosition(
@@ -418,8 +422,8 @@ namespace com.RP.custom
                 if (exp[2] < explosion.getFrameSequenceLength())
                     tempstk.Add(exp);
             }
-            // Only explosions with frames left are kept; the list is rebuilt every paint.
-            explist = tempstk;
+            // Only explosions with frames left are kept; the list is rebuilt every frame.
+            if (firstPaint) explist = tempstk;
 
                
 
