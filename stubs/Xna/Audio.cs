@@ -69,6 +69,7 @@ namespace Microsoft.Xna.Framework.Audio
         public void Pause() { if (playing) paused = true; }
         public void Resume() { paused = false; }
         public void Stop(AudioStopOptions options) { playing = paused = false; stopped = true; }
+        public void Dispose() { Stop(AudioStopOptions.AsAuthored); }
     }
 
     public class SoundEffect

@@ -25,6 +25,8 @@ namespace Microsoft.Xna.Framework.Content
 
         public string RootDirectory { get; set; }
 
+        public void Dispose() { lock (loaded) loaded.Clear(); }
+
         public virtual T Load<T>(string assetName)
         {
             string key = assetName.Replace('\\', '/');

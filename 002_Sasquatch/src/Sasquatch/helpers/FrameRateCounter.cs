@@ -29,6 +29,12 @@ namespace Sasquatch.helpers {
             spriteBatch = new SpriteBatch(game.GraphicsDevice);
         }
 
+        protected override void Dispose(bool disposing) {
+            spriteBatch.Dispose();
+            content.Dispose();
+            base.Dispose(disposing);
+        }
+
         
 
         public override void Update(GameTime gameTime) {

@@ -86,8 +86,9 @@ namespace Sasquatch.helpers {
       
       DOINITSTORAGE=true;
       player2init=P;
-      // A selector the player cancelled before is shown again for this save or load.
-      if(selectiondone && device==null) ContainerSelectionRequested=selectiondone=false;
+      // A selector the player cancelled before, or whose device was removed, is shown again for
+      // this save or load.
+      if(selectiondone && (device==null || !device.IsConnected)) ContainerSelectionRequested=selectiondone=false;
       // Blocks the calling thread, polling every 200 ms, until initStorage reports a device or
       // ends the request: the player is not signed in or cancelled the selector.
       while(!initStorage(P,titleName) && DOINITSTORAGE) { Thread.Sleep(200); }

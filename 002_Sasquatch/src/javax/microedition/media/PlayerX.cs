@@ -165,7 +165,7 @@ namespace javax.microedition.media
             try{
             if(MODE == OVERLAP)
             {
-                theplayer.GetCue(sd).Play();
+                theplayer.PlayCue(sd);
                 return;
             }
 
@@ -183,6 +183,7 @@ namespace javax.microedition.media
             if(c.IsStopped || c.IsStopping)
             {
                 Cue temp = theplayer.GetCue(sd);
+                c.Dispose();
                 cues.Remove(sd);
                 cues.Add(sd, temp);
                 cues.TryGetValue(sd, out c);
@@ -194,6 +195,7 @@ namespace javax.microedition.media
                 if(c.IsPlaying)
                 {
                     c.Stop(AudioStopOptions.AsAuthored);
+                    c.Dispose();
                     // A stopped cue cannot play again, so a fresh one takes its place.
                     c = theplayer.GetCue(sd);
                     cues[sd] = c;
@@ -230,6 +232,7 @@ namespace javax.microedition.media
              // Only one theme plays at a time. The old cue is stopped before the new one starts.
              if (ThemeCue != null && ThemeCue.IsPlaying)
                  ThemeCue.Stop(AudioStopOptions.AsAuthored);
+             if (ThemeCue != null) ThemeCue.Dispose();
              ThemeCue = theplayer.GetCue(sd);
              ThemeCue.Play();
          }
@@ -253,6 +256,7 @@ namespace javax.microedition.media
                 if (!c.IsStopped || !c.IsStopping)
                 {
                     c.Stop(AudioStopOptions.AsAuthored);
+                    c.Dispose();
                     cues.Remove(sd);
                 }
             }

@@ -813,7 +813,7 @@ namespace javax.microedition.lcdui.game
                             var thistransform = Microsoft.Xna.Framework.Matrix.CreateTranslation(new Microsoft.Xna.Framework.Vector3(new Microsoft.Xna.Framework.Vector2(t.getX() + i * t.getCellWidth(), t.getY() + j * t.getCellHeight()), 0.0f));
 
                             var r = IntersectPixels(spriteTransform, getWidth(), getHeight(), pics_pixels[getFrameSequence()[getFrame()]],
-                                thistransform, t.getCellWidth(), t.getCellHeight(), t.getPixelData(i, j), color, false);
+                                thistransform, t.getCellWidth(), t.getCellHeight(), t.getPixelData(i, j), givenColor ? color : Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, false);
                             if (r.collides)
                             {
                                 C.normal += r.normal;
@@ -897,8 +897,9 @@ namespace javax.microedition.lcdui.game
 
         /// <summary>
         /// Walks A's local collision rectangle clipped to B's bounds, maps each A pixel into B with
-        /// one step vector per axis, and counts pixels where both alphas are non-zero. With fast
-        /// set, the first hit returns at once. Each call returns a new collisionInfo, so callers can
+        /// one step vector per axis, and counts pixels where both alphas are non-zero and, unless
+        /// color is TransparentBlack, B's pixel is that colour. With fast set, the first hit
+        /// returns at once. Each call returns a new collisionInfo, so callers can
         /// add up or keep several.
         /// </summary>
         private collisionInfo IntersectPixels(Microsoft.Xna.Framework.Matrix transformA, int widthA, int heightA,
@@ -955,7 +956,7 @@ namespace javax.microedition.lcdui.game
                         Microsoft.Xna.Framework.Graphics.Color colorA = dataA[xA + yA * widthA];
                         Microsoft.Xna.Framework.Graphics.Color colorB = dataB[xB + yB * widthB];
 
-                        if (colorA.A != 0 && colorB.A != 0)
+                        if (colorA.A != 0 && colorB.A != 0 && (color.Equals(Microsoft.Xna.Framework.Graphics.Color.TransparentBlack) || colorB.Equals(color)))
                         {
                             {
                                 var inside = Microsoft.Xna.Framework.Vector2.Transform(new Microsoft.Xna.Framework.Vector2(xA, yA), transformA);
