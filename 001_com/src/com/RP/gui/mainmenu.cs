@@ -105,7 +105,7 @@ namespace com.RP.gui
 
         private Image bgImage;
 
-        private Image bgImage2;
+        private Image titleImage;
 
         private Image menubar;
 
@@ -115,7 +115,7 @@ namespace com.RP.gui
 
         private int stagesIdx;
 
-        private Sprite anim1;
+        private Sprite bonusSprite;
 
         private Image[] stages;
 
@@ -125,7 +125,7 @@ namespace com.RP.gui
 
         private Sprite xboxsymbols;
 
-        private java.util.Stack back;
+        private java.util.Stack particles;
 
         private int menumode;
 
@@ -226,12 +226,12 @@ namespace com.RP.gui
                 this.stages[7] = Image.createImage("Stage8");
                 this.stages[8] = Image.createImage("Stage9");
                 this.stages[9] = Image.createImage("Stage10");
-                this.back = new java.util.Stack();
+                this.particles = new java.util.Stack();
                 this.locked = Image.createImage("locked");
             }
-            if (this.bgImage2 == null)
+            if (this.titleImage == null)
             {
-                this.bgImage2 = Image.createImage("title1");
+                this.titleImage = Image.createImage("title1");
             }
             if (this.menubar == null)
             {
@@ -243,10 +243,10 @@ namespace com.RP.gui
                 // The controller symbol sheet holds five frames side by side.
                 this.xboxsymbols = new Sprite(symbolsImage, symbolsImage.getWidth() / 5, symbolsImage.getHeight());
             }
-            if (this.anim1 == null)
+            if (this.bonusSprite == null)
             {
                 Image bonusImage = Image.createImage("bonus");
-                this.anim1 = new Sprite(bonusImage, bonusImage.getWidth() / 12, bonusImage.getHeight() / 13);
+                this.bonusSprite = new Sprite(bonusImage, bonusImage.getWidth() / 12, bonusImage.getHeight() / 13);
             }
             // Resetting muovipos replays the unfold animation every time a menu is entered.
             this.muovipos = 0;
@@ -470,52 +470,52 @@ namespace com.RP.gui
             }
             // At most one particle is spawned per paint. This caps the swarm at 16 and fills it
             // gradually after the intro.
-            if (this.back.Count < 16)
+            if (this.particles.Count < 16)
             {
                 // Particle layout: [0] x, [1] y, [2] sprite row, [3] zoom base (30..129), [4] fall
                 // speed (0.5..2.5 px per paint), [5] animation column. [5] starts at 0. y starts
                 // between -height and -1, so every particle enters from above the screen.
                 double[] particle = new double[6];
-                particle[1] = -(double)height + randNum.nextInt(height);
+                particle[1] = -height + randNum.nextInt(height);
                 particle[0] = randNum.nextInt(width);
                 particle[2] = randNum.nextInt(11);
                 particle[3] = 30 + randNum.nextInt(100);
                 particle[4] = 0.5 + randNum.NextDouble() * 2.0;
-                this.back.Add(particle);
+                this.particles.Add(particle);
             }
             // The particle list is rebuilt each paint. It keeps only particles whose top is still
             // above the bottom edge, which frees a slot for a new spawn.
             java.util.Stack survivors = new java.util.Stack();
-            foreach (double[] vector in this.back)
+            foreach (double[] particle in this.particles)
             {
-                // The bonus sheet is 12 frames wide and 13 frames high. vector[2] (0..10) picks
-                // the row and vector[5] (0..10.75) the column. For example, row 3 and column 5.5
+                // The bonus sheet is 12 frames wide and 13 frames high. particle[2] (0..10) picks
+                // the row and particle[5] (0..10.75) the column. For example, row 3 and column 5.5
                 // give frame 41.
-                this.anim1.setFrame((int)vector[2] * 12 + (int)vector[5]);
-                this.anim1.setPosition((int)vector[0], (int)vector[1]);
-                // Particles grow toward mid-screen. The zoom is vector[3]/300 plus up to 3 for
+                this.bonusSprite.setFrame((int)particle[2] * 12 + (int)particle[5]);
+                this.bonusSprite.setPosition((int)particle[0], (int)particle[1]);
+                // Particles grow toward mid-screen. The zoom is particle[3]/300 plus up to 3 for
                 // nearness to the vertical center. With height 720: a particle at y=360 with
-                // vector[3]=30 gets 0.1 + 3 = 3.1, and one at y=0 gets 0.1 + 1.5 = 1.6.
-                this.anim1.setZoom((float)vector[3] / 300f + (height - System.Math.Abs(height / 2 - (float)vector[1])) / height * 3f);
-                this.anim1.setAlpha(96);
-                vector[1] += vector[4];
+                // particle[3]=30 gets 0.1 + 3 = 3.1, and one at y=0 gets 0.1 + 1.5 = 1.6.
+                this.bonusSprite.setZoom((float)particle[3] / 300f + (height - System.Math.Abs(height / 2 - (float)particle[1])) / height * 3f);
+                this.bonusSprite.setAlpha(96);
+                particle[1] += particle[4];
                 // The column advances by 0.25, so each sprite frame holds for four paints. It
                 // wraps at 11, so column 11 is never shown.
-                vector[5] += 0.25;
-                if (vector[5] >= 11.0)
+                particle[5] += 0.25;
+                if (particle[5] >= 11.0)
                 {
-                    vector[5] = 0.0;
+                    particle[5] = 0.0;
                 }
-                this.anim1.paint(g);
-                if (vector[1] < height)
+                this.bonusSprite.paint(g);
+                if (particle[1] < height)
                 {
-                    survivors.Add(vector);
+                    survivors.Add(particle);
                 }
             }
-            this.back = survivors;
-            if (this.bgImage2 != null)
+            this.particles = survivors;
+            if (this.titleImage != null)
             {
-                g.drawImage(this.bgImage2, (width - this.bgImage2.getWidth()) / 2, height - this.bgImage2.getHeight() + 40, Graphics.TOP | Graphics.LEFT);
+                g.drawImage(this.titleImage, (width - this.titleImage.getWidth()) / 2, height - this.titleImage.getHeight() + 40, Graphics.TOP | Graphics.LEFT);
             }
             // A message box is modal. Nothing behind it is drawn, and input goes only to it. When
             // its paint returns true, the box is dropped and the menu returns on the next frame.
@@ -527,18 +527,16 @@ namespace com.RP.gui
                 }
                 return;
             }
-            int textindent = 140;
-            string suffix = "";
-            this.anim1.setPosition(300f, height / 2);
-            this.anim1.setFrame(0);
+            this.bonusSprite.setPosition(300f, height / 2);
+            this.bonusSprite.setFrame(0);
             if (menumode != STAGESMENUMODE)
             {
                 int itemCount = this.theMenu.Length;
                 // muovipos is the current item spacing. It grows by 2 per paint up to one line
-                // height, and textindent keeps the block vertically centered. With height 720, 9
+                // height, and menuTop keeps the block vertically centered. With height 720, 9
                 // items and a 40 px line: muovipos 0 gives 340, and the final spacing gives
                 // (720-360)/2-20 = 160.
-                textindent = (height - itemCount * this.muovipos) / 2 - 20;
+                int menuTop = (height - itemCount * this.muovipos) / 2 - 20;
                 int lineHeight = font.getFont("f_menu").getBaselinePosition() * 5 / 4;
                 // Opacity follows the spacing, so the menu fades in while it unfolds. It reaches
                 // full opacity once muovipos equals the line height.
@@ -550,13 +548,13 @@ namespace com.RP.gui
                         g.setColor(uint.MaxValue);
                         // The bar uses the full line height, not muovipos. It therefore sits at
                         // the item's final position while the text is still sliding into place.
-                        g.drawImage(this.menubar, 0, textindent + item * font.getFont("f_menu").getBaselinePosition() * 5 / 4 + 10, Graphics.TOP | Graphics.LEFT);
-                        font.getFont("f_menu_selected").drawstring(g, this.theMenu[item] + suffix, (width - font.getFont("f_menu_selected").stringWidth(this.theMenu[item] + suffix)) / 2, textindent + item * this.muovipos);
+                        g.drawImage(this.menubar, 0, menuTop + item * font.getFont("f_menu").getBaselinePosition() * 5 / 4 + 10, Graphics.TOP | Graphics.LEFT);
+                        font.getFont("f_menu_selected").drawstring(g, this.theMenu[item], (width - font.getFont("f_menu_selected").stringWidth(this.theMenu[item])) / 2, menuTop + item * this.muovipos);
                     }
                     else
                     {
                         g.setColor(0xFFDDDDDDu);
-                        font.getFont("f_menu").drawstring(g, this.theMenu[item] + suffix, (width - font.getFont("f_menu").stringWidth(this.theMenu[item] + suffix)) / 2, textindent + item * this.muovipos);
+                        font.getFont("f_menu").drawstring(g, this.theMenu[item], (width - font.getFont("f_menu").stringWidth(this.theMenu[item])) / 2, menuTop + item * this.muovipos);
                     }
                     g.setColor(0xFF000000u);
                 }

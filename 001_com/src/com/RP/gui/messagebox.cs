@@ -276,7 +276,7 @@ unless keepcodes is set, the '^' formatting codes.
             // A '^' code is three characters (the caret, a code letter and one more), except the
             // centring code "^:", which is two. Both are skipped together when codes are removed.
             // '#' is always dropped.
-            String sP = "";
+            String result = "";
 
             for (int i = 0; i < s.Length; i++)
             {
@@ -297,12 +297,12 @@ unless keepcodes is set, the '^' formatting codes.
                 {
                     if (s.ToCharArray()[i] != '#')
                     {
-                        sP += s.ToCharArray()[i];
+                        result += s.ToCharArray()[i];
                     }
                 }
             }
 
-            return sP;
+            return result;
         }
 
 
@@ -315,7 +315,7 @@ into the word list, starting at index.
         {
             int chunkWidth = 0;
             int insertAt;
-            String tmp = "";
+            String chunk = "";
 
             insertAt = index;
 
@@ -324,7 +324,7 @@ into the word list, starting at index.
                 if (t.ToCharArray()[i] != '^')
                 {
                     chunkWidth += boxFont.charWidth(t.ToCharArray()[i]);
-                    tmp += t.ToCharArray()[i];
+                    chunk += t.ToCharArray()[i];
                 }
                 else
                 {
@@ -333,7 +333,7 @@ into the word list, starting at index.
                     // word needs a ':' after it.
                     while (t.ToCharArray()[i] != ':')
                     {
-                        tmp += t.ToCharArray()[i];
+                        chunk += t.ToCharArray()[i];
 
                         i++;
                     }
@@ -347,11 +347,11 @@ into the word list, starting at index.
 
                     if (index == insertAt)
                     {
-                        words.setElementAt(tmp, insertAt);
+                        words.setElementAt(chunk, insertAt);
                     }
                     else
                     {
-                        words.insertElementAt(tmp, insertAt);
+                        words.insertElementAt(chunk, insertAt);
                     }
 
                     insertAt++;
@@ -363,83 +363,83 @@ into the word list, starting at index.
         {
             words.setSize(0);
 
-            int index = 0;
-            int index2 = 0;
-            while (index != -1)
+            int spaceAt = 0;
+            int pieceStart = 0;
+            while (spaceAt != -1)
             {
                 try
                 {
                     // Each piece keeps its trailing space, so spaces carry into the rows that
                     // paint later reads.
-                    index = Text.IndexOf(" ", index2);
+                    spaceAt = Text.IndexOf(" ", pieceStart);
                 }
-                catch (Exception e1)
+                catch (Exception)
                 {
-                    index = -1;
+                    spaceAt = -1;
                 }
 
                 String toAdd;
 
-                if (index != -1)
+                if (spaceAt != -1)
                 {
-                    toAdd = Text.Substring(index2, index - index2 + 1);
+                    toAdd = Text.Substring(pieceStart, spaceAt - pieceStart + 1);
                 }
                 else
                 {
-                    toAdd = Text.Substring(index2);
+                    toAdd = Text.Substring(pieceStart);
                 }
 
 
-                int index3 = 0;
-                int index4 = 0;
-                while (index3 != -1)
+                int hashAt = 0;
+                int partStart = 0;
+                while (hashAt != -1)
                 {
                     try
                     {
                         // Pieces are split again after each '#', with the '#' kept at the end so
                         // the layout loop below can force a line break after it.
-                        index3 = toAdd.IndexOf("#", index4);
+                        hashAt = toAdd.IndexOf("#", partStart);
                     }
-                    catch (Exception e1)
+                    catch (Exception)
                     {
-                        index3 = -1;
+                        hashAt = -1;
                     }
 
 
-                    if (index3 != -1)
+                    if (hashAt != -1)
                     {
-                        words.addElement(toAdd.Substring(index4, index3 - index4 + 1));
+                        words.addElement(toAdd.Substring(partStart, hashAt - partStart + 1));
                     }
                     else
                     {
-                        words.addElement(toAdd.Substring(index4));
+                        words.addElement(toAdd.Substring(partStart));
                     }
 
-                    index4 = index3 + 1;
+                    partStart = hashAt + 1;
                 }
 
-                index2 = index + 1;
+                pieceStart = spaceAt + 1;
             }
 
             // numWords counts pieces, so a word holding a '#' counts more than once.
             numWords = words.size();
 
             String line = "";
-            String line2 = "";
+            String plainLine = "";
 
-            // Wrapping is measured on line2, which has the codes stripped. line keeps the codes
+            // Wrapping is measured on plainLine, which has the codes stripped. line keeps the codes
             // for paint to read.
-            int fullLine = boxW - borderH * 2;
+            int innerWidth = boxW - borderH * 2;
 
             for (int i = 0; i < words.size(); i++)
             {
                 String word = (String)words.elementAt(i);
                 String cleanword = clearstring(word, true);
-                String cleanword2 = clearstring(word, false);
+                String plainWord = clearstring(word, false);
 
                 // The line is flushed before a word that would reach the inner width, so an
                 // overlong word still starts its own row.
-                if ((boxFont.stringWidth(line2)) + (boxFont.stringWidth(cleanword2)) >= fullLine)
+                if ((boxFont.stringWidth(plainLine)) + (boxFont.stringWidth(plainWord)) >= innerWidth)
                 {
                     rows.addElement(line);
 
@@ -451,12 +451,12 @@ into the word list, starting at index.
                     }
 
                     line = "";
-                    line2 = "";
+                    plainLine = "";
                 }
 
 
                 line += cleanword;
-                line2 += cleanword2;
+                plainLine += plainWord;
 
                 if (word.IndexOf("#", 0) != -1)
                 {
@@ -468,7 +468,7 @@ into the word list, starting at index.
                     }
 
                     line = "";
-                    line2 = "";
+                    plainLine = "";
                 }
             }
 
@@ -673,16 +673,16 @@ into the word list, starting at index.
 
             int lineHeight = boxFont.getHeight();
 
-            int curpageIncrement = 0;
+            int firstRow = 0;
 
             if (!scroll)
             {
                 // Paged mode jumps a whole page of rows, while scroll mode moves one row per page.
-                curpageIncrement = curPage * maxlines;
+                firstRow = curPage * maxlines;
             }
             else
             {
-                curpageIncrement = curPage;
+                firstRow = curPage;
             }
 
             int rowCount = rows.size();
@@ -691,15 +691,15 @@ into the word list, starting at index.
 
             for (int b = 0; b < daLines; b++)
             {
-                if (curpageIncrement + b >= rowCount)
+                if (firstRow + b >= rowCount)
                 {
                     break;
                 }
 
 
                 int centerthis = 0;
-                String write = (String)rows.elementAt(curpageIncrement + b);
-                uint format = textcolor;
+                String row = (String)rows.elementAt(firstRow + b);
+                uint color = textcolor;
 
                 int write_symb = -1;
 
@@ -708,9 +708,9 @@ into the word list, starting at index.
 
 
 
-                for (int ki = write.Length, i = 0; i < ki; i++)
+                for (int ki = row.Length, i = 0; i < ki; i++)
                 {
-                    char ch = write.ToCharArray()[i];
+                    char ch = row.ToCharArray()[i];
 
                     // A trailing space ends drawing of the row.
                     if ((i == ki - 1) && ch == ' ')
@@ -720,24 +720,24 @@ into the word list, starting at index.
                     if (ch == ' ')
                     {
                         // A space resets the colour, so a colour code applies to one word only.
-                        format = textcolor;
+                        color = textcolor;
                         curwidth += boxFont.charWidth(ch);
                         continue;
                     }
                     else if (ch == '^')
                     {
-                        ch = write.ToCharArray()[i + 1];
+                        ch = row.ToCharArray()[i + 1];
 
                         switch (ch)
                         {
                             case 'a':
-                                format = 0xffd07700;
+                                color = 0xffd07700;
                                 break;
                             case 'b':
-                                format = 0xff008888;
+                                color = 0xff008888;
                                 break;
                             case 'c':
-                                format = 0xff008800;
+                                color = 0xff008800;
                                 break;
                             //symbols
                             case '0':
@@ -753,11 +753,10 @@ into the word list, starting at index.
                                 write_symb = 3;
                                 break;
                             case ':':
-                                String tmpstr = clearstring(write, false);
                                 // The offset centres the row's code-free width inside the box. i
                                 // is stepped back because "^:" is one character shorter than the
                                 // other codes.
-                                centerthis = ((boxW - boxFont.stringWidth(tmpstr)) >> 1) - borderH;
+                                centerthis = ((boxW - boxFont.stringWidth(clearstring(row, false))) >> 1) - borderH;
                                 i--;
                                 break;
                         }
@@ -770,7 +769,7 @@ into the word list, starting at index.
 
 
 
-                    g.setColor(format);
+                    g.setColor(color);
 
                     // A symbol code replaces the next visible character with the icon, so the text
                     // needs a placeholder character after the code.
@@ -815,7 +814,7 @@ into the word list, starting at index.
                     //show dots when text for next page is still available
 
 
-                    if ((curpageIncrement + daLines) < numLines)
+                    if ((firstRow + daLines) < numLines)
                     {
                         // Dots are drawn after the end of the last row drawn, since curwidth still
                         // holds that row's width.
