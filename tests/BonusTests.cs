@@ -185,7 +185,7 @@ namespace Tests
                 Catch(s, gamecanvas.BONUSX3);
                 Assert.Equal(3, ballclass.getMultiplier());
                 Assert.True(s.Shows("x3"));
-                s.Canvas.balls[0].setPoints(100);
+                s.Canvas.balls[0].addPoints(100);
                 Assert.Equal(300, ballclass.getPoints());
                 Catch(s, gamecanvas.BONUSX2);
                 Assert.True(s.Shows("x2"));

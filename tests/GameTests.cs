@@ -181,7 +181,7 @@ namespace Tests
                         Assert.True(s.Shows("LIVES " + life));
                         Assert.True(s.Canvas.balls[0].glued);
                         ballclass.resetPoints();
-                        s.Canvas.balls[0].setPoints(700 * life);
+                        s.Canvas.balls[0].addPoints(700 * life);
                     }
                 }
                 Assert.Equal(lost + 3, Session.Played("ball lost"));
@@ -210,7 +210,7 @@ namespace Tests
 
                 s.Canvas.startNewGame(0, 4, false);
                 ballclass.resetPoints();
-                s.Canvas.balls[0].setPoints(900);
+                s.Canvas.balls[0].addPoints(900);
                 s.Table();
                 s.Canvas.bricks.setCell(15, 0, 0);
                 int records = Session.Played("recordbroken");

@@ -184,7 +184,7 @@ namespace Tests
                 Assert.Equal(2, s.Canvas.balls.Count(b => b.glued));
 
                 s.Canvas.startNewGame(1, 4, false);
-                s.Canvas.balls[0].setPoints(500);
+                s.Canvas.balls[0].addPoints(500);
                 s.Table();
                 s.Canvas.bricks.setCell(15, 0, 0);
                 s.Frames(2);

@@ -139,7 +139,6 @@ namespace BRICKS4EVER
         /// <param name="gameTime">Provides a snapshot of timing values.</param>
         protected override void Update(GameTime gameTime)
         {
-            double elapsedTime = gameTime.ElapsedGameTime.TotalSeconds;
             // The step is recomputed every frame from GameConstants.FPS; for example, 50 FPS gives
             // a 20 ms step.
             TargetElapsedTime  = TimeSpan.FromMilliseconds((1000.0 / GameConstants.FPS));
@@ -170,8 +169,7 @@ namespace BRICKS4EVER
             if (javax.microedition.lcdui.game.GameCanvas.P != null)
                 if (javax.microedition.lcdui.game.GameCanvas.P.Count > 0)
                 {
-                    GamePadState gps = GamePad.GetState(javax.microedition.lcdui.game.GameCanvas.P[0]);
-                    if (!gps.IsConnected)thegame.pause(true);
+                    if (!GamePad.GetState(javax.microedition.lcdui.game.GameCanvas.P[0]).IsConnected)thegame.pause(true);
                 }
 
             // The XACT engine needs Update called once per frame to keep cues running.

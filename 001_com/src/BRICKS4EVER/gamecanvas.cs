@@ -299,8 +299,7 @@ namespace BRICKS4EVER
 
         Pad newPad(int player)
         {
-            Image[] looks = padLooks(1);
-            Pad pad = new Pad(looks, new int[] { 1, 1, 1, 1, 1, 1, 1, 1, 1 }, Pad.NORMAL);
+            Pad pad = new Pad(padLooks(1), new int[] { 1, 1, 1, 1, 1, 1, 1, 1, 1 }, Pad.NORMAL);
             if (player > 0)
                 pad.addPad2Resources(padLooks(player + 1));
             pad.setPlayer(player);
@@ -352,7 +351,7 @@ namespace BRICKS4EVER
                 stageBricks = 0;
                 stageDestroyed = 0;
                 for (int level = (thelevel - 1) / 5 * 5 + 1; level <= (thelevel - 1) / 5 * 5 + 5; level++)
-                    stageBricks += breakable(levelLayer(level, 0));
+                    stageBricks += countBreakable(levelLayer(level, 0));
             }
             else
                 stageDestroyed += levelBricks;
@@ -668,7 +667,7 @@ namespace BRICKS4EVER
             return Utils.tiles[cell] != Utils.NULL && Utils.tiles[cell] != Utils.UNBRICKABLE;
         }
 
-        static int breakable(byte[,] cells)
+        static int countBreakable(byte[,] cells)
         {
             int n = 0;
             foreach (byte cell in cells)

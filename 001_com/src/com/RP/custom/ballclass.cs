@@ -84,7 +84,7 @@ namespace com.RP.custom
         /// Points are scaled by the shared multiplier; for example, 10 points with multiplier 3
         /// adds 30.
         /// </summary>
-        public void setPoints(int aPoints) { points += aPoints*multiplier; lastcollectedpoints = aPoints * multiplier; }
+        public void addPoints(int aPoints) { points += aPoints*multiplier; lastcollectedpoints = aPoints * multiplier; }
         /// <summary>
         /// This returns the last award once and then clears it, so a second read gives 0.
         /// </summary>
@@ -155,15 +155,15 @@ namespace com.RP.custom
 
         }
 
-        public static void setImages(Image normal,Image power,Image fire,Image iexplosion,Image itexplodes,Image sparks)
+        public static void setImages(Image normal,Image power,Image fire,Image iexplosion,Image iexplode,Image sparks)
         {
             powerball = power;
             normalball = normal;
             fireball = fire;
             isparks = sparks;
-         explosion= new Sprite(iexplosion, 106, 74);
          // Explosion frames are 106 by 74 pixels.
-         explode = new Sprite(itexplodes);
+         explosion= new Sprite(iexplosion, 106, 74);
+         explode = new Sprite(iexplode);
 
         }
         /// <summary>
@@ -245,7 +245,7 @@ namespace com.RP.custom
             entry[1] = r;
             entry[2] = 0;
             // The scale is stored times 1000, so 100 starts the flash at 0.1 scale.
-            entry[3] = 100; //Default alpha
+            entry[3] = 100;
             explist.Add(entry);
         }
 
@@ -276,7 +276,6 @@ namespace com.RP.custom
         public Stack update(int layX, int layY)
         {
             
-            int type = 0;
             Stack hit = null;
 
             if (!active || glued)
@@ -347,14 +346,14 @@ namespace com.RP.custom
             vibYdelta = 0;
             halfspeed = false;
 
-            int speedbased = (int)Math.Sqrt(base.getXspeed() * base.getXspeed() +
+            int speed = (int)Math.Sqrt(base.getXspeed() * base.getXspeed() +
                    base.getYspeed() * base.getYspeed());
 
 
 
-            if (speedbased <= 100)
+            if (speed <= 100)
                 nextframe = 1000;
-            else nextframe = 900 / speedbased;
+            else nextframe = 900 / speed;
 
                 if (framecounter >= nextframe)
                 {
@@ -379,7 +378,7 @@ namespace com.RP.custom
 
         public override void paint(Graphics g)
         {
-            Stack tempstk = new Stack();
+            Stack remaining = new Stack();
             if (layer != null)
             {
                 // The explosions are shared by all balls: the first ball painted in a frame advances and draws them.
@@ -420,10 +419,10 @@ namespace com.RP.custom
                 explode.paint(g);
                 g.setBlendMode(Graphics.BLEND_ALPHABLEND);
                 if (exp[2] < explosion.getFrameSequenceLength())
-                    tempstk.Add(exp);
+                    remaining.Add(exp);
             }
             // Only explosions with frames left are kept; the list is rebuilt every frame.
-            if (firstPaint) explist = tempstk;
+            if (firstPaint) explist = remaining;
 
                
 
@@ -460,15 +459,14 @@ namespace com.RP.custom
             int entity = 0;
             int mindistance = 100;
             int cellcol = 0, cellrow = 0;
-            int ucol = 0, urow = 0;
 
-            entity = getEntityFromPosition((int)base.getX() + base.getWidth()/2 + ucol * layer.getCellWidth(),
-                (int)base.getY() +base.getHeight()/2+ urow * layer.getCellHeight());
+            entity = getEntityFromPosition((int)base.getX() + base.getWidth()/2,
+                (int)base.getY() +base.getHeight()/2);
 
             if (entity > 0)
             {
-                cellcol = ((int)base.getX() + base.getWidth() / 2 + ucol * layer.getCellWidth() - (int)layer.getX()) / layer.getCellWidth();
-                cellrow = ((int)base.getY() + base.getHeight() / 2 + urow * layer.getCellHeight() - (int)layer.getY()) / layer.getCellHeight();
+                cellcol = ((int)base.getX() + base.getWidth() / 2 - (int)layer.getX()) / layer.getCellWidth();
+                cellrow = ((int)base.getY() + base.getHeight() / 2 - (int)layer.getY()) / layer.getCellHeight();
 
                 int dis = Sasquatch.helpers.Utils.pointsDistance((int)base.getX() + base.getWidth() / 2,
                     (int)base.getY() + base.getHeight() / 2,

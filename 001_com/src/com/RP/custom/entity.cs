@@ -105,14 +105,14 @@ namespace com.RP.custom
             init();
         }
 
-        public entity(entity en, int[] fs, int c, int r,int ent):base(en.getSprite())
+        public entity(entity en, int[] fs, int c, int r,int type):base(en.getSprite())
         {
              
             layer = en.layer;
             Columns = c;
             Rows = r;
             lmanager = en.lmanager;
-            type = ent;
+            this.type = type;
             base.setFrameSequence(fs);
             init();
         }
@@ -139,11 +139,11 @@ namespace com.RP.custom
         /// <summary>
         /// The tile layer and the collision layer become the same layer here.
         /// </summary>
-        public void setLayers(XTiledLayer lay1)
+        public void setLayers(XTiledLayer lay)
         {
-            layer = lay1;
-            tileslayer = lay1;
-            base.setCollisionLayer(lay1);
+            layer = lay;
+            tileslayer = lay;
+            base.setCollisionLayer(lay);
         }
 
          

@@ -285,10 +285,10 @@ namespace com.RP.tools
             if (tiles[his[0]] == SINGLEBRICK || tiles[his[0]] == DOUBLEBRICK1 || tiles[his[0]] == QUADBRICK3)
             {//rimuove l'elemento
 
-                sprite.setPoints(100);
+                sprite.addPoints(100);
                 if (sprite.getType() == ballclass.POWERBALL)
                 {
-                    sprite.setPoints(150);
+                    sprite.addPoints(150);
                     tilesLayer.setCell(his[1], his[2], 0);
                     ballclass.addExplosion(his[1], his[2]);
                 }
@@ -303,7 +303,7 @@ namespace com.RP.tools
             {
                 if (sprite.getType() == ballclass.POWERBALL)
                 {
-                    sprite.setPoints(150);
+                    sprite.addPoints(150);
                     tilesLayer.setCell(his[1], his[2], 0);
                     ballclass.addExplosion(his[1], his[2]);
                 }
@@ -319,7 +319,7 @@ namespace com.RP.tools
 
                 if (sprite.getType() == ballclass.POWERBALL)
                 {
-                    sprite.setPoints(300);
+                    sprite.addPoints(300);
                     tilesLayer.setCell(his[1], his[2], 0);
                     ballclass.addExplosion(his[1], his[2]);
                 }
@@ -331,7 +331,7 @@ namespace com.RP.tools
             else if (tiles[his[0]] == EXPLOSIVE)
             {//manage blast
 
-                sprite.setPoints(500);
+                sprite.addPoints(500);
                 manageExplosion(tilesLayer, sprite, his[1], his[2]);
 
             }

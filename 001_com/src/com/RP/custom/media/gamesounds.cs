@@ -21,21 +21,21 @@ namespace com.RP.custom.media
         {
         }
         
-        public void playSoundFX(int nT)
+        public void playSoundFX(int fx)
         {
             if (!SOUNDSTATE)
                 return;
-            // nT is a zero-based index into FXfile, so valid values are 0 to 12; anything outside
+            // fx is a zero-based index into FXfile, so valid values are 0 to 12; anything outside
             // that range throws.
-            PlayerX.start(FXfile[nT]);
+            PlayerX.start(FXfile[fx]);
         }
-        public void playTheme(int nT)
+        public void playTheme(int theme)
         {
             if (!MUSICSTATE)
                 return;
             // Theme numbers are one-based: 1 plays "intro1", 2 "game1", 3 "youwin"; passing 0
             // throws.
-            PlayerX.startTheme( Themes[nT - 1]);
+            PlayerX.startTheme( Themes[theme - 1]);
 
         }
         public void stopCurrentSoundFX()
