@@ -45,19 +45,16 @@ namespace com.RP.tools
         public static void savedata(string save)
         {
             int id;
-            System.Text.Encoding ASCII = System.Text.Encoding.ASCII;
-            byte[] bArr = ASCII.GetBytes(save);
+            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(save);
             try
             {
 
                 // Record ids start at 1, so next id minus one is the most recently added record.
                 id = savedgame.getNextRecordID() - 1;
                 if (id > 0)
-                    savedgame.setRecord(id, bArr, 0, bArr.Length);
+                    savedgame.setRecord(id, bytes, 0, bytes.Length);
                 else
-                    id = savedgame.addRecord(bArr, 0, bArr.Length);
-
-                int size = savedgame.getNumRecords();
+                    id = savedgame.addRecord(bytes, 0, bytes.Length);
             }
             catch (System.Exception ex)
             {
@@ -79,8 +76,7 @@ namespace com.RP.tools
             }
             if (record != null)
             {
-                System.Text.Encoding ASCII = System.Text.Encoding.ASCII;
-                string save = ASCII.GetString(record, 0, record.Length);
+                string save = System.Text.Encoding.ASCII.GetString(record, 0, record.Length);
                 return save;
             }
             return null;
@@ -101,7 +97,7 @@ namespace com.RP.tools
             while (true)
             {//lettura dello stream dati cercando il nome dell'oggetto
                 stream.Read(readSingle, 0, 1);
-                if (readSingle[0] == levelName.Substring(toFind, 1).ToCharArray()[0])
+                if (readSingle[0] == levelName[toFind])
                 {
                     toFind++;
                     if (toFind >= levelName.Length)//ho trovato tutti gli elementi del nome cercato
@@ -121,14 +117,14 @@ namespace com.RP.tools
 
             //crea un tilemap
             byte[,] tilemap = new byte[xMap, yMap];
-            byte[] data0 = new byte[1];
+            byte[] cellByte = new byte[1];
             byte data = 0;
             //popola il tilemap dallo stream di input
             for (int y = 0; y < yMap; y++)
                 for (int x = 0; x < xMap; x++)
                 {
-                    stream.Read(data0, 0, 1);
-                    data = data0[0];
+                    stream.Read(cellByte, 0, 1);
+                    data = cellByte[0];
                     if (mode == 1)//sprite layer
                     {
                         // In sprite mode stored values shift up by one, so 255 becomes empty 0 and
@@ -276,68 +272,68 @@ namespace com.RP.tools
         /// </summary>
         public static bool EntityPhisycs(ballclass sprite)
         {
-            int[] his = sprite.lastTileCollisionDetected();
-            if (his == null)
+            int[] hit = sprite.lastTileCollisionDetected();
+            if (hit == null)
                 return false;
 
             // Tiles are indexed through the tiles table, so several cell values share one
             // behaviour.
-            if (tiles[his[0]] == SINGLEBRICK || tiles[his[0]] == DOUBLEBRICK1 || tiles[his[0]] == QUADBRICK3)
+            if (tiles[hit[0]] == SINGLEBRICK || tiles[hit[0]] == DOUBLEBRICK1 || tiles[hit[0]] == QUADBRICK3)
             {//rimuove l'elemento
 
                 sprite.addPoints(100);
                 if (sprite.getType() == ballclass.POWERBALL)
                 {
                     sprite.addPoints(150);
-                    tilesLayer.setCell(his[1], his[2], 0);
-                    ballclass.addExplosion(his[1], his[2]);
+                    tilesLayer.setCell(hit[1], hit[2], 0);
+                    ballclass.addExplosion(hit[1], hit[2]);
                 }
                 else
                 {
-                    tilesLayer.setCell(his[1], his[2], 0);
+                    tilesLayer.setCell(hit[1], hit[2], 0);
                 }
-                ballclass.addExplosion(his[1], his[2]);
+                ballclass.addExplosion(hit[1], hit[2]);
 
             }
-            else if (tiles[his[0]] == DOUBLEBRICK)
+            else if (tiles[hit[0]] == DOUBLEBRICK)
             {
                 if (sprite.getType() == ballclass.POWERBALL)
                 {
                     sprite.addPoints(150);
-                    tilesLayer.setCell(his[1], his[2], 0);
-                    ballclass.addExplosion(his[1], his[2]);
+                    tilesLayer.setCell(hit[1], hit[2], 0);
+                    ballclass.addExplosion(hit[1], hit[2]);
                 }
                 else
                 {
                     // Adding 6 moves the cell to the next damaged look in the tiles table, e.g.
                     // cell 1 DOUBLEBRICK becomes 7 DOUBLEBRICK1.
-                    tilesLayer.setCell(his[1], his[2], tilesLayer.getCell(his[1], his[2]) + 6);
+                    tilesLayer.setCell(hit[1], hit[2], tilesLayer.getCell(hit[1], hit[2]) + 6);
                 }
             }
-            else if (tiles[his[0]] == QUADBRICK || tiles[his[0]] == QUADBRICK1 || tiles[his[0]] == QUADBRICK2)
+            else if (tiles[hit[0]] == QUADBRICK || tiles[hit[0]] == QUADBRICK1 || tiles[hit[0]] == QUADBRICK2)
             {
 
                 if (sprite.getType() == ballclass.POWERBALL)
                 {
                     sprite.addPoints(300);
-                    tilesLayer.setCell(his[1], his[2], 0);
-                    ballclass.addExplosion(his[1], his[2]);
+                    tilesLayer.setCell(hit[1], hit[2], 0);
+                    ballclass.addExplosion(hit[1], hit[2]);
                 }
                 else
                 {
-                    tilesLayer.setCell(his[1], his[2], tilesLayer.getCell(his[1], his[2]) + 6);
+                    tilesLayer.setCell(hit[1], hit[2], tilesLayer.getCell(hit[1], hit[2]) + 6);
                 }
             }
-            else if (tiles[his[0]] == EXPLOSIVE)
+            else if (tiles[hit[0]] == EXPLOSIVE)
             {//manage blast
 
                 sprite.addPoints(500);
-                manageExplosion(tilesLayer, sprite, his[1], his[2]);
+                manageExplosion(tilesLayer, sprite, hit[1], hit[2]);
 
             }
             if (sprite.gs != null)
             {
-                if (tiles[his[0]] != UNBRICKABLE)
+                if (tiles[hit[0]] != UNBRICKABLE)
                 {
                     sprite.gs.playSoundFX(3);
                 }
@@ -346,7 +342,7 @@ namespace com.RP.tools
                     sprite.gs.playSoundFX(7);
                 }
             }
-            ballclass.addExplosion(his[1], his[2]);
+            ballclass.addExplosion(hit[1], hit[2]);
             if (sprite.getType() == ballclass.FIRE)
             {
                 sprite.setGarbage(true);
@@ -354,7 +350,7 @@ namespace com.RP.tools
             }
 
 
-            if (sprite.getType() == ballclass.POWERBALL && tiles[his[0]] != UNBRICKABLE)
+            if (sprite.getType() == ballclass.POWERBALL && tiles[hit[0]] != UNBRICKABLE)
             {
 
                 sprite.modifierResult = true;
@@ -409,7 +405,7 @@ namespace com.RP.tools
         /// Maps a cell value to its behaviour; index 0 is the empty cell.
         /// </summary>
         public static int[] tiles = new int[] { NULL, DOUBLEBRICK, DOUBLEBRICK //2
-            , DOUBLEBRICK, DOUBLEBRICK, DOUBLEBRICK, DOUBLEBRICK, DOUBLEBRICK1 //9
+            , DOUBLEBRICK, DOUBLEBRICK, DOUBLEBRICK, DOUBLEBRICK, DOUBLEBRICK1 //7
             , DOUBLEBRICK1, DOUBLEBRICK1, DOUBLEBRICK1,DOUBLEBRICK1,DOUBLEBRICK1,DOUBLEBRICK
             , DOUBLEBRICK, DOUBLEBRICK, DOUBLEBRICK,DOUBLEBRICK,DOUBLEBRICK,DOUBLEBRICK
             , QUADBRICK, QUADBRICK, QUADBRICK, QUADBRICK, QUADBRICK, QUADBRICK, QUADBRICK1
@@ -445,25 +441,25 @@ namespace com.RP.tools
             float speedY = p.getYspeed();
 
             float s = speedX * dx + speedY * dy;
-            float fTan_Vx = s * dx;
-            float fTan_Vy = s * dy;
-            float fPerp_Vx = speedX - fTan_Vx;
-            float fPerp_Vy = speedY - fTan_Vy;
+            float fNormal_Vx = s * dx;
+            float fNormal_Vy = s * dy;
+            float fTangent_Vx = speedX - fNormal_Vx;
+            float fTangent_Vy = speedY - fNormal_Vy;
 
             float fFriction_X, fFriction_Y;
-            float fBounce_Tan_X, fBounce_Tan_Y;
+            float fBounce_Normal_X, fBounce_Normal_Y;
             // Only approaching motion is reflected, so a ball already leaving the wall is not
             // bounced back in.
             if (s < 0) // see if they are already moving at each other, separating, or moving in same direction
             {
-                fFriction_X = fPerp_Vx * FRICTION / 100f;
-                fFriction_Y = fPerp_Vy * FRICTION / 100f;
-                fBounce_Tan_X = (100 + BOUNCE) * fTan_Vx / 100;
-                fBounce_Tan_Y = (100 + BOUNCE) * fTan_Vy / 100;
+                fFriction_X = fTangent_Vx * FRICTION / 100f;
+                fFriction_Y = fTangent_Vy * FRICTION / 100f;
+                fBounce_Normal_X = (100 + BOUNCE) * fNormal_Vx / 100;
+                fBounce_Normal_Y = (100 + BOUNCE) * fNormal_Vy / 100;
             }
             else
             {
-                fBounce_Tan_Y = fBounce_Tan_X = 0;
+                fBounce_Normal_Y = fBounce_Normal_X = 0;
                 fFriction_X = 0;
                 fFriction_Y = 0;
             }
@@ -471,9 +467,9 @@ namespace com.RP.tools
             // New speed is derived from the difference between the moved position and the previous
             // position plus correction, which reflects the velocity.
             float fRellX = p.getX() - p.getXspeed();
-            fRellX += px + fBounce_Tan_X + fFriction_X;
+            fRellX += px + fBounce_Normal_X + fFriction_X;
             float fRellY = p.getY() - p.getYspeed();
-            fRellY += py + fBounce_Tan_Y + fFriction_Y;
+            fRellY += py + fBounce_Normal_Y + fFriction_Y;
 
             p.move(px, py);//attraverso il muro...
             p.setXspeed(p.getX() - fRellX);
@@ -493,12 +489,12 @@ namespace com.RP.tools
             if (deltaoff == 0 || (vX == 0 && vY == 0))
                 return;
 
-            // Fixed point with two decimals: nX is the offset over the speed's length, times 10000.
+            // Fixed point with two decimals: scale is the offset over the speed's length, times 10000.
             int module = sqrt(vX * vX + vY * vY);
-            int nX = ((deltaoff * 10000) / module);
+            int scale = ((deltaoff * 10000) / module);
 
-            int ansX = -(vX * nX / 10000);
-            int ansY = -(vY * nX / 10000);
+            int ansX = -(vX * scale / 10000);
+            int ansY = -(vY * scale / 10000);
             sprite.Move(ansX, ansY);
         }
     }
