@@ -48,7 +48,7 @@ namespace javax.microedition.lcdui
 
         //Sprite hOBJ
         private SpriteBatch spriteBatch;
-        static private BloomComponent fx;
+        static private BloomComponent bloom;
         
         static private Effect Geom2dFx;
         static private Effect dummyFx;
@@ -137,7 +137,7 @@ namespace javax.microedition.lcdui
         public static void setFX(BloomComponent c)
         {           
             
-           fx = c;
+           bloom = c;
         }
 
         public static void setGeometryFX(Effect c)
@@ -484,11 +484,6 @@ namespace javax.microedition.lcdui
             if (SHADOW)
                 spriteBatch.Draw(texture, shadowPos, clippato, Shadow, rotation, refP, ZoomFactor, spriteTransformation, 0);
                 
-            Vector2 drawOrigin = new Vector2();
-
-            drawOrigin.X = refP.X;
-            drawOrigin.Y = refP.Y;
-
             // Starting the draw at the clipped source origin keeps the visible part in its
             // original screen position after trimming.
             drawPos.X += clippato.X;
@@ -520,15 +515,14 @@ namespace javax.microedition.lcdui
             
 
             if (fx == null && !activateMask)
-                spriteBatch.Draw(texture, drawPos, clippato, drawColor, rotation, drawOrigin, ZoomFactor, spriteTransformation, 0);
+                spriteBatch.Draw(texture, drawPos, clippato, drawColor, rotation, refP, ZoomFactor, spriteTransformation, 0);
             else
             {
                 //salviamo lo stato attivo (gestione ZZZZOOOMMMOOOODDDD)
                 bool previousAlphaBlend = spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable;
                 bool previousScissorTest = spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable;
                 bool previousAlphaTest = spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable;
-                PresentationParameters parameters = spriteBatch.GraphicsDevice.PresentationParameters;
-                Rectangle previousClipping = spriteBatch.GraphicsDevice.ScissorRectangle;
+                                Rectangle previousClipping = spriteBatch.GraphicsDevice.ScissorRectangle;
 
                 
                 // An effect or mask needs its own Begin/End around the batch, so the shared batch
@@ -566,7 +560,7 @@ namespace javax.microedition.lcdui
                         if (activateMask)
                             maskFx.CurrentTechnique.Passes[j].Begin();
 
-                        spriteBatch.Draw(texture, drawPos, clippato, drawColor, rotation, drawOrigin, ZoomFactor, spriteTransformation, 0);
+                        spriteBatch.Draw(texture, drawPos, clippato, drawColor, rotation, refP, ZoomFactor, spriteTransformation, 0);
 
                         if (activateMask)
                             maskFx.CurrentTechnique.Passes[j].End();
@@ -730,16 +724,16 @@ namespace javax.microedition.lcdui
         /// </summary>
         public void DoDrawRect(int x, int y, int w, int h)
         {            
-            Rectangle l1 = new Rectangle(x, y, w, 1);
-            Rectangle l2 = new Rectangle(x, y + h, w, 1);
-            Rectangle l3 = new Rectangle(x, y, 1, h);
-            Rectangle l4 = new Rectangle(x + w, y, 1, h);
+            Rectangle top = new Rectangle(x, y, w, 1);
+            Rectangle bottom = new Rectangle(x, y + h, w, 1);
+            Rectangle left = new Rectangle(x, y, 1, h);
+            Rectangle right = new Rectangle(x + w, y, 1, h);
 
 
-            spriteBatch.Draw(dummyRect, l1, theColor);
-            spriteBatch.Draw(dummyRect, l2, theColor);
-            spriteBatch.Draw(dummyRect, l3, theColor);
-            spriteBatch.Draw(dummyRect, l4, theColor);
+            spriteBatch.Draw(dummyRect, top, theColor);
+            spriteBatch.Draw(dummyRect, bottom, theColor);
+            spriteBatch.Draw(dummyRect, left, theColor);
+            spriteBatch.Draw(dummyRect, right, theColor);
         }
 
         public void drawRoundRect(int x, int y, int w, int h, int r1, int r2)
@@ -749,17 +743,15 @@ namespace javax.microedition.lcdui
 
         public void DoDrawRoundRect(int x, int y, int w, int h, int r1, int r2, Rectangle cliprect)
         {
-            byte alpha = ALPHA;
             byte red = (byte)((COLOR & 0xFF0000) / 0x10000);
             byte green = (byte)((COLOR & 0xFF00) / 0x100);
             byte blue = (byte)((COLOR & 0xFF));
-            Rectangle limits = new Rectangle(x, y, w, h);
 
             Geom2dFx.Begin();
             Geom2dFx.Parameters["r"].SetValue(red / 255f);
             Geom2dFx.Parameters["g"].SetValue(green / 255f);
             Geom2dFx.Parameters["b"].SetValue(blue / 255f);
-            Geom2dFx.Parameters["a"].SetValue(alpha / 255f);
+            Geom2dFx.Parameters["a"].SetValue(ALPHA / 255f);
 
             // The rectangle is passed to the shader as fractions of the screen, with w and h
             // carrying the right and bottom edges rather than sizes. For example x=160, w=80 on a
@@ -856,8 +848,7 @@ namespace javax.microedition.lcdui
             bool previousAlphaBlend = spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable;
             bool previousScissorTest = spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable;
             bool previousAlphaTest = spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable;
-            PresentationParameters parameters = spriteBatch.GraphicsDevice.PresentationParameters;
-            Rectangle previousClipping = spriteBatch.GraphicsDevice.ScissorRectangle;
+                        Rectangle previousClipping = spriteBatch.GraphicsDevice.ScissorRectangle;
 
             spriteBatch.End();
             spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable = true;
@@ -907,8 +898,7 @@ namespace javax.microedition.lcdui
             bool previousAlphaBlend = spriteBatch.GraphicsDevice.RenderState.AlphaBlendEnable;
             bool previousScissorTest = spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable;
             bool previousAlphaTest = spriteBatch.GraphicsDevice.RenderState.AlphaTestEnable;
-            PresentationParameters parameters = spriteBatch.GraphicsDevice.PresentationParameters;
-            Rectangle previousClipping = spriteBatch.GraphicsDevice.ScissorRectangle;
+                        Rectangle previousClipping = spriteBatch.GraphicsDevice.ScissorRectangle;
 
 
             spriteBatch.End();
@@ -1023,34 +1013,34 @@ namespace javax.microedition.lcdui
             float rot = MathHelper.ToRadians(rotation);
             SpriteEffects spriteTransformation = SpriteEffects.None;
             Color paintingColor = new Color(255, 255, 255, 255);
-            Color shadgColor = new Color(25, 25, 25, 180);
+            Color shadowColor = new Color(25, 25, 25, 180);
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
             spriteBatch.Draw(renderBufferTexture[buffer2use-1], new Vector2(origx, origy), null, paintingColor, rot, ori, 1f, spriteTransformation, 0);
             
-            Vector2 zoompos = new Vector2();
+            Vector2 zoomOrigin = new Vector2();
             Vector2 shadowPos = new Vector2(origx + 10, origy + 10);
 
             if (SHADOW)
             {
                 // Shifts the origin by half of the size growth so the zoom stays centred. For
                 // example a width of 320 at zoom 1.5 moves the origin by 80.
-                zoompos.X = ori.X - theTexturearea.X + theTexturearea.Width * (ZoomFactor - 1) / 2f;
-                zoompos.Y = ori.Y - theTexturearea.Y + theTexturearea.Height * (ZoomFactor - 1) / 2f;
-                spriteBatch.Draw(renderBufferTexture[buffer2use], shadowPos, theTexturearea, shadgColor, rot, zoompos, ZoomFactor, spriteTransformation, 0);
+                zoomOrigin.X = ori.X - theTexturearea.X + theTexturearea.Width * (ZoomFactor - 1) / 2f;
+                zoomOrigin.Y = ori.Y - theTexturearea.Y + theTexturearea.Height * (ZoomFactor - 1) / 2f;
+                spriteBatch.Draw(renderBufferTexture[buffer2use], shadowPos, theTexturearea, shadowColor, rot, zoomOrigin, ZoomFactor, spriteTransformation, 0);
             }
             
-            zoompos.X = ori.X - theTexturearea.X + theTexturearea.Width * (ZoomFactor - 1) / 2f;
-            zoompos.Y = ori.Y - theTexturearea.Y + theTexturearea.Height * (ZoomFactor - 1) / 2f;
+            zoomOrigin.X = ori.X - theTexturearea.X + theTexturearea.Width * (ZoomFactor - 1) / 2f;
+            zoomOrigin.Y = ori.Y - theTexturearea.Y + theTexturearea.Height * (ZoomFactor - 1) / 2f;
 
             if (!donotpaint)
             {
                 if (!enableAreaZoom)
                 {
-                    spriteBatch.Draw(renderBufferTexture[buffer2use], orgPos, theTexturearea, paintingColor, rot, zoompos, ZoomFactor, spriteTransformation, 0);
+                    spriteBatch.Draw(renderBufferTexture[buffer2use], orgPos, theTexturearea, paintingColor, rot, zoomOrigin, ZoomFactor, spriteTransformation, 0);
                 }
                 else if (superimpose)
                 {
-                    spriteBatch.Draw(renderBufferTexture[buffer2use], orgPos, theTexturearea, new Color(DIMMER,DIMMER,DIMMER, 255), rot, zoompos, ZoomFactor, spriteTransformation, 0);
+                    spriteBatch.Draw(renderBufferTexture[buffer2use], orgPos, theTexturearea, new Color(DIMMER,DIMMER,DIMMER, 255), rot, zoomOrigin, ZoomFactor, spriteTransformation, 0);
                 }
             }
             
@@ -1058,15 +1048,15 @@ namespace javax.microedition.lcdui
 
             if (enableAreaZoom && !donotpaint)
             {
-                uint tempColor = COLOR;
-                byte tempALPHA = ALPHA;
+                uint savedColor = COLOR;
+                byte savedAlpha = ALPHA;
                 DoSetColor(0xC0FEFEFE);
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.None);
                 // The highlight frame behind the zoomed area is drawn at once, between these batch
                 // calls.
                 DoFillRect(destAreaZ.X - 10, destAreaZ.Y - 10, destAreaZ.Width + 20, destAreaZ.Height + 20, null);
-                DoSetColor(((uint)tempALPHA << 24) | tempColor);
+                DoSetColor(((uint)savedAlpha << 24) | savedColor);
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
                 

@@ -70,7 +70,7 @@ namespace javax.microedition.lcdui
         /// <summary>
         /// Stores a list of objects consisting of stringname/texture
         /// pairs. These texture images are previously files loaded with
-        /// the content manager on a XnaReader instance.
+        /// the content manager on a ContentReader instance.
         /// </summary>
         public static void setContents(ArrayList t)
         {

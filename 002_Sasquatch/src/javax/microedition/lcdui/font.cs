@@ -79,7 +79,7 @@ namespace javax.microedition.lcdui
         /// How many pixels wide a string is with this font.
         /// </summary>
         /// <param name="s">string to measure.</param>
-        /// <returns>This(arg0) strings pixel count.</returns>
+        /// <returns>Width of s in pixels.</returns>
         public int stringWidth(string s)
         {
             Vector2 result = thefont.MeasureString(s);
@@ -90,7 +90,7 @@ namespace javax.microedition.lcdui
         /// How many pixels wide a string is with this font.
         /// </summary>
         /// <param name="s">string to measure.</param>
-        /// <returns>This(arg0) strings pixel count.</returns>
+        /// <returns>Width of s in pixels.</returns>
         public int stringWidth(System.Text.StringBuilder s)
         {
             Vector2 result = thefont.MeasureString(s);
@@ -102,7 +102,7 @@ namespace javax.microedition.lcdui
         /// Does not encounter spacing when used with for loop.
         /// </summary>
         /// <param name="s">Character to measure.</param>
-        /// <returns>This(arg0) char's pixel count.</returns>
+        /// <returns>Width of the character in pixels.</returns>
         public int charWidth(char s)
         {
             // A lone character is measured without inter-character spacing, so summing charWidth
