@@ -57,7 +57,7 @@ namespace javax.microedition.lcdui.game
         int rawWidth;
 
         private String sRes;
-        private int oldSize = 0;
+        private int rawFrameCount = 0;
         private int frames;
         protected Image pic = null;
         protected Image[] pics;
@@ -107,7 +107,7 @@ namespace javax.microedition.lcdui.game
 
         public Microsoft.Xna.Framework.Matrix spriteTransform;
         private System.Collections.Generic.List<Microsoft.Xna.Framework.Vector2> collisionsNormal;
-        private System.Collections.Generic.List<Microsoft.Xna.Framework.Vector2> poin;
+        private System.Collections.Generic.List<Microsoft.Xna.Framework.Vector2> hitPoints;
 
         private Microsoft.Xna.Framework.Rectangle collisionRectangle;
         public Microsoft.Xna.Framework.Vector2 ReferencePixel;
@@ -130,7 +130,7 @@ namespace javax.microedition.lcdui.game
             setImage(images[0], images[0].getWidth(), images[0].getHeight());
             pics = images;
             frames = pics.Length;
-            oldSize = frames;
+            rawFrameCount = frames;
             pics_pixels = new Microsoft.Xna.Framework.Graphics.Color[frames][];
             for (int i = 0; i < frames; i++)
             {
@@ -183,7 +183,7 @@ namespace javax.microedition.lcdui.game
             C = new collisionInfo();
             components_overlaps = new System.Collections.Generic.List<spriteComponent>();
             components_overlapped = new System.Collections.Generic.List<spriteComponent>();
-            poin = new System.Collections.Generic.List<Microsoft.Xna.Framework.Vector2>(255);
+            hitPoints = new System.Collections.Generic.List<Microsoft.Xna.Framework.Vector2>(255);
             PixelCollisionDisabled = false;
             reflect = new Microsoft.Xna.Framework.Plane(Microsoft.Xna.Framework.Vector4.UnitZ);
             specialPoints = new System.Collections.Generic.List<Microsoft.Xna.Framework.Vector2>();
@@ -529,7 +529,6 @@ namespace javax.microedition.lcdui.game
                     // frame 5 sits at column 1, row 1, and the whole sheet is drawn shifted by
                     // (-32,-32) under a clip of one frame.
                     int sheetColumns = pic.getWidth() / rawWidth;
-                    int sheetRows = pic.getHeight() / rawHeight;
 
                     int column = currentframe % sheetColumns;
                     int row = currentframe / sheetColumns;
@@ -551,10 +550,10 @@ namespace javax.microedition.lcdui.game
                             // The copy is iterated so that removeElement on the live vector does
                             // not disturb the enumeration. Each entry is {frame, x, y, timestamp
                             // in ms}.
-                            var ltrails1 = (System.Collections.ArrayList)trails.Clone();
+                            var ghostCopy = (System.Collections.ArrayList)trails.Clone();
                             if (trails != null)
                             {
-                                foreach (long[] data in ltrails1)
+                                foreach (long[] data in ghostCopy)
                                 {
                                     // The elapsed/TRAIL_MS division is done on integers, so the
                                     // factor stays 1 until the entry reaches TRAIL_MS. With
@@ -565,27 +564,27 @@ namespace javax.microedition.lcdui.game
                                         trails.removeElement(data);
                                 }
                             }
-                            long[] seq1 = new long[4];
-                            seq1[0] = currentframe;
-                            seq1[1] = (int)getX();
-                            seq1[2] = (int)getY();
-                            seq1[3] = java.lang.system.currentTimeMillis();
-                            trails.addElement(seq1);
+                            long[] ghostEntry = new long[4];
+                            ghostEntry[0] = currentframe;
+                            ghostEntry[1] = (int)getX();
+                            ghostEntry[2] = (int)getY();
+                            ghostEntry[3] = java.lang.system.currentTimeMillis();
+                            trails.addElement(ghostEntry);
                             break;
                         case TRAIL_TRAIL:
-                            var ltrails2 = (System.Collections.ArrayList)trails.Clone();
+                            var trailCopy = (System.Collections.ArrayList)trails.Clone();
                             if (trails != null)
                             {
                                 int k = 0;
-                                Microsoft.Xna.Framework.Vector2[] trailPoints = new Microsoft.Xna.Framework.Vector2[ltrails2.Count + 1];
-                                foreach (long[] data in ltrails2)
+                                Microsoft.Xna.Framework.Vector2[] trailPoints = new Microsoft.Xna.Framework.Vector2[trailCopy.Count + 1];
+                                foreach (long[] data in trailCopy)
                                 {
                                     trailPoints[k] = new Microsoft.Xna.Framework.Vector2(data[1], data[2]);
                                     if (data[3] + TRAIL_MS < java.lang.system.currentTimeMillis())
                                         trails.removeElement(data);
                                     k++;
                                 }
-                                trailPoints[k] = new Microsoft.Xna.Framework.Vector2((float)getX(), (float)getY());
+                                trailPoints[k] = new Microsoft.Xna.Framework.Vector2(getX(), getY());
                                 g.setBlendMode(Graphics.BLEND_ADDITIVE);
                                 // Needs at least five stored positions. The curve runs from the
                                 // oldest point through the middle one to the current position,
@@ -609,27 +608,27 @@ namespace javax.microedition.lcdui.game
                                 }
                                 g.setBlendMode(Graphics.BLEND_ALPHABLEND);
                             }
-                            long[] seq2 = new long[4];
-                            seq2[0] = currentframe;
-                            seq2[1] = (int)getX();
-                            seq2[2] = (int)getY();
-                            seq2[3] = java.lang.system.currentTimeMillis();
-                            trails.addElement(seq2);
+                            long[] trailEntry = new long[4];
+                            trailEntry[0] = currentframe;
+                            trailEntry[1] = (int)getX();
+                            trailEntry[2] = (int)getY();
+                            trailEntry[3] = java.lang.system.currentTimeMillis();
+                            trails.addElement(trailEntry);
                             break;
                         case TRAIL_TRAIL_LIGHT:
-                            var ltrails3 = (System.Collections.ArrayList)trails.Clone();
+                            var lightTrailCopy = (System.Collections.ArrayList)trails.Clone();
                             if (trails != null)
                             {
                                 int k2 = 0;
-                                Microsoft.Xna.Framework.Vector2[] lightTrailPoints = new Microsoft.Xna.Framework.Vector2[ltrails3.Count + 1];
-                                foreach (long[] data in ltrails3)
+                                Microsoft.Xna.Framework.Vector2[] lightTrailPoints = new Microsoft.Xna.Framework.Vector2[lightTrailCopy.Count + 1];
+                                foreach (long[] data in lightTrailCopy)
                                 {
                                     lightTrailPoints[k2] = new Microsoft.Xna.Framework.Vector2(data[1], data[2]);
                                     if (data[3] + TRAIL_MS < java.lang.system.currentTimeMillis())
                                         trails.removeElement(data);
                                     k2++;
                                 }
-                                lightTrailPoints[k2] = new Microsoft.Xna.Framework.Vector2((float)getX(), (float)getY());
+                                lightTrailPoints[k2] = new Microsoft.Xna.Framework.Vector2(getX(), getY());
                                 g.setBlendMode(Graphics.BLEND_ADDITIVE);
                                 if (k2 > 4)
                                 {
@@ -649,12 +648,12 @@ namespace javax.microedition.lcdui.game
                                 }
                                 g.setBlendMode(Graphics.BLEND_ALPHABLEND);
                             }
-                            long[] seq3 = new long[4];
-                            seq3[0] = currentframe;
-                            seq3[1] = (int)getX();
-                            seq3[2] = (int)getY();
-                            seq3[3] = java.lang.system.currentTimeMillis();
-                            trails.addElement(seq3);
+                            long[] lightTrailEntry = new long[4];
+                            lightTrailEntry[0] = currentframe;
+                            lightTrailEntry[1] = (int)getX();
+                            lightTrailEntry[2] = (int)getY();
+                            lightTrailEntry[3] = java.lang.system.currentTimeMillis();
+                            trails.addElement(lightTrailEntry);
                             break;
                         default:
                             break;
@@ -800,10 +799,6 @@ namespace javax.microedition.lcdui.game
             if (pixelLevel)
             {
                 int times = 0;
-                Microsoft.Xna.Framework.Rectangle result;
-                //to ignore the transform in tiles
-                var rectB = new Microsoft.Xna.Framework.Rectangle((int)t.getX(), (int)t.getY(), t.getWidth(), t.getHeight());
-                Microsoft.Xna.Framework.Rectangle.Intersect(ref rect, ref rectB, out result);
                 for (int i = leftTileX; i <= rightTileX; i++)
                     for (int j = topTileY; j <= bottomTileY; j++)
                         if (t.getCell(i, j) != 0)
@@ -907,12 +902,12 @@ namespace javax.microedition.lcdui.game
                                      Microsoft.Xna.Framework.Matrix transformB, int widthB, int heightB,
                                      Microsoft.Xna.Framework.Graphics.Color[] dataB, Microsoft.Xna.Framework.Graphics.Color color, bool fast)
         {
-            collisionInfo C = new collisionInfo();
+            collisionInfo result = new collisionInfo();
             int hitPixels = 0;
             averageIntersectionPoint = Microsoft.Xna.Framework.Vector2.Zero;
             Microsoft.Xna.Framework.Rectangle bounds = getCollisionRectangle(true);
             var centerOfElement = new Microsoft.Xna.Framework.Vector2(bounds.Center.X, bounds.Center.Y);
-            poin.Clear();
+            hitPoints.Clear();
             // Row-vector convention: A-local to world, then world to B-local.
             var transformAToB = transformA * Microsoft.Xna.Framework.Matrix.Invert(transformB);
             var transformBToA = transformB * Microsoft.Xna.Framework.Matrix.Invert(transformA);
@@ -926,8 +921,8 @@ namespace javax.microedition.lcdui.game
             Microsoft.Xna.Framework.Rectangle intersect = Microsoft.Xna.Framework.Rectangle.Intersect(boundsA, rectangleAInB);
             if (intersect.IsEmpty)
             {
-                C.clear();
-                return C;
+                result.clear();
+                return result;
             }
             // Compute vectors that cross B-space scanlines between A-space
             // pixel lines because its easier to iterate though B this way.
@@ -960,7 +955,7 @@ namespace javax.microedition.lcdui.game
                         {
                             {
                                 var inside = Microsoft.Xna.Framework.Vector2.Transform(new Microsoft.Xna.Framework.Vector2(xA, yA), transformA);
-                                poin.Add(inside);
+                                hitPoints.Add(inside);
                                 averageIntersectionPoint += inside;
                                 hitPixels++;
 
@@ -998,22 +993,21 @@ namespace javax.microedition.lcdui.game
                     // pointing away from the contact.
                     var normal1 = Microsoft.Xna.Framework.Vector2.Subtract(centerOfElement, averageIntersectionPoint);
                     normal1.Normalize();
-                    int count = poin.Count;
-                    var normal2 = Microsoft.Xna.Framework.Vector2.Subtract(poin[0], poin[count - 1]);
+                    var normal2 = Microsoft.Xna.Framework.Vector2.Subtract(hitPoints[0], hitPoints[hitPoints.Count - 1]);
                     normal2.Normalize();
                     normal = new Microsoft.Xna.Framework.Vector2(Math.Sign(normal1.X) * Math.Abs(normal2.Y), Math.Sign(normal1.Y) * Math.Abs(normal2.X));
                     normal.Normalize();
                 }
-                C.clear();
-                C.collides = true;
-                C.position = averageIntersectionPoint;
-                C.normal = normal;
-                C.quantity = hitPixels;
-                return C;
+                result.clear();
+                result.collides = true;
+                result.position = averageIntersectionPoint;
+                result.normal = normal;
+                result.quantity = hitPixels;
+                return result;
             }
 
-            C.clear();
-            return C;
+            result.clear();
+            return result;
         }
 
         /// <summary>
@@ -1115,6 +1109,7 @@ namespace javax.microedition.lcdui.game
         public void setImage(Image image, int frameWidth, int frameHeight)
         {
             ReferencePixel = new Microsoft.Xna.Framework.Vector2(0, 0);
+            // This reads image before the null check below, so a null image fails here.
             NameOfImage = image.Name;
             pic = image;
             rotation = 0.0f; ZoomFactor = 1.0f;
@@ -1130,31 +1125,29 @@ namespace javax.microedition.lcdui.game
 
             }
 
-            int previousSize = oldSize;
+            int previousSize = rawFrameCount;
             if (image != null)
             {
-                // This reads image before the null check below runs, so a null image fails here.
-                oldSize = image.getWidth() / rawWidth * (image.getHeight() / rawHeight);
+                rawFrameCount = image.getWidth() / rawWidth * (image.getHeight() / rawHeight);
             }
             else
             {
-                oldSize = frames;
+                rawFrameCount = frames;
             }
 
 
-            pics = new Image[oldSize];
-            pics_pixels = new Microsoft.Xna.Framework.Graphics.Color[oldSize][];
+            pics = new Image[rawFrameCount];
+            pics_pixels = new Microsoft.Xna.Framework.Graphics.Color[rawFrameCount][];
 
-            for (int i = 0; i < oldSize; i++)
+            for (int i = 0; i < rawFrameCount; i++)
             {
                 int columns = image.getWidth() / frameWidth;
-                int rows = image.getHeight() / frameHeight;
 
-                int col1 = i % columns;
-                int row1 = i / columns;
+                int column = i % columns;
+                int row = i / columns;
 
-                var offX = frameWidth * col1;
-                var offY = frameHeight * row1;
+                var offX = frameWidth * column;
+                var offY = frameHeight * row;
 
                 pics_pixels[i] = new Microsoft.Xna.Framework.Graphics.Color[frameWidth * frameHeight];
                 var rectangle = new Microsoft.Xna.Framework.Rectangle(offX, offY, frameWidth, frameHeight);
@@ -1166,7 +1159,7 @@ namespace javax.microedition.lcdui.game
 
             // A custom sequence is kept when the frame count does not exceed the previous one. A
             // larger sheet discards it and restarts at frame 0.
-            if (oldSize <= previousSize)
+            if (rawFrameCount <= previousSize)
             {
                 if (customFrameSequence == null)
                 {
@@ -1192,7 +1185,7 @@ namespace javax.microedition.lcdui.game
 
         public int getRawFrameCount()
         {
-            return oldSize;
+            return rawFrameCount;
         }
 
         public int[] getFrameSequence()
@@ -1290,16 +1283,16 @@ namespace javax.microedition.lcdui.game
             if (lmanager == null) return null;
             lastObjectCollision.Clear();
             lastObjectCollisionInfo.Clear();
-            Sprite withwall = null;
+            Sprite lastHit = null;
             Microsoft.Xna.Framework.Rectangle rect;
             rect = getCollisionRectangle(true);
             if (!this.checkDone && nearObj.Count == 0)
             {
                 foreach (Layer layer in lmanager)
                 {
-                    Microsoft.Xna.Framework.Rectangle rect2 = layer.getBaseRectangle();
+                    Microsoft.Xna.Framework.Rectangle layerBounds = layer.getBaseRectangle();
 
-                    if (rect.Intersects(rect2))
+                    if (rect.Intersects(layerBounds))
                     {
                         System.Type ancestor = layer.GetType().BaseType;
                         System.Type type = layer.GetType();
@@ -1308,8 +1301,8 @@ namespace javax.microedition.lcdui.game
                             Sprite spr = (Sprite)layer;
                             if (spr != null && !Equals(spr))
                             {
-                                Microsoft.Xna.Framework.Rectangle rect3 = spr.getCollisionRectangle(true);
-                                if (rect.Intersects(rect3))
+                                Microsoft.Xna.Framework.Rectangle spriteBounds = spr.getCollisionRectangle(true);
+                                if (rect.Intersects(spriteBounds))
                                 {
                                     nearObj.Add(spr);
                                 }
@@ -1336,13 +1329,13 @@ namespace javax.microedition.lcdui.game
                         // The list keeps this result; later tests fill a new C.
                         C = new collisionInfo();
                         lastObjectCollisionInfo.Add(result);
-                        withwall = sprite;
+                        lastHit = sprite;
                         REMOTEELASTICITY = sprite.ELASTICITY;
                     }
                 }
             }
 
-            return withwall;
+            return lastHit;
         }
 
         public System.Collections.Generic.List<Object> lastObjectCollisionDetected()
@@ -1379,8 +1372,6 @@ namespace javax.microedition.lcdui.game
             float distanceLeft = distance2cover;
             //to cut the length of dx,dy vector, avoiding object passes through walls
 
-            float mx = getX();
-            float my = getY();
             nearObj.Clear();
 
             bool collides = collidesWith(collision_layer, true) | (collidesWith(true) != null);
@@ -1401,8 +1392,7 @@ namespace javax.microedition.lcdui.game
                 {
                     //sliding walls
 
-                    Microsoft.Xna.Framework.Vector2 fixX;
-                    fixX = mnorm;
+                    Microsoft.Xna.Framework.Vector2 backOff = mnorm;
 
                     bool stop = false;
                     while (distanceLeft < distance2cover && !stop)
@@ -1412,9 +1402,7 @@ namespace javax.microedition.lcdui.game
                         if (collidesWith(collision_layer, true) || (collidesWith(true) != null))
                         {
                             Microsoft.Xna.Framework.Vector2 normal = getCollisionNormal();
-                            float xs1, ys1;
-                            xs1 = xspeed;
-                            ys1 = yspeed;
+                            float oldXspeed = xspeed, oldYspeed = yspeed;
                             // Pushes each speed component away from the surface by its own
                             // magnitude. The result is kept only if it is not faster than the
                             // original motion.
@@ -1422,8 +1410,8 @@ namespace javax.microedition.lcdui.game
                             yspeed += (Math.Abs(yspeed)) * normal.Y;
                             if (m.Length() < new Microsoft.Xna.Framework.Vector2(xspeed, yspeed).Length())
                             {
-                                xspeed = xs1;
-                                yspeed = ys1;
+                                xspeed = oldXspeed;
+                                yspeed = oldYspeed;
                             }
                             mnorm = new Microsoft.Xna.Framework.Vector2(xspeed, yspeed);
                             // Sliding stops when the new direction is shorter than 0.25, which is
@@ -1445,10 +1433,10 @@ namespace javax.microedition.lcdui.game
 
                         // Rounds up to whole pixels, then backs off along the original direction
                         // until no overlap remains.
-                        setPosition((float)Math.Ceiling((double)getX()), (float)Math.Ceiling((double)getY()));
+                        setPosition((float)Math.Ceiling(getX()), (float)Math.Ceiling(getY()));
                         while (collidesWith(collision_layer, true) || (collidesWith(true) != null))
                         {
-                            Move(-fixX.X, -fixX.Y);
+                            Move(-backOff.X, -backOff.Y);
                         }
                     }
                 }
@@ -1504,9 +1492,7 @@ namespace javax.microedition.lcdui.game
             modifierResult = false;
             var normal = getCollisionNormal();
 
-            float xs1, ys1;
-            xs1 = xspeed;
-            ys1 = yspeed;
+            float oldXspeed = xspeed, oldYspeed = yspeed;
 
             if (normal != Microsoft.Xna.Framework.Vector2.Zero)
             {
@@ -1516,14 +1502,14 @@ namespace javax.microedition.lcdui.game
                     normal.Normalize();
                 }
 
-                Microsoft.Xna.Framework.Vector2 res = new Microsoft.Xna.Framework.Vector2(xs1, ys1);
-                float newe = res.Length() * ELASTICITY * REMOTEELASTICITY;
+                Microsoft.Xna.Framework.Vector2 velocity = new Microsoft.Xna.Framework.Vector2(oldXspeed, oldYspeed);
+                float newSpeed = velocity.Length() * ELASTICITY * REMOTEELASTICITY;
 
-                var refle = Microsoft.Xna.Framework.Vector2.Reflect(res, normal);
-                refle.Normalize();
-                refle *= newe;
-                xspeed = refle.X;
-                yspeed = refle.Y;
+                var reflected = Microsoft.Xna.Framework.Vector2.Reflect(velocity, normal);
+                reflected.Normalize();
+                reflected *= newSpeed;
+                xspeed = reflected.X;
+                yspeed = reflected.Y;
             }
             //elastic collision against anything, remote object could modify elasticity
             Move(normal.X * distance2cover,
@@ -1536,7 +1522,7 @@ namespace javax.microedition.lcdui.game
             // speed.
             if (modifierResult)
             {
-                xspeed = xs1; yspeed = ys1;
+                xspeed = oldXspeed; yspeed = oldYspeed;
             }
         }
 
