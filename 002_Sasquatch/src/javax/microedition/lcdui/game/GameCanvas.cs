@@ -91,7 +91,7 @@ namespace javax.microedition.lcdui.game
 		List<RenderTarget2D> renderTargetBuffer;
 		Texture2D capturedTexture;
 		public int bloomSettingsIndex = 0;
-		private int last;
+		private int drawActionCount;
 
 		/// <summary>
 		/// Holds the player slot being polled. The single-argument keyPressed and keyReleased
@@ -217,7 +217,7 @@ namespace javax.microedition.lcdui.game
 			keyPoll();
 			// Saves how many draw actions were queued in this tick, then resets the counter. Draw
 			// replays exactly this count.
-			last = g.lastDrawAction;
+			drawActionCount = g.lastDrawAction;
 			g.lastDrawAction = 0;
 		}
 
@@ -558,9 +558,9 @@ namespace javax.microedition.lcdui.game
 			GraphicsDevice.RenderState.AlphaBlendEnable = true;
 			spriteBatch.Begin (SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
-			// Only the first "last" actions run. Any action past that count is left over from
+			// Only the first drawActionCount actions run. Any action past that count is left over from
 			// earlier ticks.
-			for (int i = 0; i < last; i++) {
+			for (int i = 0; i < drawActionCount; i++) {
 				g.drawActions [i]();
 			}
 			

@@ -93,14 +93,14 @@ namespace javax.microedition.lcdui.game
             if (isVisible() == false || dummy == true || g == null)
                 return;
 
-            int[] partition=null;
-            int[] partition2 = null;
+            int[] spriteColumns=null;
+            int[] spriteRows = null;
 
             
             if (sprites != null)
             {
-                partition = new int[sprites.Length];
-                partition2 = new int[sprites.Length];
+                spriteColumns = new int[sprites.Length];
+                spriteRows = new int[sprites.Length];
 
                 for (int i = 0; i < sprites.Length; i++)
                 {
@@ -108,8 +108,8 @@ namespace javax.microedition.lcdui.game
                     {
                         // Sprites are bucketed by the row their Y falls in, using the overlapped
                         // row height.
-                        partition[i] = (int)(sprites[i].getX() / cellWidth);
-                        partition2[i] = (int)(sprites[i].getY() / (cellHeight - overlap));
+                        spriteColumns[i] = (int)(sprites[i].getX() / cellWidth);
+                        spriteRows[i] = (int)(sprites[i].getY() / (cellHeight - overlap));
                     }
                 }
             }
@@ -124,8 +124,7 @@ namespace javax.microedition.lcdui.game
             int clipwidth = g.getClipWidth(); 
             int clipheight = g.getClipHeight(); ;
             
-            int cellswidth=this.tiles.getWidth() / cellWidth;
-            int cellsheight=this.tiles.getHeight() / cellHeight;
+            int sheetColumns=this.tiles.getWidth() / cellWidth;
 
 
             // Visible cell counts are computed once from the first clip; setStaticTileSet resets
@@ -151,7 +150,7 @@ namespace javax.microedition.lcdui.game
             endCol = Math.Min(this.startCol + this.numdrawcols, this.columns);
             endRow = Math.Min(this.startRow + this.numdrawrows, this.rows);
             
-            // Starts one row above so the first addition lands on row offset 0.
+            // Starts one row above, so the first addition lands on -overlap (0 without overlap).
             int yclip = -cellHeight;
             
             for (int h = this.startRow; h < this.endRow; h++)
@@ -169,7 +168,7 @@ namespace javax.microedition.lcdui.game
                     {
                         // Sprites paint before this row's tiles, so ordinary tiles on the row draw
                         // over them.
-                        if (sprites[i] != null && h == partition2[i])
+                        if (sprites[i] != null && h == spriteRows[i])
                         {
                             
                             
@@ -213,8 +212,8 @@ namespace javax.microedition.lcdui.game
                         int myy = yclip + (cellHeight - overlap);
                         // Tile index to sheet column and row: tile 7 on a 4-wide sheet is column
                         // 2, row 1.
-                        int x = (tile - 1) % cellswidth;
-                        int y = (tile - 1) / cellswidth;
+                        int priorityColumn = (tile - 1) % sheetColumns;
+                        int priorityRow = (tile - 1) / sheetColumns;
                         deltaX = this.startCol * cellWidth + (int)preX;
                         deltaY = startRow * (cellHeight - overlap) + (int)preY;
 
@@ -223,7 +222,7 @@ namespace javax.microedition.lcdui.game
                         if (tile != 0 && priority[w, h + 1] == 1)
                         {
                             g.clipRect(myx + deltaX, myy + deltaY, cellWidth, cellHeight);
-                            g.drawImage(this.tiles, myx - x * cellWidth + deltaX, myy - y * cellHeight + deltaY, Graphics.TOP | Graphics.LEFT);
+                            g.drawImage(this.tiles, myx - priorityColumn * cellWidth + deltaX, myy - priorityRow * cellHeight + deltaY, Graphics.TOP | Graphics.LEFT);
                         }
                         g.setClip(oldx, oldy, oldw, oldh); 
                     }
@@ -259,8 +258,8 @@ namespace javax.microedition.lcdui.game
                     }
 
                     xclip += cellWidth;
-                    int tilesX = (tile-1) % cellswidth;
-                    int tilesY = (tile-1) / cellswidth;
+                    int tilesX = (tile-1) % sheetColumns;
+                    int tilesY = (tile-1) / sheetColumns;
                     deltaX = this.startCol * cellWidth + (int)preX;
                     deltaY = this.startRow * (cellHeight - overlap) + (int)preY;
 
