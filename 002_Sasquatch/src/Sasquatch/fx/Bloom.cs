@@ -42,7 +42,7 @@ namespace Sasquatch.fx
         private Vector2 Pan;
         private float Zoom;
 
-        Texture2D dummyTexture;
+        Texture2D frameTexture;
 
         public Bloom(int w, int h, Vector2 pan, float zoom)
         {
@@ -54,7 +54,7 @@ namespace Sasquatch.fx
 
             // Needs a render target bound, since the cast fails on the back buffer.
             RenderTarget2D target = (RenderTarget2D)spriteBatch.GraphicsDevice.GetRenderTarget(0);
-            dummyTexture = target.GetTexture();
+            frameTexture = target.GetTexture();
             
         }
 
@@ -77,7 +77,7 @@ namespace Sasquatch.fx
             bloomfx.CurrentTechnique.Passes[0].Begin();
 
 
-            spriteBatch.Draw(dummyTexture, Vector2.Zero, Color.White);
+            spriteBatch.Draw(frameTexture, Vector2.Zero, Color.White);
 
             //  Once we are done with the pass, we tell the shader
             //  to display the contents of the pass.

@@ -99,8 +99,8 @@ namespace Sasquatch.fx
                 case PARTICLE_TYPE_CHAOS1:  //particles available at menu screen.
 
                     maxpart = 64;
-                    // Zero lifetime here, so these particles rely on init's handling of a zero
-                    // ttl. They are kept in view by bouncing, not by expiring.
+                    // maxttl is not read for this type: createParticles gives each particle a
+                    // ttl of 1 ms. Bouncing at the edges turns them back into view.
                     maxttl = 0;
                     maxinitialspeed = 0.1;
                     maxspeed = 0.5f;

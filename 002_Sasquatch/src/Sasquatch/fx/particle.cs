@@ -11,7 +11,7 @@ namespace Sasquatch.fx
     public class particle
     {
 
-        double startX, startY, speedX, speedY;
+        double x, y, speedX, speedY;
         int TTL, color;
         long created;
         bool active;
@@ -28,8 +28,8 @@ namespace Sasquatch.fx
         public particle(double startX, double startY, double speedX, double speedY, int ttl, int color)
         {
             active = true;
-            this.startX = startX;
-            this.startY = startY;
+            this.x = startX;
+            this.y = startY;
             this.speedX = speedX;
             this.speedY = speedY;
             this.TTL = ttl;
@@ -43,8 +43,8 @@ namespace Sasquatch.fx
         public void init(double startX, double startY, double speedX, double speedY, int ttl, int color)
         {
             active = true;
-            this.startX = startX;
-            this.startY = startY;
+            this.x = startX;
+            this.y = startY;
             this.speedX = speedX;
             this.speedY = speedY;
             this.TTL = ttl;
@@ -53,21 +53,21 @@ namespace Sasquatch.fx
         }
 
         /*
-         * returns {startX,startY,speedX,speedY}
+         * returns {x,y,speedX,speedY}
          */
 
         public double[] getParameters()
         {
             // Same order that update reads back.
-            return new double[] { startX, startY, speedX, speedY };
+            return new double[] { x, y, speedX, speedY };
         }
         /*
-         * given parameters {startX,startY,speedX,speedY}, update
+         * given parameters {x,y,speedX,speedY}, update
          */
         public void update(double[] parameters)
         {
-            this.startX = parameters[0];
-            this.startY = parameters[1];
+            this.x = parameters[0];
+            this.y = parameters[1];
             this.speedX = parameters[2];
             this.speedY = parameters[3];
 
@@ -87,7 +87,7 @@ namespace Sasquatch.fx
         public void paint(Graphics g, Image[] pics)
         {
 				 // color indexes pics; the position is truncated toward zero.
-				 g.drawImage(pics[color], (int)startX, (int)startY, Graphics.TOP | Graphics.LEFT);
+				 g.drawImage(pics[color], (int)x, (int)y, Graphics.TOP | Graphics.LEFT);
 				
 			
 

@@ -17,7 +17,7 @@ namespace Sasquatch.helpers
 
         Texture2D exit;
         List<Texture2D> proposal;
-        List<int> weights;
+        List<int> weightStarts;
         SpriteBatch spriteBatch;
 
         int totalweight;
@@ -32,7 +32,7 @@ namespace Sasquatch.helpers
         public override void Initialize()
         {
             this.proposal = new List<Texture2D>();
-            this.weights = new List<int>();
+            this.weightStarts = new List<int>();
 
             this.selected = 0;
             this.totalweight = 0;
@@ -50,7 +50,7 @@ namespace Sasquatch.helpers
 
             // Stores each proposal's start in a cumulative weight line: weights 3 and 1 give
             // starts 0 and 3 over a total of 4.
-            this.weights.Add(totalweight);
+            this.weightStarts.Add(totalweight);
             this.totalweight += weight;
 
             pickProposal();
@@ -63,9 +63,9 @@ namespace Sasquatch.helpers
             // Picks 0..total-1 and takes the last start not above it: with starts 0 and 3, R=3
             // picks the second, R=0..2 the first.
             int R = RAN.Next(this.totalweight);
-            for(int i=this.weights.Count-1;i>=0;i--)
+            for(int i=this.weightStarts.Count-1;i>=0;i--)
             {
-                if(this.weights[i]<=R)
+                if(this.weightStarts[i]<=R)
                 {
                     this.selected = i;
                     return;

@@ -19,7 +19,7 @@ namespace Sasquatch.helpers {
         /// Starts high so the first measured rate replaces it.
         /// </summary>
         int lowest = 1024;
-        TimeSpan elapsedTime2 = TimeSpan.Zero;
+        TimeSpan sinceLowestReset = TimeSpan.Zero;
 
         long garbage;
         public FrameRateCounter(Game game, SpriteFont font)
@@ -42,7 +42,7 @@ namespace Sasquatch.helpers {
             // Passing false reads the heap size without forcing a collection.
             garbage=GC.GetTotalMemory(false);
             elapsedTime += gameTime.ElapsedGameTime;
-            elapsedTime2 += gameTime.ElapsedGameTime;
+            sinceLowestReset += gameTime.ElapsedGameTime;
 
             if (elapsedTime > TimeSpan.FromSeconds(1)) {
                 // Subtracting instead of resetting keeps the overshoot, e.g. 1.02 s leaves 0.02 s
@@ -53,8 +53,8 @@ namespace Sasquatch.helpers {
                 if (frameRate < lowest) { lowest = frameRate; }
                 // Every ten seconds the lowest rate restarts from the current one so old dips stop
                 // showing.
-                if (elapsedTime2 > TimeSpan.FromSeconds(10)) {
-                    elapsedTime2 -= TimeSpan.FromSeconds(10);
+                if (sinceLowestReset > TimeSpan.FromSeconds(10)) {
+                    sinceLowestReset -= TimeSpan.FromSeconds(10);
                     lowest = frameRate;
                 }
 

@@ -67,14 +67,10 @@ namespace Sasquatch.helpers
                 return null;
             }
 
-            double[] t;
-            long longlast;
             KeyValuePair<long, double[]> last = rec.ElementAt(rec.Count - 1);
-            t = last.Value;
-            longlast = rec.ElementAt(rec.Count-1).Key;
 
-            rec.Remove(longlast);
-            return t;
+            rec.Remove(last.Key);
+            return last.Value;
         }
     }
 }

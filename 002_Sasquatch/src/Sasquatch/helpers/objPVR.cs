@@ -52,10 +52,9 @@ namespace Sasquatch.helpers {
             }
 
             IOrderedEnumerable<long> sorted = rec.Keys.OrderByDescending(k => k);
-            object r;
-            long k2 = sorted.ElementAt(0);
-            r = rec[k2];
-            rec.Remove(k2);
+            long newestKey = sorted.ElementAt(0);
+            object r = rec[newestKey];
+            rec.Remove(newestKey);
             return r;
         }
 
@@ -69,11 +68,7 @@ namespace Sasquatch.helpers {
             IOrderedEnumerable<long> sorted = rec.Keys.OrderByDescending(k => k);
 
 
-            object r;
-            long k2 = sorted.ElementAt(0);
-            r = rec[k2];
-
-            return r;
+            return rec[sorted.ElementAt(0)];
         }
 
         public long getLenght() {

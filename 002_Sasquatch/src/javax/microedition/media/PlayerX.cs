@@ -172,8 +172,7 @@ namespace javax.microedition.media
             Cue c;
             if(!cues.ContainsKey(sd))
             {
-                Cue temp = theplayer.GetCue(sd);
-                cues.Add(sd, temp);
+                cues.Add(sd, theplayer.GetCue(sd));
             }
 
             cues.TryGetValue(sd, out c);

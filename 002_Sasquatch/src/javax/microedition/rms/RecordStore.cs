@@ -34,8 +34,7 @@ namespace javax.microedition.rms
             {
                 byte[] b = new byte[4];
                 fs.Read(b, 0, 4);
-                int a = BitConverter.ToInt32(b, 0);
-                header[i] = a;
+                header[i] = BitConverter.ToInt32(b, 0);
             }
             // Data starts right after the 256-byte header (64 ints of 4 bytes). Record lengths
             // follow from consecutive end offsets: ends 266 and 300 give records of 10 and 34
@@ -82,12 +81,9 @@ namespace javax.microedition.rms
                 length += abdata.Length;
                 hCounter++;
             }
-            int headersize=0;
             foreach (int a in header)
             {
-                byte[] tmp=BitConverter.GetBytes(a);
-                fs.Write(tmp, 0, 4);
-                headersize += 4;
+                fs.Write(BitConverter.GetBytes(a), 0, 4);
             }
             foreach (byte[] ab in db)
             {
